@@ -1,0 +1,305 @@
+using Dravevio.NextGenAP.Controls.Abstract;
+using Dravevio.NextGenAP.Controls.Abstract.Primitives;
+using Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders;
+using Dravevio.NextGenAP.Controls.HelperFunctions;
+using Dravevio.NextGenAP.Controls.IOElements.BlockIoElements;
+using Dravevio.NextGenAP.Controls.Messages;
+using Dravevio.NextGenAP.Core.BaseClasses;
+using Dravevio.NextGenAP.Core.Collections;
+using Dravevio.NextGenAP.Core.Models;
+using Dravevio.Tools.Common.Messaging;
+using Core.Lib;
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows;
+
+namespace Dravevio.NextGenAP.Controls.BlockElements
+{
+	public partial class BlockElement : BaseElement, ISelectable, IOrdered
+	{
+        #region public methods
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetInputCount(int newInputCount, bool updateConnections = false)
+            {
+                if (newInputCount < MinVisibleInputCount)
+                {
+                    Trace.TraceWarning("<unreadable>");
+                    return;
+                }
+
+                // remove input ports as needed
+                if (newInputCount < InputPlaceholders.Count)
+                {
+                    var inputCountOfRemovedInputs = InputPlaceholders.Count - newInputCount;
+
+                    for (var i = 0; i < inputCountOfRemovedInputs; i++)
+                    {
+                        var removeIndex = Math.Max(0, ExtensionHandle.DestinationIndexForNextAdditiveInputGroup - 1);
+                        var removedPlaceholder = InputPlaceholders[removeIndex];
+
+                        if (updateConnections)
+                        {
+                            Messager.Default.Publish(new ConnectionHolderRemovedMessage(removedPlaceholder));
+                        }
+
+                        InputPlaceholders.RemoveAt(removeIndex);
+                        ExtensionHandle.DestinationIndexForNextAdditiveInputGroup--;
+
+                        if (ExtensionHandle.AdditiveInputGroups.Count == 1)
+                        {
+                            var inputCount = ExtensionHandle.InputCount - 1;
+                            ExtensionHandle.SetNumberOfInputs(inputCount);
+                        }
+                    }
+
+                    if (ExtensionHandle.AdditiveInputGroups.Count > 1)
+                    {
+                        var handlePosition = ExtensionHandle.AdditiveInputGroupIndex - 1;
+                        var handlingInputCount = inputCountOfRemovedInputs;
+
+                        while (handlePosition >= 0)
+                        {
+                            handlingInputCount -= ExtensionHandle.AdditiveInputGroups[handlePosition].Inputs.Count;
+                            ExtensionHandle.AdditiveInputGroupIndex--;
+
+                            if (handlingInputCount == 0)
+                            {
+                                break;
+                            }
+
+                            handlePosition--;
+                        }
+                    }
+                }
+
+                if (newInputCount <= InputPlaceholders.Count) return;
+
+                // add input ports as needed
+                int inputCountOfHandledAdditiveInputs = newInputCount - InputPlaceholders.Count;
+
+                if (ExtensionHandle.AdditiveInputGroups.Count == 1)
+                {
+                    var additiveInputGroup = ExtensionHandle.AdditiveInputGroups[0];
+
+                    while (inputCountOfHandledAdditiveInputs > 0)
+                    {
+                        if (ExtensionHandle.InputCount >= additiveInputGroup.Inputs.Count) return;
+
+                        AddAdditionalInputsBasesOnType(additiveInputGroup.Inputs[ExtensionHandle.InputCount]);
+
+                        var inputCount = ExtensionHandle.InputCount + 1;
+                        ExtensionHandle.SetNumberOfInputs(inputCount);
+
+                        inputCountOfHandledAdditiveInputs--;
+                    }
+                }
+                else if (ExtensionHandle.AdditiveInputGroups.Count > 1)
+                {
+                    while (inputCountOfHandledAdditiveInputs > 0)
+                    {
+                        if (ExtensionHandle.AdditiveInputGroupIndex >= ExtensionHandle.AdditiveInputGroups.Count) return;
+
+                        var nextAdditiveInputGroup = ExtensionHandle.AdditiveInputGroups[ExtensionHandle.AdditiveInputGroupIndex];
+
+                        if (inputCountOfHandledAdditiveInputs < nextAdditiveInputGroup.Inputs.Count) return;
+
+                        foreach (var input in nextAdditiveInputGroup.Inputs)
+                            AddAdditionalInputsBasesOnType(input);
+
+                        ExtensionHandle.AdditiveInputGroupIndex++;
+                        inputCountOfHandledAdditiveInputs -= nextAdditiveInputGroup.Inputs.Count;
+                    }
+                }
+            }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void AddAdditionalInputsBasesOnType(ExtensionHandle.AdditiveInput additiveInput)
+        {
+            BlockIoPlaceholder inputBase = null;
+
+            if (additiveInput.PlaceholderType == ExtensionHandle.AdditiveInput.InputType.Numeric)
+            {
+                inputBase = new AnalogInputPlaceholder(additiveInput.Label);
+            }
+            else if (additiveInput.PlaceholderType == ExtensionHandle.AdditiveInput.InputType.Logical)
+            {
+                inputBase = new DigitalInputPlaceholder(additiveInput.Label);
+            }
+
+
+            if (inputBase != null)
+            {
+                InputPlaceholders.Insert(ExtensionHandle.DestinationIndexForNextAdditiveInputGroup, inputBase);
+                ExtensionHandle.DestinationIndexForNextAdditiveInputGroup++;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+            protected override void SetPrintMode(bool printModeValue)
+            {
+                foreach (var inputPlaceholder in InputPlaceholders)
+                {
+                    inputPlaceholder.PrintMode = printModeValue;
+                }
+
+                foreach (var outputPlaceholder in _outputPlaceholders)
+                {
+                    outputPlaceholder.PrintMode = printModeValue;
+                }
+
+                AxndCa5Q3m.PrintMode = printModeValue;
+
+                base.SetPrintMode(printModeValue);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public Rect GetTotalBoundsWithoutAdditionalOutputs()
+            {
+                Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+
+                double maximumLeftAdditionalWidth = InputPlaceholders.Max(
+                                                     inputBase => inputBase.GetDesiredSize().Width)
+                                                  *2d / 3d;
+
+                double rightAdditionalWidth = OutputPlaceholder.GetTotalBounds().Width * 1d / 3d;
+
+                var lastOutput = (BlockIoPlaceholder)((BaseBlockIoElement)OutputPlaceholder.NextConnection).PreviousConnection;
+                if (lastOutput != null && lastOutput.NextConnection != null)
+                {
+                    rightAdditionalWidth = lastOutput.GetTotalBounds().Width;
+                }
+
+            double cx = GetDesiredSize().Width;
+                double cy = GetDesiredSize().Height;
+
+                return new Rect(X - maximumLeftAdditionalWidth, Y - AxndCa5Q3m.ActualHeight,
+                                                     cx + maximumLeftAdditionalWidth + rightAdditionalWidth,
+                                                     cy + AxndCa5Q3m.ActualHeight);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public Rect GetTotalBoundsWithoutAdditionalOutputsAndOrderLabel()
+            {
+                Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+
+                double maximumLeftAdditionalWidth = InputPlaceholders.Max(
+                                                    inputPort => inputPort.GetDesiredSize().Width)
+                                                    * 2d / 3d;
+
+                double rightAdditionalWidth = OutputPlaceholder.GetTotalBounds().Width * 1d / 3d;
+
+                var nextOutput = (BlockIoPlaceholder)((BaseBlockIoElement)OutputPlaceholder.NextConnection).PreviousConnection;
+                if (nextOutput != null && nextOutput.NextConnection != null)
+                {
+                    rightAdditionalWidth = nextOutput.GetTotalBounds().Width;
+                }
+
+                double cx = GetDesiredSize().Width;
+                double cy = GetDesiredSize().Height;
+
+                return new Rect(X - maximumLeftAdditionalWidth, Y, cx + maximumLeftAdditionalWidth + rightAdditionalWidth, cy);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public Rect GetTotalBoundsOfAdditionalOutputList()
+            {
+                Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+
+                if (!HasAdditionalOutputs)
+                {
+                    return new Rect();
+                }
+
+                var ports = GetAdditionalOutputs().ToList();
+
+                // left most additional output port
+                var port2 = ports[0].NextConnection as BaseBlockIoElement;
+
+                // right most additional output port
+                var port1 = ports[ports.Count - 1].NextConnection as BaseBlockIoElement;
+
+                if (port2 == null || port1 == null
+                    || port2.PreviousConnection == null || port1.PreviousConnection == null
+                    || port2.PreviousConnection.NextConnection == null
+                    || port1.PreviousConnection.NextConnection == null)
+                {
+                    Trace.TraceWarning("<unreadable>");
+                    return new Rect();
+                }
+
+                // total size
+                var x = X + port2.X;
+                var y = Y + port2.PreviousConnection.Y;
+
+                var leftAdditionalOutputPortXOffset = port2.GetDesiredSize().Width * 2d / 3d;
+
+                var additionaloutportSizeX = port2.PreviousConnection.NextConnection.GetDesiredSize().Width;
+
+                var height = port1.PreviousConnection.Y + port1.PreviousConnection.NextConnection.GetDesiredSize().Height;
+
+                var totalBounds = new Rect(x, y, leftAdditionalOutputPortXOffset + additionaloutportSizeX, height);
+
+                foreach (var port in ports)
+                {
+                    if (!(port.NextConnection is BooleanIoElement blockPortIoElement)) continue;
+                    if (blockPortIoElement.NegationElement == null) break;
+
+                    totalBounds.X -= blockPortIoElement.NegationElement.ActualWidth;
+                    totalBounds.Width += blockPortIoElement.NegationElement.ActualWidth;
+                    break;
+                }
+
+                return totalBounds;
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public override Rect GetTotalBounds()
+            {
+                var totalBounds = GetTotalBoundsWithDiagramOutputList();
+                totalBounds = new Rect(totalBounds.X - 5, totalBounds.Y - 5, totalBounds.Width + 10, totalBounds.Height + 10);
+                return totalBounds;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public Rect GetTotalBoundsWithDiagramOutputList()
+            {
+                Rect rect;
+
+                Rect totalBoundsWithoutAdditionalOutputs = GetTotalBoundsWithoutAdditionalOutputs();
+
+                rect = totalBoundsWithoutAdditionalOutputs;
+                if (HasAdditionalOutputs)
+                {
+                    Rect rect2 = GetTotalBoundsOfAdditionalOutputList();
+                    double height;
+
+                    if (totalBoundsWithoutAdditionalOutputs.Height > rect2.Y - Y + rect2.Height)
+                    {
+                        height = totalBoundsWithoutAdditionalOutputs.Height;
+                    }
+                    else
+                    {
+                        height = rect2.Y - Y + rect2.Height;
+                    }
+
+                    rect = new Rect(X, Y, rect2.X + rect2.Width, height);
+                }
+
+                return rect;
+            }
+            #endregion
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public void AddAdditionalOutput(BlockIoPlaceholder blockOutputPlaceholder)
+            {
+                blockOutputPlaceholder.SetValue(BlockIoPlaceholder.BlockIoPlaceholderTypeProperty, BlockIoPlaceholderType.Input);
+
+                var connectionHolderElement = ((BaseBlockIoElement)blockOutputPlaceholder.NextConnection).PreviousConnection;
+
+                connectionHolderElement.SetValue(BlockElementProperty, this);
+                connectionHolderElement.SetValue(BlockIoPlaceholderProperty, blockOutputPlaceholder.NextConnection);
+                _outputPlaceholders.Add(blockOutputPlaceholder);
+            }
+        }
+    }

@@ -1,0 +1,175 @@
+using Dravevio.NextGenAP.Controls.Abstract;
+using Dravevio.NextGenAP.Controls.BlockElements;
+using Dravevio.NextGenAP.Controls.Connections;
+using Dravevio.NextGenAP.Controls.Diagram;
+using Dravevio.NextGenAP.Controls.Interfaces;
+using Dravevio.NextGenAP.Controls.UserInterface.DragDropManager;
+using Dravevio.NextGenAP.Core.BaseClasses;
+using Dravevio.NextGenAP.Core.Messages.UserInterface;
+using Dravevio.NextGenAP.Core.Models;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Dravevio.NextGenAP.Controls.Hosts
+{
+	public partial class DiagramHost : BaseConnectionHost
+	{
+
+		#region IDiagramHost Implementation
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public BlockIoPlaceholder FindClosestAvailableInputPlaceholder(Point mousePosition, BaseBlockIoElement ioElement, BlockIoPlaceholder currentPlaceholder) {
+			List<BlockIoPlaceholder> validPlaceholders = GetAvailableInputPlaceholders().Where(p => CompatiblePlaceholders(ioElement, p)).ToList();
+			if (currentPlaceholder != null && currentPlaceholder.ParentElement != null && currentPlaceholder.Type != BlockIoPlaceholderType.Output) {
+				validPlaceholders.Add(currentPlaceholder);
+			}
+			if (!validPlaceholders.Any()) {
+				return null;
+			}
+			var placeholderPoints = new List<Point>();
+			foreach (var validPlaceHolder in validPlaceholders) {
+				var hostPoint = ConvertBlockPointToHostPoint((BlockElement)validPlaceHolder.ParentElement, new Point(validPlaceHolder.X, validPlaceHolder.Y));
+				var placeholderPoint = new Point(hostPoint.X + validPlaceHolder.CurrentSize.Width / 2, hostPoint.Y + validPlaceHolder.CurrentSize.Height / 2);
+				placeholderPoints.Add(placeholderPoint);
+			}
+
+			var smallestDistance = placeholderPoints.Select(point => GetSquareDistance(point, mousePosition)).Min();
+			var nearstPlaceholder = placeholderPoints.FirstOrDefault(e => GetSquareDistance(e, mousePosition) == smallestDistance);
+
+			return GetInputPlaceholder(nearstPlaceholder);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public Point FindClosestAvailablePlaceForStandAloneInput(Point mousePosition, BaseBlockIoElement element, Point currentPosition) {
+			List<Point> validPoints = GetAvailableStandAloneInputPoints(element).ToList();
+
+			if (element.CurrentPlaceholder != null && element.CurrentPlaceholder.ParentElement == null
+				&& currentPosition.X > -1 && currentPosition.Y > -1) {
+				validPoints.Add(currentPosition);
+			}
+
+			if (!validPoints.Any()) {
+				return new Point(-1, -1);
+			}
+
+			var validCenterPoints = validPoints.Select(point => new Point(point.X + element.ActualWidth / 2, point.Y + element.ActualHeight / 2)).ToList();
+
+			var smallestDistance = validCenterPoints.Select(point => GetSquareDistance(point, mousePosition)).Min();
+			var nextPoint = validCenterPoints.FirstOrDefault(e => GetSquareDistance(e, mousePosition) == smallestDistance);
+			return new Point(nextPoint.X - element.ActualWidth / 2, nextPoint.Y - element.ActualHeight / 2);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public BlockIoPlaceholder FindClosestAvailableDiagramOutputPlaceholder(Point mousePosition, BaseDiagramOutputElement ioElement,
+			BlockIoPlaceholder currentPlaceholder) {
+			List<BlockIoPlaceholder> validPlaceholders = GetBlockOutputs()
+				.Where(p => CompatiblePlaceholders(ioElement, p))
+				.Select(s => s.CurrentPlaceholder)
+				.ToList();
+			if (currentPlaceholder != null && ((BaseBlockIoElement)currentPlaceholder.Element).CurrentPlaceholder.ParentElement != null) {
+				validPlaceholders.Add(currentPlaceholder);
+			}
+
+			if (!validPlaceholders.Any()) {
+				return null;
+			}
+			var placeholderPoints = new List<Point>();
+
+			BlockElement parentBlock = null;
+			foreach (var placeholder in validPlaceholders) {
+				var placeholderOwner = placeholder.Element as BaseBlockIoElement;
+				if (placeholderOwner == null) {
+					continue;
+				}
+				parentBlock = (BlockElement)placeholderOwner.CurrentPlaceholder.ParentElement;
+
+				var hostPoint = ConvertBlockPointToHostPoint(parentBlock, new Point(placeholder.X, placeholder.Y));
+				var placeholderPoint = new Point(hostPoint.X + placeholder.CurrentSize.Width / 2, hostPoint.Y + placeholder.CurrentSize.Height / 2);
+				placeholderPoints.Add(placeholderPoint);
+			}
+
+			if (!placeholderPoints.Any()) {
+				return null;
+			}
+
+			var smallestDistance = placeholderPoints.Select(point => GetSquareDistance(point, mousePosition)).Min();
+			var nearstPlaceholder = placeholderPoints.FirstOrDefault(e => GetSquareDistance(e, mousePosition) == smallestDistance);
+
+			return GetDiagramOutputPlaceholder(nearstPlaceholder);
+		}
+
+		#endregion
+
+
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		protected override Size MeasureOverride(Size constraint) {
+			if (IsPrintMode) {
+				return PrintModeDesired();
+			}
+			return ViewModeDesired();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private Size ViewModeDesired() {
+			int ddExtraPadding = 30;
+			ScrollViewer scrollViewer = this.GetParent<ScrollViewer>();
+			if (scrollViewer == null) {
+				return new Size(0, 0);
+			}
+
+			if (cHZ2x0vt1D) {
+				double viewportWidth = scrollViewer.ViewportWidth;
+				double viewportHeight = scrollViewer.ViewportHeight;
+				double width = Math.Max(this.ActualWidth, viewportWidth);
+				double height = Math.Max(this.ActualHeight, viewportHeight);
+
+				if (lRo2Q4hG9c == AutoScrollMessage.ScrollingDirection.Right) {
+					width += ddExtraPadding;
+				}
+				else if (lRo2Q4hG9c == AutoScrollMessage.ScrollingDirection.Down) {
+					height += ddExtraPadding;
+				}
+
+				cHZ2x0vt1D = false;
+				return new Size(width, height);
+			}
+
+			if (!this.Children.OfType<BaseElement>().Any()) {
+				return new Size(0, 0);
+			}
+
+			double x = 0;
+			double y = 0;
+
+			ExtendSizeByElements(ref x, ref y);
+			ExtendSizeByChildren(ref x, ref y);
+
+			if (Connections.Any()) {
+				x = Math.Max(x, FindBiggestX(Connections));
+				y = Math.Max(y, FindBiggestY(Connections));
+			}
+
+			return new Size(x + 10, y + 10);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void HandleAutoScroll(AutoScrollMessage msg) {
+			var scrollViewer = this.GetParent<ScrollViewer>();
+			if (scrollViewer == null) {
+				return;
+			}
+			if (!scrollViewer.Equals(msg.ScrollViewer)) {
+				return;
+			}
+			cHZ2x0vt1D = true;
+
+			lRo2Q4hG9c = msg.Direction;
+			this.InvalidateMeasure();
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using System.Windows;
+using System.Windows.Media;
+using Dravevio.NextGenAP.Controls.IoGroups;
+using Dravevio.NextGenAP.Core.Setting;
+
+namespace Dravevio.NextGenAP.Controls.IOGroups
+{
+    public class HistoryIoGroup : BaseIoGroup
+    {
+        public override void RenderIoGroupFigure(DrawingContext drawingContext, Point point, bool blockIsSelected)
+        {
+        }
+    }
+}

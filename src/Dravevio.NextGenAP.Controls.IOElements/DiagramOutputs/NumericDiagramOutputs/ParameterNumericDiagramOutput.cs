@@ -1,0 +1,96 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using Dravevio.NextGenAP.Controls.Abstract;
+using Dravevio.NextGenAP.Controls.Options;
+using Dravevio.NextGenAP.Core.BaseClasses;
+using Dravevio.NextGenAP.Core.Models;
+using Dravevio.NextGenAP.Core.Services.Client;
+using Dravevio.NextGenAP.Core.Services.Server.Common.Parameters;
+using Dravevio.NextGenAP.Core.ViewModels.BaseViewModels;
+using Dravevio.NextGenAP.Core.ViewModels.Programs;
+using Dravevio.Tools.Common.Localization;
+using Core.Lib.ExtensionMethods;
+
+namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.NumericDiagramOutputs
+{
+	public class ParameterNumericDiagramOutput : NumericDiagramOutput
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		protected override void OnLoaded()
+		{
+			base.OnLoaded();
+
+			AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnMouseLeftButtonDown));
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		protected override void OnUnloaded()
+		{
+			base.OnUnloaded();
+
+			RemoveHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnMouseLeftButtonDown));
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		protected override string GetDefaultDisplayName()
+		{
+			return ClientLocalization.Get("IO_ParameterNumericDiagramOutput_Std")!;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		protected override string GetDefaultShortName()
+		{
+			return ClientLocalization.Get("IO_ParameterNumericDiagramOutput_Short")!;
+		}
+
+		internal override UIElement ValueViewer
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get => GetValueViewer();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		protected override UIElement GetValueViewer()
+		{
+			var valueViewer = DisplayMode == IoDisplayMode.Value ? ValueViewBox : AddressViewBox;
+
+			var textBlock = valueViewer.Child as TextBlock;
+
+			if (textBlock is null)
+			{
+				return valueViewer;
+			}
+
+			textBlock.Foreground = FindResource("DRAVEVIO_CustomAlarm_1") as Brush;
+
+			return valueViewer;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		protected override void ArrangeViewer(UIElement element, Size arrangeBounds)
+		{
+			if (element is null)
+			{
+				return;
+			}
+
+			UpdateAddressViewer();
+
+			element.Arrange(new Rect((DesiredSize.Width / 3) + 1, (DesiredSize.Height / 2) - (element.DesiredSize.Height / 2), element.DesiredSize.Width, element.DesiredSize.Height));
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		protected override Size MeasureOverride(Size constraint)
+		{
+			var result = base.MeasureOverride(constraint);
+
+			ToolTip = InternalChildren.Contains(ValueViewer) ? CreateNumericToolTip() : null;
+
+			return result;
+		}
+	}
+}

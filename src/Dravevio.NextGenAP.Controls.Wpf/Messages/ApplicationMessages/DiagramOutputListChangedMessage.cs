@@ -1,0 +1,6 @@
+namespace Dravevio.NextGenAP.Controls.Messages.AppMessages
+{
+    public class DiagramOutputListChangedMessage
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using Dravevio.NextGenAP.Controls.Abstract;
+using System.Windows;
+
+namespace Dravevio.NextGenAP.Controls.Messages.ElementDroppedMessages
+{
+    public class NewIoElementDroppedMessage : BaseElementDroppedMessage
+    {
+        public BaseIoElement OriginalElement { get; private set; }
+
+        public NewIoElementDroppedMessage(FrameworkElement element, Point mousePosition) : base(element, mousePosition)
+        {
+        }
+    }
+}

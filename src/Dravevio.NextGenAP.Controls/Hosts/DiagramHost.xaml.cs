@@ -1,0 +1,298 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Controls;
+using Dravevio.NextGenAP.Controls.Abstract;
+using Dravevio.NextGenAP.Controls.Abstract.Primitives;
+using Dravevio.NextGenAP.Controls.Messages.AppMessages;
+using Dravevio.NextGenAP.Controls.Services;
+using Dravevio.NextGenAP.Controls.Services.Interfaces;
+using Dravevio.NextGenAP.Controls.DiagramElements;
+using Dravevio.NextGenAP.Controls.Dialogs;
+using Dravevio.NextGenAP.Core.BaseClasses;
+using Dravevio.NextGenAP.Core.Helpers;
+using Dravevio.NextGenAP.Core.Helpers.Interfaces;
+using Dravevio.NextGenAP.Core.Messages.UserInterface;
+using Dravevio.NextGenAP.Core.Models;
+using Dravevio.NextGenAP.Core.Resources;
+using Dravevio.NextGenAP.Core.Services.Interfaces;
+using Dravevio.NextGenAP.Core.StandAloneIoPlaceholder;
+using Dravevio.NextGenAP.Core.UserInterface;
+using Dravevio.NextGenAP.Core.UserInterface.Factories;
+using Dravevio.NextGenAP.Core.UserInterface.Interfaces;
+using Dravevio.NextGenAP.Controls.ReadOnlyControls;
+using Dravevio.NextGenAP.Controls.Rungs;
+using Dravevio.NextGenAP.Controls.SequenceElements;
+using Dravevio.NextGenAP.Controls.Sequences;
+using Dravevio.NextGenAP.Controls.Utils;
+using Dravevio.NextGenAP.Controls.Views;
+using Dravevio.NextGenAP.Controls.ZoomHandling;
+using Dravevio.NextGenAP.Core.DataProviders;
+using Dravevio.NextGenAP.Core.Extensions;
+using Dravevio.NextGenAP.Core.Messages.AppMessages;
+using Dravevio.NextGenAP.Core.Messages.ElementDroppedMessages;
+using Dravevio.NextGenAP.Core.Messages.ProgramSelectionMessages;
+using Dravevio.NextGenAP.Core.SaveLoad;
+using Dravevio.NextGenAP.Core.StandAloneIoPlaceholder.Collections;
+using Dravevio.NextGenAP.Controls.Messages.ElementDroppedMessages;
+using Dravevio.NextGenAP.Controls.Hosts;
+using System.Xml.Serialization;
+using Dravevio.NextGenAP.Controls.CustomJoints;
+using Dravevio.NextGenAP.Controls.Storage;
+using Dravevio.NextGenAP.Core.DataProviders.Specializations;
+using Dravevio.NextGenAP.Core.Models.EventLogger;
+using Dravevio.NextGenAP.Core.UserInterface.Converter;
+using Dravevio.NextGenAP.Core.UserInterface.Interfaces.Primitives;
+using Dravevio.NextGenAP.Core.UserInterface.Interfaces.Rungs;
+using Dravevio.NextGenAP.Core.UserInterface.UserControls;
+using System.Windows.Markup;
+
+namespace Dravevio.NextGenAP.Controls.Hosts
+{
+    /// <summary>
+    /// Interaction logic for DiagramHost.xaml
+    /// </summary>
+    public partial class DiagramHost : BaseConnectionHost
+    {
+        static DiagramHost()
+        {
+            IsPrintModeProperty = DependencyProperty.Register("IsPrintMode", typeof(bool), typeof(DiagramHost), new PropertyMetadata(false, OnIsPrintMode));
+            WorkModeProperty.OverrideMetadata(typeof(DiagramHost), new PropertyMetadata(ChangeWorkMode));
+        }
+
+        public DiagramHost()
+        {
+            InitializeComponent();
+
+            ConnectionsWaitingRefresh = new List<BaseConnectionElement>();
+        }
+        public override BaseConnectionElement GetConnection(BaseElement element1,
+                                                            BaseElement element2)
+        {
+            var connections = Connections.Where(c => (c.Start.Equals(element1) && c.End.Equals(element2)) ||
+                                                     c.Start.Equals(element2) && c.End.Equals(element1)).ToList();
+            int connectionCount = connections.Count;
+            if (connectionCount > 1)
+            {
+                Messenger.DefaultInstance.LogMessage("Errors Found");
+                return default;
+            }
+            else
+            {
+                return connections.FirstOrDefault();
+            }
+        }
+        private static void OnIsPrintMode(object sender, DependencyPropertyChangedEventArgs e)
+        {
+
+            var host = (DiagramHost)sender;
+            host?.OnIsPrintModeChanged();
+        }
+
+        public bool IsPrintMode
+        {
+            get { return (bool)GetValue(IsPrintModeProperty); }
+            set { SetValue(IsPrintModeProperty, value); }
+        }
+
+        public SequenceStateElement ParentSequenceState
+        {
+            get { return YGI2o6GNLt; }
+            internal set { YGI2o6GNLt = value; }
+        }
+
+        public double DiagramScale
+        {
+            get { return FMs2fXlJgg; }
+            set { FMs2fXlJgg = value; }
+        }
+
+        public int Channel => ParentSequenceState != null && ParentSequenceState.Parent != null
+                ? ((SequenceHost)ParentSequenceState.Parent).Channel
+                : -1;
+
+        public int DriveNode => ParentSequenceState != null && ParentSequenceState.Parent != null
+                ? ((SequenceHost)ParentSequenceState.Parent).DriveNode
+                : -1;
+
+        protected override BaseConnectionElement InternalAddConnection(BaseElement oldElement,
+                                                                       BaseElement newElement)
+        {
+            var oldBlockInputPlaceholder = oldElement as BlockIoPlaceholder;
+            var newBlockInputPlaceholder = newElement as BlockIoPlaceholder;
+            if (oldBlockInputPlaceholder == null || newBlockInputPlaceholder == null)
+            {
+                Messenger.DefaultInstance.LogMessage("Errors Found");
+                return null;
+            }
+
+            BaseConnectionElement element;
+            if (oldBlockInputPlaceholder.Type == BlockIoPlaceholderType.Input &&
+                newBlockInputPlaceholder.Type == BlockIoPlaceholderType.Input)
+            {
+                element = CreateConnectionFromInputSource(oldBlockInputPlaceholder,
+                                                          newBlockInputPlaceholder);
+            }
+            else if (oldBlockInputPlaceholder.Type != BlockIoPlaceholderType.Output ||
+                     newBlockInputPlaceholder.Type != BlockIoPlaceholderType.Output)
+            {
+                element = CreateConnection(oldBlockInputPlaceholder,
+                                           newBlockInputPlaceholder);
+            }
+            else
+            {
+                return null;
+            }
+
+            return element;
+        }
+
+        internal override IEnumerable<Rect> GetObstacles()
+        {
+            var rectangles = new List<Rect>();
+            rectangles.AddRange(GetBlockAreasWithMargins(new Thickness(0, 5,
+                                                                       0, 5)));
+            rectangles.AddRange(GetDiagramOutputListAreasWithMargins(new Thickness(0, 5,
+                                                                                   5, 5)));
+            rectangles.AddRange(GetStandAloneIoElementAreasWithMargins(new Thickness(0, 5,
+                                                                                     5, 5)));
+
+            return rectangles;
+        }
+
+        internal override Dictionary<BaseElement, Rect> GetInputObstacles()
+        {
+            var obstacles = new Dictionary<BaseElement, Rect>();
+            foreach (var inputPlaceholder in GetInputPlaceholders())
+            {
+                var inputBounds = inputPlaceholder.GetBounds();
+                var newBounds = new Rect(inputBounds.X - (ValueInverter.InverterSize.Width + 3) - 15,
+                                         inputBounds.Y,
+                                         ValueInverter.InverterSize.Width + 3 + 15 + inputBounds.Width,
+                                         inputBounds.Height);
+                obstacles.Add(inputPlaceholder,
+                              newBounds);
+            }
+
+            return obstacles;
+        }
+
+        internal override Dictionary<BaseElement, Rect> GetOutputObstacles()
+        {
+            var obstacles = new Dictionary<BaseElement, Rect>();
+            foreach (var outputPlaceholder in GetBlockOutputPlaceholders())
+            {
+                var outputBounds = outputPlaceholder.GetBounds();
+                var newBounds = new Rect(outputBounds.X,
+                                         outputBounds.Y,
+                                         outputBounds.Width + 15,
+                                         outputBounds.Height);
+                obstacles.Add(outputPlaceholder,
+                              newBounds);
+            }
+
+            return obstacles;
+        }
+        private BaseConnectionElement CreateConnection(BlockIoPlaceholder startElement,
+                                                       BlockIoPlaceholder endElement)
+        {
+            RemoveConnections(endElement);
+            return startElement.TrySelectConnection(this) == null
+                ? (BaseConnectionElement)DiagramFactory.CreateConnectionStraightLineBetween(startElement,
+                                                                                            endElement)
+                : null;
+        }
+
+        private BaseConnectionElement CreateConnectionFromInputSource(BlockIoPlaceholder oldBlockInputPlaceholder,
+                                                                      BlockIoPlaceholder newBlockInputPlaceholder)
+        {
+            var currentConnections = GetConnections(oldBlockInputPlaceholder).ToList();
+            if (newBlockInputPlaceholder.Type == BlockIoPlaceholderType.Input)
+            {
+                RemoveConnections(newBlockInputPlaceholder);
+            }
+
+            if (oldBlockInputPlaceholder.Type == BlockIoPlaceholderType.Input)
+            {
+                RemoveConnections(oldBlockInputPlaceholder);
+            }
+
+            foreach (var baseConnectionElement in currentConnections)
+            {
+                if (!(baseConnectionElement.End is BlockIoPlaceholder secondBlockInputPlaceholder))
+                {
+                    Messenger.DefaultInstance.LogMessage("Errors Found");
+                    return null;
+                }
+
+                if (secondBlockInputPlaceholder.TrySelectConnection(this) != null)
+                {
+                    continue;
+                }
+
+                return (BaseConnectionElement)DiagramFactory.CreateConnectionStraightLineBetween(secondBlockInputPlaceholder,
+                                                                                                 newBlockInputPlaceholder);
+            }
+
+            return null;
+        }
+        protected override void OnLoaded()
+        {
+            Messenger.Instance.Subscribe<BlockSizeChangedMessage>(HandleDiagramHostChanges);
+            Messenger.Instance.Subscribe<AutoScrollMessage>(AutoScroll);
+
+            AdaptHostPositionsToScrollPosition();
+            ScreenScroll();
+            UpdateSeqStateSelection();
+            AdjustMinSize();
+            AdaptDropTargetPlaceholderState();
+            AdjustHostIfInPrintMode();
+
+            AddHandler(BaseHost.IsMaximizedChangedEvent, new EventHandler(OnHostMaximizedAsync));
+
+            var initialize = true;
+            if (ParentSequenceState != null && ParentSequenceState.Parent != null)
+            {
+                var sequenceHost = (SequenceHost)ParentSequenceState.Parent;
+                if (sequenceHost.StartValueUpdatesWhenActiveStateLoaded)
+                {
+                    Messenger.Instance.Publish(new ValueUpdatesMessage(sequenceHost.Channel,
+                                                                       sequenceHost.DriveNode,
+                                                                       initialize));
+                }
+            }
+
+            if (ConnectionsWaitingRefresh.Any())
+            {
+                RefreshConnections(ConnectionsWaitingRefresh, null, false);
+                ConnectionsWaitingRefresh.Clear();
+            }
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            Messenger.Instance.Unsubscribe<BlockSizeChangedMessage>(HandleDiagramHostChanges);
+            Messenger.Instance.Unsubscribe<AutoScrollMessage>(AutoScroll);
+            OnHostMinimized();
+            RemoveHandler(BaseHost.IsMaximizedChangedEvent, new EventHandler(OnHostMaximizedAsync));
+        }
+
+        private static void ChangeWorkMode(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs args)
+        {
+            var diagram = (DiagramHost)dependencyObject;
+            diagram.IsReadOnly = (ApWorkMode)args.NewValue == ApWorkMode.ProgramView ||
+                                 (ApWorkMode)args.NewValue == ApWorkMode.ProgramCommandView;
+
+            if (diagram.Connections != null && diagram.Connections.Count > 0)
+            {
+                diagram.Background = new SolidColorBrush(Colors.White);
+            }
+            else
+            {
+                diagram.Background = diagram.FindResource("HostBackgrounBrushGrid") as SolidColorBrush;
+            }
+        }
+    }
+}

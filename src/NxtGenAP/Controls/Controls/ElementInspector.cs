@@ -1,0 +1,88 @@
+namespace Dravevio.NextGenAP.Controls.Models
+{
+    using System;
+    using System.IO;
+    using System.Linq;
+    using System.Windows;
+    using System.Windows.Documents;
+    using Dravevio.NextGenAP.Controls.BlockElements;
+    using Dravevio.Tools.Common.Localization;
+
+    /// <summary>
+    /// Provides Business Logic methods for the ElementInspector
+    /// </summary>
+    public class ElementInspector
+    {
+        /// <summary>
+        /// Singleton instance of the ElementInspector
+        /// </summary>
+        private static ElementInspector instance;
+
+        /// <summary>
+        /// Gets a singleton instance of the ElementInspector
+        /// </summary>
+        public static ElementInspector Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new ElementInspector();
+                }
+
+                return instance;
+            }
+        }
+
+        /// <summary>
+        /// Loads the Documentation in a Flowdocument from the sender
+        /// </summary>
+        /// <param name="sender">Sender instance</param>
+        internal static void GetDescription(object sender)
+        {
+            BlockElement element;
+            string fullPath;
+            string[] parts;
+            element = (BlockElement)sender;
+            if (element != null)
+            {
+                parts = element.GetType().Namespace.Split('.');
+
+                fullPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, parts[Enumerable.Count(parts) - 2]);
+                fullPath = Path.Combine(fullPath, parts[Enumerable.Count(parts) - 1]);
+                fullPath = Path.Combine(fullPath, "Documentation");
+                fullPath = Path.Combine(fullPath, element.GetType().Name + ".rtf");
+                bool isExist = File.Exists(fullPath);
+                if (isExist)
+                {
+                    try
+                    {
+                        using (FileStream file = File.Open(fullPath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                        {
+                            FlowDocument doc = new FlowDocument();
+                            new TextRange(doc.ContentStart, doc.ContentEnd).Load(file, DataFormats.Rtf);
+                        }
+                    }
+                    catch
+                    {
+                        Paragraph documentNotAvailablePara = new Paragraph();
+                        string documentNotAvailableText = LocalizationManager.Instance["DocumentNotFoundText"];
+                        documentNotAvailablePara.Inlines.Add(documentNotAvailableText);
+                    }
+                }
+                else
+                {
+                    Paragraph documentNotAvailablePara = new Paragraph();
+                    string documentNotAvailableText = LocalizationManager.Instance["DocumentNotFoundText"];
+                    documentNotAvailablePara.Inlines.Add(documentNotAvailableText);
+                }
+            }
+            else
+            {
+                Paragraph documentNotAvailablePara = new Paragraph();
+                string documentNotAvailableText = LocalizationManager.Instance["DocumentNotFoundText"];
+                documentNotAvailablePara.Inlines.Add(documentNotAvailableText);
+            }
+        }
+    }
+}

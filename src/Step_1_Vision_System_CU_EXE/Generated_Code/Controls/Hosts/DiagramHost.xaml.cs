@@ -1,0 +1,381 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using Dravevio.NextGenAP.Controls.Abstract;
+using Dravevio.NextGenAP.Controls.BlockElements;
+using Dravevio.NextGenAP.Controls.Controls.BlockElements.ConnectionElements;
+using Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs;
+using Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOutputs;
+using Dravevio.NextGenAP.Controls.SequenceElements;
+using Dravevio.NextGenAP.Core;
+using Dravevio.NextGenAP.Core.BaseClasses;
+using Dravevio.NextGenAP.Core.BaseClasses.Dummy;
+using Dravevio.NextGenAP.Core.Messages.UserInterface;
+
+namespace Dravevio.NextGenAP.Controls.Hosts
+{
+  /// <summary>
+  ///   Interaction logic for DiagramHost.xaml
+  /// </summary>
+  public partial class DiagramHost : BaseConnectionHost
+  {
+    public static DependencyProperty IsPrintModeProperty = DependencyProperty.Register("IsPrintMode", typeof(bool),
+      typeof(DiagramHost),
+      new PropertyMetadata(false));
+
+    private SequenceStateElement _dragStateElement;
+    private double _dragStateLeftOffset;
+    public List<BaseConnectionElement> ConnectionsWaitingRefresh = new List<BaseConnectionElement>();
+    private bool _isDragging;
+    private AutoScrollMessage.ScrollingDirection _lastScrollingDirection = AutoScrollMessage.ScrollingDirection.None;
+    private bool _mouseLeftPoint;
+
+    /// <summary>
+    ///   Gets the block elements (only the elements and not the surrounding containers).
+    /// </summary>
+    /// <returns>The <see cref="BlockElement" />s.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<BlockElement> GetBlockElements()
+    {
+      return Items.OfType<BlockElement>().ToList();
+    }
+
+    /// <summary>
+    ///   Gets the block element.
+    /// </summary>
+    /// <param name="id">The id.</param>
+    /// <returns>The <see cref="BlockElement" /> or null.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public BlockElement GetBlockElement(Guid id)
+    {
+      return GetBlockElements().FirstOrDefault(blockElement => blockElement.Info.Guid == id);
+    }
+
+    /// <summary>
+    ///   Gets the blocks and stand alone elements.
+    /// </summary>
+    /// <returns>The <see cref="IEnumerable{BaseElement}" />.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<BaseElement> GetBlocksAndStandAloneElements()
+    {
+      var elements = new List<BaseElement>();
+      elements.AddRange(Items.OfType<BlockElement>().ToList());
+      elements.AddRange(Items.OfType<BaseBlockIoElement>().ToList());
+      return elements;
+    }
+
+    /// <summary>
+    ///   Gets the block outputs and the stand alone io elements.
+    /// </summary>
+    /// <returns>The <see cref="List{BaseBlockIoElement}" />.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<BaseBlockIoElement> GetBlockOutputsAndStandAloneIoElements()
+    {
+      var elements = new List<BaseBlockIoElement>();
+      elements.AddRange(GetBlockOutputs());
+      elements.AddRange(GetStandAloneIoElements());
+      return elements;
+    }
+
+    /// <summary>
+    ///   Gets the block areas.
+    ///   The rectangles' points and size refer to the Diagram.
+    /// </summary>
+    /// <returns>The <see cref="Rect" />s.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<Rect> GetBlockAreas()
+    {
+      return GetBlockElements().Select(block => block.GetArea()).ToList();
+    }
+
+    /// <summary>
+    ///   Gets the block areas with margins.
+    /// </summary>
+    /// <param name="margin">The margin.</param>
+    /// <returns>The <see cref="Rect" />s.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<Rect> GetBlockAreasWithMargins(Thickness margin)
+    {
+      return GetBlockElements().Select(block => block.GetArea()).ToList().Select(blockArea =>
+        new Rect(blockArea.X - margin.Left, blockArea.Y - margin.Top, blockArea.Width + margin.Left + margin.Right,
+          blockArea.Height + margin.Top + margin.Bottom)).ToList();
+    }
+
+    /// <summary>
+    ///   Gets the diagram output list areas with margins.
+    /// </summary>
+    /// <param name="margin">The margin.</param>
+    /// <returns>The <see cref="Rect" />s.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<Rect> GetDiagramOutputListAreasWithMargins(Thickness margin)
+    {
+      return GetBlockElements().Where(block => block is DiagramOutputListElement).Select(block =>
+      {
+        var diagramOutputList = (DiagramOutputListElement)block;
+        var blockArea = block.GetArea();
+        var diagramOutputsHeight = diagramOutputList.DiagramOutputsMinHeight;
+        if (diagramOutputList.ActualHeight >= diagramOutputsHeight)
+          diagramOutputsHeight = diagramOutputList.ActualHeight;
+
+        return new Rect(blockArea.X, blockArea.Y, blockArea.Width, diagramOutputsHeight);
+      }).ToList().Select(blockArea =>
+        new Rect(blockArea.X - margin.Left, blockArea.Y - margin.Top, blockArea.Width + margin.Left + margin.Right,
+          blockArea.Height + margin.Top + margin.Bottom)).ToList();
+    }
+
+    /// <summary>
+    ///   Gets the combined area for blocks without diagram outputs including the diagram output areas.
+    /// </summary>
+    /// <returns>The area.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<Rect> GetBlockAreasWithDiagramOutputs()
+    {
+      var blocks = GetBlockElements();
+      var areas = new List<Rect>();
+      foreach (var block in blocks)
+      {
+        var area = GetBlockAreaWithDiagramOutputs(block);
+        areas.Add(new Rect(area.X, area.Y, area.Width, area.Height));
+      }
+
+      return areas;
+    }
+
+    /// <summary>
+    ///   Combine block area and diagram output area if block has diagram outputs.
+    /// </summary>
+    /// <param name="block">The block.</param>
+    /// <returns>The area.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public Rect GetBlockAreaWithDiagramOutputs(BlockElement block)
+    {
+      if (block is DiagramOutputListElement)
+      {
+        var blockArea = block.GetArea();
+        var area = ((DiagramOutputListElement)block).GetDiagramOutputsArea();
+        var height = area.Y - blockArea.Y + area.Height;
+        if (blockArea.Height > height) height = blockArea.Height;
+        return new Rect(blockArea.X, blockArea.Y, area.X - blockArea.X + area.Width, height);
+      }
+
+      var blockArea2 = block.GetArea();
+      return new Rect(blockArea2.X, blockArea2.Y, blockArea2.Width + 120, blockArea2.Height);
+    }
+
+    /// <summary>
+    ///   Gets the stand alone io elements.
+    /// </summary>
+    /// <returns>The <see cref="IEnumerable{BaseBlockIoElement}" />.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<BaseBlockIoElement> GetStandAloneIoElements()
+    {
+      return Items.OfType<BaseBlockIoElement>().ToList();
+    }
+
+    /// <summary>
+    ///   Gets the stand alone io element areas.
+    ///   The rectangles' points and size refer to the Diagram.
+    /// </summary>
+    /// <returns>The <see cref="Rect" />s.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<Rect> GetStandAloneIoElementAreas()
+    {
+      return Items.OfType<BaseBlockIoElement>().Select(element => element.IoArea).ToList();
+    }
+
+    /// <summary>
+    ///   Gets the stand alone io element total areas (label and io element).
+    ///   The rectangles' points and size refer to the Diagram.
+    /// </summary>
+    /// <returns>The <see cref="Rect" />s.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<Rect> GetStandAloneIoElementTotalAreas()
+    {
+      var standAloneIoElementAreas =
+        Items.OfType<BaseBlockIoElement>().Select(element => element.TotalArea).ToList();
+      var areas = new List<Rect>();
+      foreach (var area in standAloneIoElementAreas)
+        areas.Add(new Rect(area.X, area.Y, area.Width, area.Height));
+
+      return areas;
+    }
+
+    /// <summary>
+    ///   Gets the stand alone io element areas with margins.
+    /// </summary>
+    /// <param name="margin">The margin.</param>
+    /// <returns>The <see cref="Rect" />s.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<Rect> GetStandAloneIoElementAreasWithMargins(Thickness margin)
+    {
+      return Items.OfType<BaseBlockIoElement>().Select(element => element.IoArea).ToList().Select(blockArea =>
+        new Rect(blockArea.X - margin.Left, blockArea.Y - margin.Top, blockArea.Width + margin.Left + margin.Right,
+          blockArea.Height + margin.Top + margin.Bottom)).ToList();
+    }
+
+    /// <summary>
+    ///   Gets the block element, which includes the with the diagram screen point given diagram (relative) point.
+    /// </summary>
+    /// <param name="screenMousePoint">The screen point.</param>
+    /// <param name="searchAreaMargin">The search area margin.</param>
+    /// <returns>The <see cref="BlockElement" /> or null if no block element was found that contains the given point.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public BlockElement GetBlockElement(Point screenMousePoint, double searchAreaMargin)
+    {
+      return GetBlockElements().FirstOrDefault(blockElement =>
+      {
+        var hostPoint = new Point(screenMousePoint.X + searchAreaMargin,
+          screenMousePoint.Y + searchAreaMargin);
+        var blockArea = blockElement.GetArea();
+        return blockArea.Contains(hostPoint);
+      });
+    }
+
+    /// <summary>
+    ///   Gets the block output or stand alone io element, which contains the given mouse point.
+    /// </summary>
+    /// <param name="screenMousePoint">The screen mouse point.</param>
+    /// <param name="searchAreaMargin">The search area margin.</param>
+    /// <returns>The <see cref="BaseBlockIoElement" /> or null if no element is found at the given point.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public BaseBlockIoElement GetBlockOutputOrStandAloneIoElement(Point screenMousePoint, double searchAreaMargin)
+    {
+      var blockElement = GetBlockElement(screenMousePoint, searchAreaMargin);
+      if (blockElement != null)
+        return (BaseBlockIoElement)blockElement.GetOutput();
+
+      return GetStandAloneIoElements().FirstOrDefault(standAloneIoElement =>
+      {
+        var point = new Point(screenMousePoint.X + searchAreaMargin,
+          screenMousePoint.Y + searchAreaMargin);
+        return standAloneIoElement.IoArea.Contains(point);
+      });
+    }
+
+    /// <summary>
+    ///   Gets the input placeholders.
+    /// </summary>
+    /// <returns>The <see cref="IEnumerable{BlockIoPlaceholder}" />.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<BlockIoPlaceholder> GetInputPlaceholders()
+    {
+      return GetBlockElements().SelectMany(blockElement => blockElement.GetInputPlaceholders());
+    }
+
+    /// <summary>
+    ///   Gets the available input placeholders.
+    /// </summary>
+    /// <returns>The <see cref="IEnumerable{BlockIoPlaceholder}" />.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<BlockIoPlaceholder> GetAvailableInputPlaceholders()
+    {
+      return GetBlockElements().SelectMany(blockElement => blockElement.GetAvailableInputPlaceholders());
+    }
+
+    /// <summary>
+    ///   Gets the input placeholder.
+    /// </summary>
+    /// <param name="point">The point.</param>
+    /// <returns>The <see cref="BlockIoPlaceholder" /> or null.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public BlockIoPlaceholder GetInputPlaceholder(Point point)
+    {
+      foreach (var inputPlaceholder in GetBlockElements().SelectMany(blockElement =>
+        blockElement.GetInputPlaceholders()))
+      {
+        Point hostPoint;
+        if (inputPlaceholder.BlockFixed)
+        {
+          hostPoint = ConvertBlockPointToHostPoint(inputPlaceholder.BlockElement,
+            new Point(inputPlaceholder.Left, inputPlaceholder.Top));
+        }
+        else
+        {
+          hostPoint = inputPlaceholder.TransformToVisual(this).Transform(new Point());
+        }
+
+        var inputPlaceholderArea = new Rect(hostPoint.X, hostPoint.Y, inputPlaceholder.ActualWidth,
+          inputPlaceholder.ActualHeight);
+        if (inputPlaceholderArea.Contains(point)) return inputPlaceholder;
+      }
+
+      return null;
+    }
+
+    /// <summary>
+    ///   Gets all diagram output elements.
+    /// </summary>
+    /// <returns>The <see cref="IEnumerable{BaseIoElement}" />.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<BaseIoElement> GetAllDiagramOutputElements()
+    {
+      return GetBlockOutputsAndStandAloneIoElements().Where(ioElement =>
+      {
+        if (ioElement is DummyBlockIoElement) return false;
+
+        return ioElement.Info.TypeInfo.Io.Direction == BlockIoDirections.Output;
+      }).Select(ioElement => (BaseIoElement)ioElement);
+    }
+
+    /// <summary>
+    ///   Gets all state transition output elements.
+    /// </summary>
+    /// <returns>The <see cref="IEnumerable{StateTransitionDiagramOutput}" />.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<StateTransitionDiagramOutput> GetAllStateTransitionOutputElements()
+    {
+      return GetBlockOutputsAndStandAloneIoElements().Where(ioElement =>
+      {
+        if (ioElement is DummyBlockIoElement) return false;
+
+        return ioElement.Info.Guid == new Guid("c7becd24-7f07-4dd4-8706-73a17b8291b0");
+      }).Select(ioElement => (StateTransitionDiagramOutput)ioElement);
+    }
+
+    /// <summary>
+    ///   Gets the diagram output placeholder.
+    /// </summary>
+    /// <param name="point">The point.</param>
+    /// <returns>The <see cref="BlockIoPlaceholder" /> or null.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public BlockIoPlaceholder GetDiagramOutputPlaceholder(Point point)
+    {
+      foreach (var outputPlaceholder in GetBlockOutputPlaceholders().ToList())
+      {
+        var hostPoint = ConvertBlockPointToHostPoint(
+          (BlockElement)(outputPlaceholder.BaseBlockIoElement as BaseBlockIoElement).Block,
+          new Point(outputPlaceholder.Left, outputPlaceholder.Top));
+
+        var outputPlaceholderArea = new Rect(hostPoint.X, hostPoint.Y, outputPlaceholder.ActualWidth,
+          outputPlaceholder.ActualHeight);
+        if (outputPlaceholderArea.Contains(point)) return outputPlaceholder;
+      }
+
+      foreach (var standAloneOutputPlaceholder in GetStandAloneIoElements().Select(element =>
+        new BlockIoPlaceholder { Template = element.DiagramOutputListTemplate, Left = element.Left, Top = element.Top })
+        .ToList())
+      {
+        var standAloneOutputPlaceholderArea = new Rect(standAloneOutputPlaceholder.Left,
+          standAloneOutputPlaceholder.Top, standAloneOutputPlaceholder.ActualWidth,
+          standAloneOutputPlaceholder.ActualHeight);
+        if (standAloneOutputPlaceholderArea.Contains(point)) return standAloneOutputPlaceholder;
+      }
+
+      return null;
+    }
+
+    /// <summary>
+    ///   Gets the block output placeholders.
+    /// </summary>
+    /// <returns>The <see cref="IEnumerable{BlockIoPlaceholder}" />.</returns>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerable<BlockIoPlaceholder> GetBlockOutputPlaceholders()
+    {
+      return GetBlockElements().Select(blockElement => blockElement.GetOutputPlaceholder());
+    }
+  }
+}

@@ -1,0 +1,250 @@
+using Dravevio.NextGenAP.Configuration;
+using Dravevio.NextGenAP.Configuration.ContainerRegistrations;
+using Dravevio.NextGenAP.Configuration.ExportedPathsByConvention;
+using Dravevio.NextGenAP.Controls.Abstract;
+using Dravevio.NextGenAP.Controls.Abstract.Primitives;
+using Dravevio.NextGenAP.Controls.BlockElements;
+using Dravevio.NextGenAP.Controls.ConnectionElements;
+using Dravevio.NextGenAP.Controls.Model;
+using Dravevio.NextGenAP.Core.BaseClasses;
+using Dravevio.NextGenAP.Core.Messages;
+using Dravevio.NextGenAP.Core.Messaging;
+using Dravevio.NextGenAP.Editors.Model.Model;
+using Dravevio.NextGenAP.IoC;
+using Dravevio.Tools.Common.Localization;
+using Dravevio.Tools.Common.Messaging;
+using Dravevio.Tools.Common.Messaging.Messages;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+
+namespace Dravevio.NextGenAP.Controls.Hosts
+{
+    public partial class DiagramHost : BaseConnectionHost
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void CloseAllLabels()
+        {
+            foreach (var blockElement in GetBlockElements())
+            {
+                foreach (var ioChildren in blockElement.InputPlaceholders.Where(x => x?.IoElement != null).Select(x => x.IoElement))
+                {
+                    ioChildren.IsOpen = false;
+                }
+
+                var leadInElement = blockElement.BlockLeadIn.IoElement as BaseBlockIoElement;
+                if (leadInElement != null && leadInElement.LabelControl.IoElement != null)
+                {
+                    leadInElement.LabelControl.IoElement.IsOpen = false;
+                }
+
+                foreach (var ioChildren in blockElement.GetAdditionalOutputs().Where(x => x?.IoElement != null).Select(x => (BaseBlockIoElement)x.IoElement))
+                {
+                    ioChildren.LabelControl.IoElement.IsOpen = false;
+                }
+            }
+            foreach (var standAloneIoElement in this.GetStandAloneIoElements())
+            {
+                standAloneIoElement.IsOpen = false;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void CloseAllValueInverterLists()
+        {
+            this.GetAllValueInverters().ToList().ForEach(i => i.IsListOpen = false);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void UnselectAll()
+        {
+            this.UnselectAllBlockElements();
+            this.UnselectAllConnectionElements();
+            this.UnselectAllIoElements();
+            this.UnselectAllLabels();
+            ActiveComponent = null;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void UnselectAllBlockElements()
+        {
+            this.SelectedElement = null;
+
+            foreach (BlockElement item in this.GetBlockElements())
+            {
+                item.IsSelected = false;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void UnselectAllConnectionElements()
+        {
+            this.SelectedElement = null;
+
+            foreach (var connectionElement in this.Children.OfType<BaseConnectionElement>())
+            {
+                connectionElement.IsSelected = false;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void SelectDragItem(ISelectable dragItem)
+        {
+            dragItem.IsSelected = true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void SelectConnectionDragItem(ISelectable dragItem)
+        {
+            var connection = dragItem as BaseConnectionElement;
+            if (connection == null)
+            {
+                MessageHelper.Instance.PublishError(nameof(CommandTexts.NoConnectionFoundForConnectionRemovalMessage));
+                return;
+            }
+
+            connection.IsSelected = true;
+
+            var sourcePlaceholder = connection.Source as BlockIoPlaceholder;
+            if (sourcePlaceholder != null)
+                sourcePlaceholder.IoElement.IsSelected = true;
+
+            var targetPlaceholder = connection.Target as BlockIoPlaceholder;
+            if (targetPlaceholder != null)
+                targetPlaceholder.IoElement.IsSelected = true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void SelectIoElementDragItem(ISelectable dragItem)
+        {
+            if (!(dragItem is BaseBlockIoElement bIioElement))
+            {
+                MessageHelper.Instance.PublishError(nameof(CommandTexts.NoConnectionFoundForConnectionRemovalMessage));
+                return;
+            }
+
+            bIioElement.IsSelected = true;
+
+            var connections = GetConnections(bIioElement.Connection).ToList();
+            if (!connections.Any())
+            {
+                return;
+            }
+
+            foreach (var con in connections)
+            {
+                con.Source.IsSelected = true;
+                con.Target.IsSelected = true;
+                con.IsSelected = true;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void UnselectAllIoElements()
+        {
+            foreach (var blockElement in GetBlockElements())
+            {
+
+                foreach (var input in blockElement.InputPlaceholders)
+                {
+                    if (input.IoElement == null)
+                    {
+                        continue;
+                    }
+
+                    input.IsSelected = false;
+                    input.IoElement.IsSelected = false;
+                    input.IoElement.IsOpen = false;
+                }
+
+                var ioElementsOfBlockComponent = blockElement.GetAdditionalOutputs().ToList();
+                ioElementsOfBlockComponent.Add((BlockIoPlaceholder)blockElement.BlockLeadIn);
+
+                foreach (var ioElement in ioElementsOfBlockComponent)
+                {
+                    ioElement.IsSelected = false;
+                    ioElement.IoElement.IsSelected = false;
+                    ioElement.IoElement.IsOpen = false;
+                }
+            }
+
+            foreach (var ioElement in GetStandAloneIoElements())
+            {
+                ioElement.IsSelected = false;
+                ioElement.IsOpen = false;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void UnselectAllLabels()
+        {
+            foreach (var blockElement in GetBlockElements())
+            {
+                var ioElementsOfBlockComponent = blockElement.GetAdditionalOutputs().ToList();
+                ioElementsOfBlockComponent.Add((BlockIoPlaceholder)blockElement.BlockLeadIn);
+
+                foreach (var ioElement in ioElementsOfBlockComponent.Where(x => x?.IoElement != null).Select(x => x.IoElement))
+                {
+                    ioElement.IsSelected = false;
+                    ioElement.IsOpen = false;
+                }
+            }
+
+            foreach (var ioElement in GetStandAloneIoElements())
+            {
+                var label = (BaseDiagramOutputElement)ioElement.LabelControl.IoElement;
+                if (label == null)
+                {
+                    continue;
+                }
+
+                label.IsSelected = false;
+                label.IsOpen = false;
+            }
+        }
+
+        /// <summary>
+        /// Sets the Z-order of block elements in the current diagram host.
+        /// </summary>
+        /// <remarks>
+        /// Non-protected block elements are ordered first; protected block elements are placed above them.
+        /// </remarks>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void SetBlockZOrder()
+        {
+            var blockElements = GetBlockElements();
+
+            if (!blockElements.Any())
+            {
+                return;
+            }
+
+            List<BlockElement> noProtectBlockElements = blockElements.Where(block => !block.IsProtected).ToList();
+
+            int zIndex = 1;
+
+            while (noProtectBlockElements.Count > 0)
+            {
+                var nextBlock = GetNextBlockInZOrder(noProtectBlockElements);
+
+                if (nextBlock == null)
+                {
+                    return;
+                }
+
+                nextBlock.ZIndex = zIndex++;
+                noProtectBlockElements.Remove(nextBlock);
+            }
+
+            List<BlockElement> outputBlocks = blockElements.Where(block => block.IsProtected).ToList();
+
+            int outBlockInitialZIndex = Math.Max(0, blockElements.Max(block => block.ZIndex));
+
+            foreach (var block in outputBlocks)
+            {
+                block.ZIndex = ++outBlockInitialZIndex;
+            }
+        }
+    }
+}
