@@ -4,11 +4,8 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Dravevio.NextGenAP.Controls.BooleanIOValueEditor;
 using Dravevio.NextGenAP.Controls.Resources;
 using Dravevio.NextGenAP.Core.BaseClasses;
-using Dravevio.NextGenAP.Core.Exceptions;
-using Dravevio.NextGenAP.Controls.ControlConstants;
 
 namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElements
 {

@@ -1,10 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
-using Dravevio.NextGenAP.Controls.BooleanIOValueEditor;
 using Dravevio.NextGenAP.Controls.Resources;
 using Dravevio.NextGenAP.Core.BaseClasses;
-using Dravevio.NextGenAP.Core.Exceptions;
-using Dravevio.NextGenAP.Controls.ControlConstants;
 
 namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElements
 {

@@ -7,11 +7,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Dravevio.NextGenAP.Controls.Abstract;
-using Dravevio.NextGenAP.Controls.Exceptions;
 using Dravevio.NextGenAP.Controls.Resources;
 using Dravevio.NextGenAP.Core.BaseClasses;
-using Dravevio.NextGenAP.Core.Exceptions;
-using Dravevio.NextGenAP.Core.Extensions;
 
 namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElements
 {

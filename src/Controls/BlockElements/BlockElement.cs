@@ -1,15 +1,8 @@
 using Dravevio.NextGenAP.Controls.Abstract;
-using Dravevio.NextGenAP.Controls.Abstract.Commands;
 using Dravevio.NextGenAP.Controls.Abstract.Primitives;
 using Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders;
-using Dravevio.NextGenAP.Core.Attributes;
 using Dravevio.NextGenAP.Core.BaseClasses;
-using Dravevio.NextGenAP.Core.Enums;
-using Dravevio.NextGenAP.Core.Events;
-using Dravevio.NextGenAP.Core.Interfaces;
 using Dravevio.NextGenAP.Core.Models;
-using Dravevio.NextGenAP.Core.Serializing;
-using Dravevio.NextGenAP.Core.Services;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,9 +1,5 @@
 using Dravevio.NextGenAP.Controls.Abstract;
 using Dravevio.NextGenAP.Controls.BlockElements;
-using Dravevio.NextGenAP.Controls.Connections;
-using Dravevio.NextGenAP.Controls.Diagram;
-using Dravevio.NextGenAP.Controls.Interfaces;
-using Dravevio.NextGenAP.Controls.UserInterface.DragDropManager;
 using Dravevio.NextGenAP.Core.BaseClasses;
 using Dravevio.NextGenAP.Core.Messages.UserInterface;
 using Dravevio.NextGenAP.Core.Models;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Media;
 using Dravevio.NextGenAP.Controls.IoGroups;
-using Dravevio.NextGenAP.Core.Setting;
 
 namespace Dravevio.NextGenAP.Controls.IOGroups
 {

@@ -20,7 +20,6 @@ using Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs;
 using Dravevio.NextGenAP.Controls.Models.Events;
 using Dravevio.NextGenAP.Controls.SequenceElements;
 using Dravevio.NextGenAP.Core.BaseClasses;
-using Dravevio.NextGenAP.Core.Interfaces.Ios;
 using Dravevio.NextGenAP.Core.Models;
 
 #endregion

@@ -10,7 +10,6 @@ using Dravevio.NextGenAP.Controls.Messages.ElementDroppedMessages;
 using Dravevio.NextGenAP.Controls.SequenceElements;
 using Dravevio.NextGenAP.Core.BaseClasses;
 using Dravevio.NextGenAP.Core.Models;
-using Dravevio.NextGenAP.LibraryShared.Abstract;
 using Dravevio.Tools.Common.Messaging;
 using Core.Lib.BaseClass;
 

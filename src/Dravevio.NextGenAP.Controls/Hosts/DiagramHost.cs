@@ -8,17 +8,12 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using Dravevio.NextGenAP.Controls.Abstract;
 using Dravevio.NextGenAP.Controls.BlockElements;
-using Dravevio.NextGenAP.Controls.CustomEventArgs;
 using Dravevio.NextGenAP.Controls.Framework;
 using Dravevio.NextGenAP.Controls.Helper;
-using Dravevio.NextGenAP.Controls.Interfaces;
 using Dravevio.NextGenAP.Controls.Messages.AppMessages;
 using Dravevio.NextGenAP.Controls.Messages.ElementDroppedMessages;
-using Dravevio.NextGenAP.Controls.Messages.ElementResizedMessages;
 using Dravevio.NextGenAP.Core.BaseClasses;
-using Dravevio.NextGenAP.Core.Diagnostics;
 using Dravevio.NextGenAP.Core.Models;
-using Dravevio.NextGenAP.Core.Models.Types;
 using Dravevio.Tools.Common.Messaging;
 
 namespace Dravevio.NextGenAP.Controls.Hosts

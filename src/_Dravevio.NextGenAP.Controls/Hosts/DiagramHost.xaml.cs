@@ -10,7 +10,6 @@ using Dravevio.NextGenAP.Controls.BlockElements;
 using Dravevio.NextGenAP.Controls.IOElements;
 using Dravevio.NextGenAP.Core.Models;
 using Dravevio.NextGenAP.Controls.IOElements.BlockIoElements;
-using Dravevio.NextGenAP.Controls.Utils.Extensions;
 using Dravevio.NextGenAP.Core.BaseClasses;
 
 namespace Dravevio.NextGenAP.Controls.Hosts

@@ -1,14 +1,11 @@
 using Dravevio.NextGenAP.Controls.Abstract;
 using Dravevio.NextGenAP.Controls.Abstract.Primitives;
 using Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders;
-using Dravevio.NextGenAP.Controls.HelperFunctions;
 using Dravevio.NextGenAP.Controls.IOElements.BlockIoElements;
 using Dravevio.NextGenAP.Controls.Messages;
 using Dravevio.NextGenAP.Core.BaseClasses;
-using Dravevio.NextGenAP.Core.Collections;
 using Dravevio.NextGenAP.Core.Models;
 using Dravevio.Tools.Common.Messaging;
-using Core.Lib;
 using System;
 using System.Diagnostics;
 using System.Linq;

@@ -8,9 +8,6 @@ using Dravevio.NextGenAP.Controls.Abstract;
 using Dravevio.NextGenAP.Controls.BlockElements;
 using Dravevio.NextGenAP.Controls.Components;
 using Dravevio.NextGenAP.Core.BaseClasses;
-using Dravevio.NextGenAP.Core.Extensions;
-using Dravevio.NextGenAP.Core.Interfaces;
-using Dravevio.Tools.Common.Extension;
 using Dravevio.Tools.Common.Localization;
 
 namespace Dravevio.NextGenAP.Controls.Hosts

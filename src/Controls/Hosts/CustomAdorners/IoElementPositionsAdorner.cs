@@ -6,8 +6,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
     using System.Windows;
     using Dravevio.NextGenAP.Controls.Abstract;
     using Dravevio.NextGenAP.Controls.BlockElements;
-    using Dravevio.NextGenAP.Controls.BlockElements.Models;
-    using Dravevio.NextGenAP.Controls.BlockElements.Models.DragDrop;
     using Dravevio.NextGenAP.Controls.Hosts.CustomAdorners.Abstract;
     using Dravevio.NextGenAP.Controls.Hosts.CustomAdorners.Abstract.Automation;
     using Dravevio.NextGenAP.Controls.IOElements.BlockIoElements;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Dravevio.NextGenAP.Controls.Abstract;
 using Dravevio.NextGenAP.Core.BaseClasses;
-using Dravevio.NextGenAP.Core.ViewModels.Programs;
 using Dravevio.Tools.Common.Localization;
 
 namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.NumericDiagramOutputs

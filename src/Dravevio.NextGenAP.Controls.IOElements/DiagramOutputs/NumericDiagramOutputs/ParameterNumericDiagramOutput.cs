@@ -5,15 +5,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Dravevio.NextGenAP.Controls.Abstract;
-using Dravevio.NextGenAP.Controls.Options;
 using Dravevio.NextGenAP.Core.BaseClasses;
 using Dravevio.NextGenAP.Core.Models;
-using Dravevio.NextGenAP.Core.Services.Client;
-using Dravevio.NextGenAP.Core.Services.Server.Common.Parameters;
-using Dravevio.NextGenAP.Core.ViewModels.BaseViewModels;
-using Dravevio.NextGenAP.Core.ViewModels.Programs;
 using Dravevio.Tools.Common.Localization;
-using Core.Lib.ExtensionMethods;
 
 namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.NumericDiagramOutputs
 {

@@ -4,7 +4,6 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
     using Dravevio.NextGenAP.Controls.BlockElements;
     using Dravevio.NextGenAP.Controls.Messages.ElementDroppedMessages;
     using Dravevio.NextGenAP.Controls.Models.DropInfos;
-    using Dravevio.NextGenAP.Controls.Models.MessageObject;
     using Dravevio.NextGenAP.Core.BaseClasses;
     using Dravevio.NextGenAP.Core.Behaviors;
     using Dravevio.NextGenAP.Core.Models;

@@ -3,7 +3,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Dravevio.NextGenAP.Controls.Abstract;
-using Dravevio.NextGenAP.Controls.Event.ElementDroppedOnCanvasMessageHandlers;
 using Dravevio.NextGenAP.Controls.Event.ElementDroppedOnDiagramMessageHandlers;
 using Dravevio.NextGenAP.Controls.IOElements.BlockIoElements;
 using Dravevio.NextGenAP.Controls.Messages;

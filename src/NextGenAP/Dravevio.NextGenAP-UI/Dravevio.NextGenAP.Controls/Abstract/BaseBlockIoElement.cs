@@ -2,11 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Threading;
-using Dravevio.NextGenAP.Controls.ViewModels;
-using Dravevio.NextGenAP.Controls.Views;
 using Dravevio.NextGenAP.Core.BaseClasses;
-using Dravevio.NextGenAP.Core.Enumerations;
-using Dravevio.NextGenAP.Core.Services.Contracts;
 using Dravevio.Tools.Common.Messaging;
 
 namespace Dravevio.NextGenAP.Controls.Abstract

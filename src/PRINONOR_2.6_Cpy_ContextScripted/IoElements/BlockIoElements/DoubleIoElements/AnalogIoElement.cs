@@ -6,7 +6,6 @@ using System.Windows.Input;
 
 using Dravevio.NextGenAP.Controls.Abstract;
 using Dravevio.NextGenAP.Controls.Converters;
-using Dravevio.NextGenAP.Controls.Providers;
 using Dravevio.NextGenAP.Core.BaseClasses;
 
 namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.DoubleIoElements

@@ -7,7 +7,6 @@ using JetBrains.Annotations;
 using Dravevio.NextGenAP.Controls.Abstract;
 using Dravevio.NextGenAP.Controls.Converters;
 using Dravevio.NextGenAP.Controls.Extensions;
-using Dravevio.NextGenAP.Controls.Providers;
 using Dravevio.NextGenAP.Core.BaseClasses;
 
 namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.DoubleIoElements

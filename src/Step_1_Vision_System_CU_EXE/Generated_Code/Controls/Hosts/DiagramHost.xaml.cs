@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Dravevio.NextGenAP.Controls.Abstract;
 using Dravevio.NextGenAP.Controls.BlockElements;
-using Dravevio.NextGenAP.Controls.Controls.BlockElements.ConnectionElements;
 using Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs;
 using Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOutputs;
 using Dravevio.NextGenAP.Controls.SequenceElements;

@@ -12,7 +12,6 @@ using Dravevio.NextGenAP.Controls.Hosts;
 using Dravevio.NextGenAP.Controls.IOElements;
 using Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElements;
 using Dravevio.NextGenAP.Controls.Messages;
-using Dravevio.NextGenAP.Controls.UiLogicBase;
 using Dravevio.NextGenAP.Core.Models;
 using Dravevio.Tools.Common.Messaging;
 using Core.Lib.BaseClass;

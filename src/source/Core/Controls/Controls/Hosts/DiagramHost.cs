@@ -10,22 +10,15 @@ using System.Windows.Input;
 using System.Windows.Interactivity;
 using System.Windows.Media;
 using Dravevio.NextGenAP.Controls.Abstract;
-using Dravevio.NextGenAP.Controls.AdornerElements;
 using Dravevio.NextGenAP.Controls.Behaviors;
 using Dravevio.NextGenAP.Controls.BlockElements;
 using Dravevio.NextGenAP.Controls.ConnectionElements;
-using Dravevio.NextGenAP.Controls.DragDrop.Events;
 using Dravevio.NextGenAP.Controls.Helpers;
 using Dravevio.NextGenAP.Controls.Messages.AppMessages;
-using Dravevio.NextGenAP.Controls.Messages.ControlMessages;
-using Dravevio.NextGenAP.Controls.Models.Connection;
 using Dravevio.NextGenAP.Controls.Models.ConnectionFactory;
-using Dravevio.NextGenAP.Controls.Primitives.Connection.Abstract;
 using Dravevio.NextGenAP.Controls.SequenceElements;
 using Dravevio.NextGenAP.Core.BaseClasses;
-using Dravevio.NextGenAP.Core.SequenceManagers;
 using Dravevio.Tools.Common.Messaging;
-using Core.Lib.ObjectModel.EventAggregator.Events.AppEvents;
 
 namespace Dravevio.NextGenAP.Controls.Hosts
 {

@@ -1,0 +1,47 @@
+// Stand-in for the Blend SDK's System.Windows.Interactivity (not served by NuGet): the behaviours of one object.
+using System.Collections.ObjectModel;
+
+namespace System.Windows.Interactivity
+{
+    /// <summary>
+    /// The behaviours of one owner: adding a behaviour attaches it to the owner, removing it detaches it.
+    /// </summary>
+    public sealed class BehaviorCollection : Collection<Behavior>
+    {
+        private readonly DependencyObject _owner;
+
+        internal BehaviorCollection(DependencyObject owner)
+        {
+            _owner = owner;
+        }
+
+        protected override void InsertItem(int index, Behavior item)
+        {
+            item.Attach(_owner);
+            base.InsertItem(index, item);
+        }
+
+        protected override void SetItem(int index, Behavior item)
+        {
+            this[index].Detach();
+            item.Attach(_owner);
+            base.SetItem(index, item);
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            this[index].Detach();
+            base.RemoveItem(index);
+        }
+
+        protected override void ClearItems()
+        {
+            foreach (var behavior in this)
+            {
+                behavior.Detach();
+            }
+
+            base.ClearItems();
+        }
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for the Blend SDK's System.Windows.Interactivity (not served by NuGet): the attached behaviour collection.
+namespace System.Windows.Interactivity
+{
+    /// <summary>
+    /// Holds the behaviours attached to an object.
+    /// </summary>
+    public static class Interaction
+    {
+        private static readonly DependencyProperty BehaviorsProperty = DependencyProperty.RegisterAttached(
+            "Behaviors", typeof(BehaviorCollection), typeof(Interaction), new PropertyMetadata(null));
+
+        /// <summary>
+        /// The behaviours of <paramref name="obj"/>, created on first use.
+        /// </summary>
+        public static BehaviorCollection GetBehaviors(DependencyObject obj)
+        {
+            var behaviors = (BehaviorCollection)obj.GetValue(BehaviorsProperty);
+            if (behaviors == null)
+            {
+                behaviors = new BehaviorCollection(obj);
+                obj.SetValue(BehaviorsProperty, behaviors);
+            }
+
+            return behaviors;
+        }
+    }
+}
