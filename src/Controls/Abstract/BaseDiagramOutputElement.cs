@@ -136,7 +136,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
 
             InternalChildren.Remove(ValueEditor);
 
-            if (this.GetParent<DiagramHost>() != null && DisplayMode != ValueDisplayMode.Hidden)
+            if (this.GetParent<DiagramHost>() != null && DisplayMode != IoDisplayMode.Hidden)
             {
                 if (IsSelected && ValueEditor != null)
                 {
@@ -157,7 +157,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
 
         protected override Size ArrangeOverride(Size arrangeBounds)
         {
-            if (DisplayMode != ValueDisplayMode.Hidden)
+            if (DisplayMode != IoDisplayMode.Hidden)
             {
                 if (ValueViewer != null && InternalChildren.Contains(ValueViewer))
                 {

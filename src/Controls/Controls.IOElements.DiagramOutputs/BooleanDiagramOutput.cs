@@ -113,7 +113,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs
                 MaxTextWidth = 2 * DefaultSize.Width / 3 + 4
             };
 
-            if (!string.IsNullOrWhiteSpace(ShortName) && DisplayMode == DisplayMode.Normal)
+            if (!string.IsNullOrWhiteSpace(ShortName) && DisplayMode == IoDisplayMode.Normal)
             {
                 drawingContext.DrawText(formattedText, new Point(DefaultSize.Width / 3 - 4, DefaultSize.Height / 2 - formattedText.Height / 2));
             }

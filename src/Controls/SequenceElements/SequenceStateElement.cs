@@ -3,7 +3,7 @@ using Dravevio.NextGenAP.Controls.Behaviors;
 using Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop;
 using Dravevio.NextGenAP.Controls.BlockElements;
 using Dravevio.NextGenAP.Controls.Hosts;
-using Dravevio.NextGenAP.Controls.HostsLogic.DiagramHostLogic;
+using Dravevio.NextGenAP.Controls.Models.Converters;
 using Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOutputs;
 using Dravevio.NextGenAP.Controls.Messages.AppMessages;
 using Dravevio.NextGenAP.Controls.Properties;
@@ -501,7 +501,7 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
 
             if (this.GetParent<SequenceHost>() != null)
             {
-                binding.Converter = new ButtonTextConverter(y, typeface, 13);
+                binding.Converter = new TextTrimmingConverter(y, typeface, 13);
             }
 
             tBlock.SetBinding(TextBlock.TextProperty, binding);

@@ -61,7 +61,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                             elementSelected = true;
                             if (!modifiactionChanged)
                             {
-                                _undoRedoManager.SaveStateToUndoStack("Save current state", -1, -1);
+                                UndoRedo.Instance.SaveStateToUndoStack("Save current state", -1, -1);
                             }
 
                             blockConnections.AddRange(blockIo.DeleteElement(false, false));
@@ -105,14 +105,14 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                             elementSelected = true;
                             if (!modifiactionChanged)
                             {
-                                _undoRedoManager.SaveStateToUndoStack("Save current state", -1, -1);
+                                UndoRedo.Instance.SaveStateToUndoStack("Save current state", -1, -1);
                             }
 
                             connections.AddRange(element.DeleteElement(false, false));
                             connectionsDeleted = true;
                             blockOutput.DiagramOutputPlaceholder.InvalidateVisual();
                             blockOutput.DiagramOutputPlaceholder.UpdateLayout();
-                            Messager.Publish(new DiagramOutputListChangedMessage());
+                            Messager.Instance.Publish(new DiagramOutputListChangedMessage());
                             modifiactionChanged = true;
                             if (element.GetType() == typeof(StateTransitionDiagramOutput))
                             {
@@ -125,7 +125,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                             elementSelected = true;
                             if (!modifiactionChanged)
                             {
-                                _undoRedoManager.SaveStateToUndoStack("Save current state", -1, -1);
+                                UndoRedo.Instance.SaveStateToUndoStack("Save current state", -1, -1);
                             }
 
                             blockConnections.AddRange(blockElement.DeleteElement(false, out var connectionFound, false));
@@ -148,7 +148,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                         elementSelected = true;
                         if (!modifiactionChanged)
                         {
-                            _undoRedoManager.SaveStateToUndoStack("Save current state", -1, -1);
+                            UndoRedo.Instance.SaveStateToUndoStack("Save current state", -1, -1);
                         }
 
                         DeleteStandAloneIoElement(baseBlockIoElement, false);
@@ -162,7 +162,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 !ParentSequenceState.ParentSequenceElement.SelectedSequenceState.Equals(
                     ParentSequenceState.ParentSequenceElement.InitialSequenceState))
             {
-                Messager.Publish(new DeleteSequenceStateRequestMessage(
+                Messager.Instance.Publish(new DeleteSequenceStateRequestMessage(
                     ParentSequenceState.ParentSequenceElement.UserDefinedSequenceStateName,
                     ParentSequenceState.ParentSequenceElement.SequenceElementName,
                     (SequenceStateElement)ParentSequenceState.ParentSequenceElement

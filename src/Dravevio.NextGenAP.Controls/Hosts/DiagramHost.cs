@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using Dravevio.NextGenAP.Controls.Abstract;
 using Dravevio.NextGenAP.Controls.BlockElements;
-using Dravevio.NextGenAP.Controls.Framework;
 using Dravevio.NextGenAP.Controls.Helper;
 using Dravevio.NextGenAP.Controls.Messages.AppMessages;
 using Dravevio.NextGenAP.Controls.Messages.ElementDroppedMessages;
@@ -34,7 +33,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             {
                 if (ParentSequenceState.ActiveState != null)
                 {
-                    ((Messager)CommonServices.Messenger).Publish(
+                    Messager.Instance.Publish(
                         new UpdateBlockCountIndicatorMessage(
                             ParentSequenceState.ActiveState.Name, ParentSequenceState.ActiveState.ActiveBlockCount()));
                 }

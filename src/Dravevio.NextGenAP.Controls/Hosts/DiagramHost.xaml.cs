@@ -8,10 +8,10 @@ using Dravevio.NextGenAP.Controls.Abstract;
 using Dravevio.NextGenAP.Controls.Abstract.Primitives;
 using Dravevio.NextGenAP.Controls.Messages.AppMessages;
 using Dravevio.NextGenAP.Core.BaseClasses;
-using Dravevio.NextGenAP.Core.Helpers;
 using Dravevio.NextGenAP.Core.Messages.UserInterface;
 using Dravevio.NextGenAP.Core.Models;
 using Dravevio.NextGenAP.Core.UserInterface.Factories;
+using Dravevio.Tools.Common.Messaging;
 using Dravevio.NextGenAP.Controls.SequenceElements;
 using Dravevio.NextGenAP.Controls.Messages.ElementDroppedMessages;
 using Dravevio.NextGenAP.Controls.Hosts;
@@ -45,7 +45,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             int connectionCount = connections.Count;
             if (connectionCount > 1)
             {
-                Messenger.DefaultInstance.LogMessage("Errors Found");
+                Logger.Instance.Error("Errors Found");
                 return default;
             }
             else
@@ -93,7 +93,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             var newBlockInputPlaceholder = newElement as BlockIoPlaceholder;
             if (oldBlockInputPlaceholder == null || newBlockInputPlaceholder == null)
             {
-                Messenger.DefaultInstance.LogMessage("Errors Found");
+                Logger.Instance.Error("Errors Found");
                 return null;
             }
 
@@ -192,7 +192,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             {
                 if (!(baseConnectionElement.End is BlockIoPlaceholder secondBlockInputPlaceholder))
                 {
-                    Messenger.DefaultInstance.LogMessage("Errors Found");
+                    Logger.Instance.Error("Errors Found");
                     return null;
                 }
 
@@ -209,8 +209,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         }
         protected override void OnLoaded()
         {
-            Messenger.Instance.Subscribe<BlockSizeChangedMessage>(HandleDiagramHostChanges);
-            Messenger.Instance.Subscribe<AutoScrollMessage>(AutoScroll);
+            Messager.Instance.Subscribe<BlockSizeChangedMessage>(HandleDiagramHostChanges);
+            Messager.Instance.Subscribe<AutoScrollMessage>(AutoScroll);
 
             AdaptHostPositionsToScrollPosition();
             ScreenScroll();
@@ -227,7 +227,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 var sequenceHost = (SequenceHost)ParentSequenceState.Parent;
                 if (sequenceHost.StartValueUpdatesWhenActiveStateLoaded)
                 {
-                    Messenger.Instance.Publish(new ValueUpdatesMessage(sequenceHost.Channel,
+                    Messager.Instance.Publish(new ValueUpdatesMessage(sequenceHost.Channel,
                                                                        sequenceHost.DriveNode,
                                                                        initialize));
                 }
@@ -242,8 +242,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            Messenger.Instance.Unsubscribe<BlockSizeChangedMessage>(HandleDiagramHostChanges);
-            Messenger.Instance.Unsubscribe<AutoScrollMessage>(AutoScroll);
+            Messager.Instance.Unsubscribe<BlockSizeChangedMessage>(HandleDiagramHostChanges);
+            Messager.Instance.Unsubscribe<AutoScrollMessage>(AutoScroll);
             OnHostMinimized();
             RemoveHandler(BaseHost.IsMaximizedChangedEvent, new EventHandler(OnHostMaximizedAsync));
         }

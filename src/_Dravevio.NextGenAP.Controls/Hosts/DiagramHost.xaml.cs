@@ -136,15 +136,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         }
 
         /// <summary>
-        /// Retrieves the 3x3 area around every block out- and input placeholder to prevent placing new StandAloneElements there.
-        /// </summary>
-        /// <returns></returns>
-        internal IEnumerable<Rect> GetBlockAreas()
-        {
-            return GetBlockAreas(new Thickness(0));
-        }
-
-        /// <summary>
         /// Gets the first of the given blocks. Selction based on Y- and Xpositions
         /// </summary>
         /// <param name="blocks"></param>

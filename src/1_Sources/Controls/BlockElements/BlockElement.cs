@@ -38,7 +38,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
                         if (updateConnections)
                         {
-                            Messager.Default.Publish(new ConnectionHolderRemovedMessage(removedPlaceholder));
+                            Messager.Instance.Publish(new ConnectionHolderRemovedMessage(removedPlaceholder));
                         }
 
                         InputPlaceholders.RemoveAt(removeIndex);

@@ -138,7 +138,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
 
             drawingContext.DrawGeometry(FillBrush, new Pen(BorderBrush, (IsSelected ? 3 : 2)), new PathGeometry(new List<PathFigure>() { figure }));
 
-            if (!string.IsNullOrWhiteSpace(ShortName) && DisplayMode == DisplayMode.Narrow)
+            if (!string.IsNullOrWhiteSpace(ShortName) && DisplayMode == IoDisplayMode.Narrow)
             {
                 var displayText = ShortName;
 

@@ -98,7 +98,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs
             drawingContext.PushTransform(new TranslateTransform(x, y));
             drawingContext.DrawGeometry(FillBrush, new Pen(BorderBrush, 1), new PathGeometry(new List<PathFigure>() { pathFigure }));
 
-            if (!string.IsNullOrWhiteSpace(ShortName) && DisplayMode == DisplayMode.ParameterName)
+            if (!string.IsNullOrWhiteSpace(ShortName) && DisplayMode == IoDisplayMode.ParameterName)
             {
                 emSize = 11;
                 text = ShortName ?? string.Empty;

@@ -8,7 +8,6 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
     using Dravevio.NextGenAP.Controls.Models;
     using Dravevio.NextGenAP.Core.Models;
     using Dravevio.Tools.Common.Messaging;
-    using Core.Lib.BaseClass;
     using System.Windows.Interactivity;
 
 

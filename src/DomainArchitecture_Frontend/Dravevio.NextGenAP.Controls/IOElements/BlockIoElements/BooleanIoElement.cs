@@ -23,7 +23,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
     {
         private static BooleanIoElement _defaultIoElement = new BooleanIoElement();
 
-        internal readonly BooleanValueCheckBoxControl ValueViewer;
+        internal readonly BooleanValueCheckBoxControl BooleanValueEditor;
 
         private ValueInverter _valueInverter;
         public ValueInverter ValueInverter
@@ -59,21 +59,21 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
                 nameof(BaseBlockIoElement<bool>.Value))
             { Source = this };
 
-            ValueViewer = new BooleanValueCheckBoxControl();
+            BooleanValueEditor = new BooleanValueCheckBoxControl();
 
             IsReadOnlyInDiagram = true;
             ToolTipService.SetPlacement(this, PlacementMode.Mouse);
             ToolTipService.SetShowDuration(this, 360000);
             ToolTipService.SetInitialShowDelay(this, 600);
 
-            ValueViewer.DataContext = this;
+            BooleanValueEditor.DataContext = this;
             ToolTipService.SetShowOnDisabled(this, true);
-            ValueViewer.SetBinding(ToggleButton.IsCheckedProperty, btnBinding);
+            BooleanValueEditor.SetBinding(ToggleButton.IsCheckedProperty, btnBinding);
         }
 
         public BooleanIoElement(string name, string shortName, IEnumerable<Type> allowedIoGroups) : this(name, shortName) => AllowedIoGroups.AddRange(allowedIoGroups);
 
-        protected override UIElement GetValueViewer() => ValueViewer;
+        protected override UIElement GetValueViewer() => BooleanValueEditor;
 
         protected override Size MeasureOverride(Size constraint)
         {

@@ -133,7 +133,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOu
             drawingContext.DrawGeometry(border, new Pen(BorderBrush, 0), new PathGeometry(new List<PathFigure> { figure }));
             drawingContext.DrawGeometry(innerBrush, new Pen(BorderBrush, 0), new PathGeometry(new List<PathFigure> { innerFigure }));
 
-            if (!string.IsNullOrWhiteSpace(ShortName) && DisplayMode == DisplayMode.Detailed)
+            if (!string.IsNullOrWhiteSpace(ShortName) && DisplayMode == IoDisplayMode.Detailed)
             {
                 var fontSize = 11;
 

@@ -126,7 +126,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
                 }
             }
 
-            if (this.GetParent<DiagramHost>() != null && DisplayMode != DisplayMode.Icon)
+            if (this.GetParent<DiagramHost>() != null && DisplayMode != IoDisplayMode.Icon)
             {
                 if (IsSelected && ValueEditor != null)
                 {
@@ -171,7 +171,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
                 }
             }
 
-            if (DisplayMode != DisplayMode.Icon)
+            if (DisplayMode != IoDisplayMode.Icon)
             {
                 if (ValueViewer != null && InternalChildren.Contains(ValueViewer))
                     ArrangeViewer(ValueViewer, arrangeBounds);

@@ -8,10 +8,12 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
+using Dravevio.NextGenAP.Controls.Converters;
 using Dravevio.NextGenAP.Controls.Hosts;
 using Dravevio.NextGenAP.Controls.IOElements;
 using Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElements;
 using Dravevio.NextGenAP.Controls.Messages;
+using Dravevio.NextGenAP.Controls.Models.Converters;
 using Dravevio.NextGenAP.Core.Models;
 using Dravevio.Tools.Common.Messaging;
 using Core.Lib.BaseClass;
@@ -227,7 +229,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
 
             var addressBinding = new Binding(nameof(FormattedParameterAddress))
             {
-                Converter        = new IoAddressConverter(5),
+                Converter        = new StringTruncationConverter(5),
                 ConverterCulture = CultureInfo.CurrentCulture,
                 Source           = this,
             };
@@ -258,7 +260,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
 
             var valueBinding = new Binding("FormattedNumericValue")
             {
-                Converter       = new IoNumericValueConverter(),
+                Converter       = new DoubleToShortStringConverter(),
                 ConverterCulture = CultureInfo.CurrentCulture,
                 Source          = this,
             };
@@ -503,7 +505,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
 
             if (showValueAsInitialValue)
             {
-                tooltipValueToPrefix.Converter        = new IoTooltipValueConverter();
+                tooltipValueToPrefix.Converter        = new NumberToDoubleConverter();
                 tooltipValueToPrefix.ConverterCulture = CultureInfo.CurrentCulture;
             }
 

@@ -18,6 +18,7 @@ using Dravevio.NextGenAP.Controls.Messages.AppMessages;
 using Dravevio.NextGenAP.Controls.Models.ConnectionFactory;
 using Dravevio.NextGenAP.Controls.SequenceElements;
 using Dravevio.NextGenAP.Core.BaseClasses;
+using Dravevio.NextGenAP.Core.Models;
 using Dravevio.Tools.Common.Messaging;
 
 namespace Dravevio.NextGenAP.Controls.Hosts
@@ -286,7 +287,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             // when there is no step or no root host
             if (ParentSequenceState == null || ParentSequenceState.RootHost == null)
             {
-                this.LogDebug("DiagramHost", $"IsMaximized_Changed called -> " +
+                Logger.Instance.Debug("DiagramHost", $"IsMaximized_Changed called -> " +
                   $"ParentSequenceState null and maximizedSequenceState null");
                 return;
             }

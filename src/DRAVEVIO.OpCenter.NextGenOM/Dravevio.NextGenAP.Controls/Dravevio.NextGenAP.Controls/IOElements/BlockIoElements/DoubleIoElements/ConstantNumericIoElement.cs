@@ -6,6 +6,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using Dravevio.NextGenAP.Controls.Abstract;
+using Dravevio.NextGenAP.Controls.Converters;
 using Dravevio.NextGenAP.Controls.Hosts;
 using Dravevio.NextGenAP.Core.Models;
 using System.Linq;
@@ -84,7 +85,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.DoubleIoElement
             Binding b = new Binding("Value")
             {
                 Source = this,
-                Converter = new VariableStringValueToDecimalValueConverter(),
+                Converter = new NumberToDoubleConverter(),
                 ConverterCulture = CultureInfo.CurrentCulture,
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged

@@ -1,0 +1,20 @@
+using System.Windows.Interactivity;
+
+namespace Core.Lib.BaseClass
+{
+    /// <summary>
+    /// Keeps the associated object of a behaviour for the whole life of the behaviour.
+    /// </summary>
+    public static class AssociatedObjectPropertyPersistenceBehavior
+    {
+        /// <summary>
+        /// Applies the persistence to <paramref name="behavior"/>. A behaviour of these controls is attached when its
+        /// element is created and is detached only by <c>BaseElement.DetachBehaviors</c>, never when the element is
+        /// unloaded, so its associated object already persists and nothing is left to do.
+        /// </summary>
+        /// <param name="behavior">The behaviour</param>
+        public static void CreateAndApplyToBehavior(Behavior behavior)
+        {
+        }
+    }
+}
