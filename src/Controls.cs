@@ -32,7 +32,7 @@ namespace d3qv2yT6FHex920gYR
             InvalidateVisual();
             if (PqpBlaXgn5.DistanceTo(YYeB92cIHY) >= 5d)
             {
-                tFEB88OL79.ahv23cP561(new Rect(PqpBlaXgn5, YYeB92cIHY));
+                tFEB88OL79.SelectElementsInRect(new Rect(PqpBlaXgn5, YYeB92cIHY));
             }
 
             PqpBlaXgn5 = e.GetPosition(tFEB88OL79);

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Dravevio.NextGenAP.Controls.Resources;
+using Dravevio.NextGenAP.Core.Models;
 using Dravevio.NextGenAP.Core.BaseClasses;
 
 namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElements

@@ -40,7 +40,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
                 currentInputStartYPosition += deltaOffset + 2;
 
-                currentInputStartYPosition += VisibleInputPlaceholders[i].PlaceholderGeometry().Bounds.Height;
+                currentInputStartYPosition += VisibleInputPlaceholders[i].BlockIoElementBounds.Height;
 
                 AddSegments(leftArrow, 0, currentInputStartYPosition);
 
@@ -82,7 +82,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             BlockElement myClone;
             if (t.GetConstructors().Any(x => x.GetParameters().Length == 1))
             {
-                myClone = Activator.CreateInstance(t, new object[] { KyBdLJrsly }) as BlockElement;
+                myClone = Activator.CreateInstance(t, new object[] { _blockType }) as BlockElement;
             }
             else
             {
@@ -96,7 +96,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 return null;
             }
 
-            myClone.u6tdm753g2 = u6tdm753g2;
+            myClone.cornerText = cornerText;
 
             myClone.InputPlaceholders.Clear();
             var inputCopies = InputPlaceholders.Select(p => (BlockIoPlaceholder)p.DeepCopy()).ToList();
@@ -132,7 +132,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             BlockElement myClone;
             if (t.GetConstructors().Any(x => x.GetParameters().Length == 1))
             {
-                myClone = Activator.CreateInstance(t, new object[] { KyBdLJrsly }) as BlockElement;
+                myClone = Activator.CreateInstance(t, new object[] { _blockType }) as BlockElement;
             }
             else
             {

@@ -20,7 +20,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public BlockIoPlaceholder FindClosestAvailableInputPlaceholder(Point mousePosition, BaseBlockIoElement ioElement, BlockIoPlaceholder currentPlaceholder) {
 			List<BlockIoPlaceholder> validPlaceholders = GetAvailableInputPlaceholders().Where(p => CompatiblePlaceholders(ioElement, p)).ToList();
-			if (currentPlaceholder != null && currentPlaceholder.ParentElement != null && currentPlaceholder.Type != BlockIoPlaceholderType.Output) {
+			if (currentPlaceholder != null && currentPlaceholder.ParentBlock != null && currentPlaceholder.Type != BlockIoPlaceholderType.Output) {
 				validPlaceholders.Add(currentPlaceholder);
 			}
 			if (!validPlaceholders.Any()) {
@@ -28,8 +28,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 			}
 			var placeholderPoints = new List<Point>();
 			foreach (var validPlaceHolder in validPlaceholders) {
-				var hostPoint = ConvertBlockPointToHostPoint((BlockElement)validPlaceHolder.ParentElement, new Point(validPlaceHolder.X, validPlaceHolder.Y));
-				var placeholderPoint = new Point(hostPoint.X + validPlaceHolder.CurrentSize.Width / 2, hostPoint.Y + validPlaceHolder.CurrentSize.Height / 2);
+				var hostPoint = ConvertBlockPointToHostPoint(validPlaceHolder.ParentBlock, new Point(validPlaceHolder.X, validPlaceHolder.Y));
+				var placeholderPoint = new Point(hostPoint.X + validPlaceHolder.BlockIoElementBounds.Width / 2, hostPoint.Y + validPlaceHolder.BlockIoElementBounds.Height / 2);
 				placeholderPoints.Add(placeholderPoint);
 			}
 
@@ -43,7 +43,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 		public Point FindClosestAvailablePlaceForStandAloneInput(Point mousePosition, BaseBlockIoElement element, Point currentPosition) {
 			List<Point> validPoints = GetAvailableStandAloneInputPoints(element).ToList();
 
-			if (element.CurrentPlaceholder != null && element.CurrentPlaceholder.ParentElement == null
+			if (element.Placeholder != null && element.Placeholder.ParentBlock == null
 				&& currentPosition.X > -1 && currentPosition.Y > -1) {
 				validPoints.Add(currentPosition);
 			}
@@ -64,9 +64,9 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 			BlockIoPlaceholder currentPlaceholder) {
 			List<BlockIoPlaceholder> validPlaceholders = GetBlockOutputs()
 				.Where(p => CompatiblePlaceholders(ioElement, p))
-				.Select(s => s.CurrentPlaceholder)
+				.Select(s => s.Placeholder)
 				.ToList();
-			if (currentPlaceholder != null && ((BaseBlockIoElement)currentPlaceholder.Element).CurrentPlaceholder.ParentElement != null) {
+			if (currentPlaceholder != null && ((BaseBlockIoElement)currentPlaceholder.IoElement).Placeholder.ParentBlock != null) {
 				validPlaceholders.Add(currentPlaceholder);
 			}
 
@@ -77,14 +77,14 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
 			BlockElement parentBlock = null;
 			foreach (var placeholder in validPlaceholders) {
-				var placeholderOwner = placeholder.Element as BaseBlockIoElement;
+				var placeholderOwner = placeholder.IoElement as BaseBlockIoElement;
 				if (placeholderOwner == null) {
 					continue;
 				}
-				parentBlock = (BlockElement)placeholderOwner.CurrentPlaceholder.ParentElement;
+				parentBlock = placeholderOwner.Placeholder.ParentBlock;
 
 				var hostPoint = ConvertBlockPointToHostPoint(parentBlock, new Point(placeholder.X, placeholder.Y));
-				var placeholderPoint = new Point(hostPoint.X + placeholder.CurrentSize.Width / 2, hostPoint.Y + placeholder.CurrentSize.Height / 2);
+				var placeholderPoint = new Point(hostPoint.X + placeholder.BlockIoElementBounds.Width / 2, hostPoint.Y + placeholder.BlockIoElementBounds.Height / 2);
 				placeholderPoints.Add(placeholderPoint);
 			}
 
@@ -118,20 +118,20 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 				return new Size(0, 0);
 			}
 
-			if (cHZ2x0vt1D) {
+			if (_isDragging) {
 				double viewportWidth = scrollViewer.ViewportWidth;
 				double viewportHeight = scrollViewer.ViewportHeight;
 				double width = Math.Max(this.ActualWidth, viewportWidth);
 				double height = Math.Max(this.ActualHeight, viewportHeight);
 
-				if (lRo2Q4hG9c == AutoScrollMessage.ScrollingDirection.Right) {
+				if (_lastScrollingDirection == AutoScrollMessage.ScrollingDirection.Right) {
 					width += ddExtraPadding;
 				}
-				else if (lRo2Q4hG9c == AutoScrollMessage.ScrollingDirection.Down) {
+				else if (_lastScrollingDirection == AutoScrollMessage.ScrollingDirection.Down) {
 					height += ddExtraPadding;
 				}
 
-				cHZ2x0vt1D = false;
+				_isDragging = false;
 				return new Size(width, height);
 			}
 
@@ -142,8 +142,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 			double x = 0;
 			double y = 0;
 
-			ExtendSizeByElements(ref x, ref y);
-			ExtendSizeByChildren(ref x, ref y);
+			DeterminePosition(ref x, ref y);
+			DeterminePositionForStandAloneElements(ref x, ref y);
 
 			if (Connections.Any()) {
 				x = Math.Max(x, FindBiggestX(Connections));
@@ -162,9 +162,9 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 			if (!scrollViewer.Equals(msg.ScrollViewer)) {
 				return;
 			}
-			cHZ2x0vt1D = true;
+			_isDragging = true;
 
-			lRo2Q4hG9c = msg.Direction;
+			_lastScrollingDirection = msg.Direction;
 			this.InvalidateMeasure();
 		}
 	}

@@ -20,20 +20,20 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
         public override void DeleteCommandExecute(object sender, ExecutedRoutedEventArgs e)
         {
-            if (ParentSequenceState?.ParentSequenceElement == null)
+            if (ParentSequenceState?.SequenceHost == null)
             {
                 Logger.Instance.Warning("Delete is not possible because no sequence element is assigned.");
                 return;
             }
 
-            if (ParentSequenceState.ParentSequenceElement.SelectedSequenceState == null)
+            if (ParentSequenceState.SequenceHost.ActiveSequenceState == null)
             {
                 return;
             }
 
-            if (!ParentSequenceState.Equals(ParentSequenceState.ParentSequenceElement.SelectedSequenceState))
+            if (!ParentSequenceState.Equals(ParentSequenceState.SequenceHost.ActiveSequenceState))
             {
-                ParentSequenceState.ParentSequenceElement.SelectedSequenceState.DiagramHost?
+                ParentSequenceState.SequenceHost.ActiveSequenceState.DiagramHost?
                     .DeleteCommandExecute(sender, e);
                 return;
             }
@@ -53,8 +53,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                     {
                         foreach (var ioPlaceholder in blockElement.InputPlaceholders)
                         {
-                            if (ioPlaceholder.ConnectedIo == null) continue;
-                            var blockIo = ioPlaceholder.ConnectedIo as BaseBlockIoElement;
+                            if (ioPlaceholder.IoElement == null) continue;
+                            var blockIo = ioPlaceholder.IoElement as BaseBlockIoElement;
                             if (blockIo == null) continue;
                             if (!blockIo.IsSelected) continue;
 
@@ -71,20 +71,20 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                             modifiactionChanged = true;
                         }
 
-                        if (blockElement.ExecutionOutputPlaceholder?.ConnectedIo?.IsSelected == true)
+                        if (blockElement.OutputPlaceholder?.IoElement?.IsSelected == true)
                         {
                             elementSelected = true;
                         }
 
                         var blockOutputs = new List<BaseBlockIoElement>();
-                        if (blockElement.ExecutionOutputPlaceholder != null)
+                        if (blockElement.OutputPlaceholder != null)
                         {
-                            blockOutputs.Add(blockElement.ExecutionOutputPlaceholder.ConnectedIo
+                            blockOutputs.Add(blockElement.OutputPlaceholder.IoElement
                                 as BaseBlockIoElement);
                         }
 
                         blockOutputs.AddRange(blockElement.GetAdditionalOutputs().Select(
-                            x => x.ConnectedIo as BaseBlockIoElement));
+                            x => x.IoElement as BaseBlockIoElement));
 
                         foreach (var blockOutput in blockOutputs)
                         {
@@ -94,10 +94,10 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                                 elementSelected = true;
                             }
 
-                            var element = blockOutput.DiagramOutputPlaceholder.ConnectedIo as BaseDiagramOutputElement;
+                            var element = blockOutput.DiagramOutputPlaceholder.IoElement as BaseDiagramOutputElement;
                             if (element == null) continue;
                             if (!element.IsSelected &&
-                                element.DisplaySourcePlaceholder?.ConnectedIo?.IsSelected != true)
+                                element.DiagramOutputPlaceholder?.IoElement?.IsSelected != true)
                             {
                                 continue;
                             }
@@ -151,7 +151,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                             UndoRedo.Instance.SaveStateToUndoStack("Save current state", -1, -1);
                         }
 
-                        DeleteStandAloneIoElement(baseBlockIoElement, false);
+                        baseBlockIoElement.DeleteStandAloneInput(false);
                         modifiactionChanged = true;
                         break;
                     }
@@ -159,14 +159,14 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             }
 
             if (!elementSelected &&
-                !ParentSequenceState.ParentSequenceElement.SelectedSequenceState.Equals(
-                    ParentSequenceState.ParentSequenceElement.InitialSequenceState))
+                !ParentSequenceState.SequenceHost.ActiveSequenceState.Equals(
+                    ParentSequenceState.SequenceHost.BaseProgramSequenceState))
             {
                 Messager.Instance.Publish(new DeleteSequenceStateRequestMessage(
-                    ParentSequenceState.ParentSequenceElement.UserDefinedSequenceStateName,
-                    ParentSequenceState.ParentSequenceElement.SequenceElementName,
-                    (SequenceStateElement)ParentSequenceState.ParentSequenceElement
-                        .SelectedSequenceState));
+                    ParentSequenceState.SequenceHost.Channel,
+                    ParentSequenceState.SequenceHost.DriveNode,
+                    (SequenceStateElement)ParentSequenceState.SequenceHost
+                        .ActiveSequenceState));
                 return;
             }
 
@@ -185,13 +185,13 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 return;
             }
 
-            if (ParentSequenceState?.ParentSequenceElement == null)
+            if (ParentSequenceState?.SequenceHost == null)
             {
                 return;
             }
 
-            ParentSequenceState.ParentSequenceElement.RefreshConnections(
-                ParentSequenceState.ParentSequenceElement.Connections, null, false);
+            ParentSequenceState.SequenceHost.RefreshConnections(
+                ParentSequenceState.SequenceHost.Connections, null, false);
         }
 
         #endregion
@@ -200,7 +200,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         {
             UnselectAll();
             var elements = this.GetAllLogicalChildrenOfType<BaseElement>().ToList();
-            var toBeSelected = elements.Where(b => rect.Contains(b.XPosition, b.YPosition)).ToList();
+            var toBeSelected = elements.Where(b => rect.Contains(b.X, b.Y)).ToList();
             var toUnselected = toBeSelected.Where(b => !(b is ISelectable)).ToList();
             var toUnselectedBlocktype = toBeSelected.Where(b => b.Parent != this).ToList();
             toBeSelected = toBeSelected.Except(toUnselected).ToList();
@@ -224,12 +224,12 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             var blocks = GetBlockElements().ToList();
             foreach (var block in blocks)
             {
-                if (block.XPosition != 0)
+                if (block.X != 0)
                 {
                     continue;
                 }
 
-                if (block.YPosition != 0)
+                if (block.Y != 0)
                 {
                     continue;
                 }
@@ -246,7 +246,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             var nextX = 210;
             while (true)
             {
-                if (!blocks.Any(b => b.XPosition >= nextX && b.XPosition < nextX + 200))
+                if (!blocks.Any(b => b.X >= nextX && b.X < nextX + 200))
                 {
                     break;
                 }
@@ -263,7 +263,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             GetStandAloneIoElements().ToList().ForEach(iel => iel.WorkModeChanged());
             GetBlockIoElements().ForEach(iel => iel.WorkModeChanged());
             GetAllDiagramOutputElements().ToList().ForEach(iel => iel.WorkModeChanged());
-            GetIoElements().ToList()
+            GetAllInputs().ToList()
                 .ForEach(iel => iel.WorkModeChanged());
         }
     }

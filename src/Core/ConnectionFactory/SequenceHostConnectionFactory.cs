@@ -335,7 +335,7 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
         {
             base.CollectCrossingPointsAndArrowPositions();
 
-            var grouped = _host.Connections.GroupBy(x => x.OutputElement);
+            var grouped = Host.Connections.GroupBy(x => x.OutputElement);
 			
             foreach (var connections in grouped)
             {

@@ -18,7 +18,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         private bool RemoveCurrentBlockRuleConnections(SequenceStateElement state)
         {
             var hasBlockRule = false;
-            foreach (var connection in ToWdeMr0JI)
+            foreach (var connection in lastIOUnderPointer)
             {
                 if (!(connection is BaseBlockIoElement outputPlaceholder))
                     continue;
@@ -26,7 +26,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 if (outputPlaceholder.Placeholder == null)
                     continue;
 
-                if (!(outputPlaceholder.Placeholder.FirstConnection is StateTransitionDiagramOutput output))
+                if (!(outputPlaceholder.Placeholder.IoElement is StateTransitionDiagramOutput output))
                     continue;
 
                 if (output.RemoveStateTransitionConnection(state, false))
@@ -39,47 +39,47 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
         protected override Size MeasureOverride(Size constraint)
         {
-            POrdyElXXo.Clear();
-            ToWdeMr0JI.Clear();
-            VisualChildren.Clear();
+            previousIoElementsPlaceholder.Clear();
+            lastIOUnderPointer.Clear();
+            InternalChildren.Clear();
 
             if (IsExtendable)
             {
-                VisualChildren.Add(ExtensionHandle);
+                InternalChildren.Add(ExtensionHandle);
                 ExtensionHandle.Measure(constraint);
             }
 
             if (AddableInputs > 0)
             {
-                VisualChildren.Add(AxndCa5Q3m);
+                InternalChildren.Add(AxndCa5Q3m);
                 AxndCa5Q3m.Measure(constraint);
             }
 
             foreach (var placeholder in _outputPlaceholders)
             {
-                if (placeholder.FirstConnection == null)
-                    placeholder.AddConnection(OutputPlaceholder.FirstConnection.Clone() as BaseIoElement);
+                if (placeholder.IoElement == null)
+                    placeholder.SetIoElement(OutputPlaceholder.IoElement.DeepCopy() as BaseIoElement);
 
-                var i = (BaseBlockIoElement)placeholder.FirstConnection;
-                ToWdeMr0JI.Add(i);
-                VisualChildren.Add(i);
-                VisualChildren.Add(placeholder);
+                var i = (BaseBlockIoElement)placeholder.IoElement;
+                lastIOUnderPointer.Add(i);
+                InternalChildren.Add(i);
+                InternalChildren.Add(placeholder);
                 i.Measure(constraint);
                 placeholder.Measure(constraint);
             }
 
             foreach (var placeholder in VisibleInputPlaceholders)
             {
-                POrdyElXXo.Add(placeholder, null);
-                VisualChildren.Add(placeholder);
+                previousIoElementsPlaceholder.Add(placeholder, null);
+                InternalChildren.Add(placeholder);
                 placeholder.Measure(constraint);
 
-                if (placeholder.FirstConnection == null)
+                if (placeholder.IoElement == null)
                     continue;
 
-                var b = (BaseBlockIoElement)placeholder.FirstConnection;
-                POrdyElXXo[placeholder] = b;
-                VisualChildren.Add(b);
+                var b = (BaseBlockIoElement)placeholder.IoElement;
+                previousIoElementsPlaceholder[placeholder] = b;
+                InternalChildren.Add(b);
                 b.Measure(constraint);
             }
 
@@ -100,42 +100,44 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 AxndCa5Q3m.Arrange(new Rect(DefaultSize.Width - AxndCa5Q3m.DesiredSize.Width, -AxndCa5Q3m.DesiredSize.Height, AxndCa5Q3m.DesiredSize.Width, AxndCa5Q3m.DesiredSize.Height));
             }
 
+            RepositionBlockInputPlaceholders();
+
             return arrangeBounds;
         }
 
         private void ArrangeBlockIoElementRight(BaseBlockIoElement ioElement, int index)
         {
             var offsetX = ioElement.DesiredSize.Width + DefaultSize.Width;
-            var offsetY = OutputPlaceholder.OffsetY + (index - 1) * 15d * 4d;
+            var offsetY = OutputPlaceholder.Y + (index - 1) * 15d * 4d;
             offsetY += offsetY % 15d - ioElement.DesiredSize.Height / 2 + 5d;
             offsetX += offsetX % 15d;
 
-            _outputPlaceholders[index].OffsetX = offsetX;
-            _outputPlaceholders[index].OffsetY = offsetY;
-            ioElement.OffsetX = offsetX;
-            ioElement.OffsetY = offsetY;
+            _outputPlaceholders[index].X = offsetX;
+            _outputPlaceholders[index].Y = offsetY;
+            ioElement.X = offsetX;
+            ioElement.Y = offsetY;
             ioElement.Arrange(new Rect(offsetX, offsetY, ioElement.DesiredSize.Width, ioElement.DesiredSize.Height));
         }
 
         private void ArrangeBlockIoElementLeft(BaseBlockIoElement bioElement)
         {
             var offsetX = DefaultSize.Width - 2 * bioElement.DesiredSize.Width / 3;
-            var offsetY = (DefaultSize.Height / ToWdeMr0JI.Count - bioElement.DesiredSize.Height) / 2;
+            var offsetY = (DefaultSize.Height / lastIOUnderPointer.Count - bioElement.DesiredSize.Height) / 2;
             if (VisibleInputPlaceholders.Count == 1)
             {
-                offsetY = VisibleInputPlaceholders[0].OffsetY;
+                offsetY = VisibleInputPlaceholders[0].Y;
             }
             else if (VisibleInputPlaceholders.Count > 1)
             {
-                offsetY = (VisibleInputPlaceholders[1].OffsetY - VisibleInputPlaceholders[0].OffsetY) / 2 + VisibleInputPlaceholders[0].OffsetY;
+                offsetY = (VisibleInputPlaceholders[1].Y - VisibleInputPlaceholders[0].Y) / 2 + VisibleInputPlaceholders[0].Y;
             }
 
             offsetY += (offsetY % 15d) - bioElement.DesiredSize.Height / 2 + 5d;
 
-            _outputPlaceholders[0].OffsetX = offsetX;
-            _outputPlaceholders[0].OffsetY = offsetY;
-            bioElement.OffsetX = offsetX;
-            bioElement.OffsetY = offsetY;
+            _outputPlaceholders[0].X = offsetX;
+            _outputPlaceholders[0].Y = offsetY;
+            bioElement.X = offsetX;
+            bioElement.Y = offsetY;
             bioElement.Arrange(new Rect(offsetX, offsetY, bioElement.DesiredSize.Width, bioElement.DesiredSize.Height));
         }
 
@@ -167,15 +169,15 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 if (ioGroup == null)
                     continue;
 
-                var blockText = ioGroup.CreateFormattedText(IsSelected);
+                var blockText = ioGroup.GetIoGroupName(IsSelected);
                 blockText.Trimming = TextTrimming.CharacterEllipsis;
                 blockText.MaxTextWidth = ((3 * DefaultSize.Width / 4) - 2);
 
                 var offsetX = DefaultSize.Width / 4;
-                var offsetY = placeholder.OffsetY + placeholder.DesiredSize.Height / 2;
+                var offsetY = placeholder.Y + placeholder.DesiredSize.Height / 2;
 
-                ioGroup.Render(drawingContext, new Point(offsetX, offsetY), IsSelected);
-                drawingContext.DrawText(blockText, ioGroup.Layout.GetTextPosition(offsetX, offsetY));
+                ioGroup.RenderIoGroupFigure(drawingContext, new Point(offsetX, offsetY), IsSelected);
+                drawingContext.DrawText(blockText, ioGroup.TextPosition);
             }
 
             if (!IsCollapsed)
@@ -183,25 +185,25 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 foreach (var item in drawingData)
                 {
                     var lipstickFigure = new PathFigure();
-                    lipstickFigure.StartPoint = item.StartPoint;
-                    item.Segments.ToList().ForEach(segment => lipstickFigure.Segments.Add(segment));
+                    lipstickFigure.StartPoint = item.StartingPoint;
+                    item.PathSegments.ToList().ForEach(segment => lipstickFigure.Segments.Add(segment));
                     lipstickFigure.IsClosed = false;
-                    drawingContext.DrawGeometry(null, new Pen(item.Stroke, 1),
+                    drawingContext.DrawGeometry(null, new Pen(item.BorderBrush, 1),
                                                 new PathGeometry(new List<PathFigure>() { lipstickFigure }));
                 }
             }
 
-            if (string.IsNullOrEmpty(HeaderText))
+            if (string.IsNullOrEmpty(Text))
                 return;
 
-            var titleOffset = new Point(1, Math.Max(FwrdEtkLHf / 2 - u6tdm753g2.Height / 2, 1));
+            var titleOffset = new Point(1, Math.Max(FwrdEtkLHf / 2 - cornerText.Height / 2, 1));
             drawingContext.DrawRectangle(headerBackground, null, new Rect(1, 1, DefaultSize.Width - 2, (FwrdEtkLHf + 1)));
-            drawingContext.DrawText(u6tdm753g2, titleOffset);
+            drawingContext.DrawText(cornerText, titleOffset);
         }
 
         internal PathFigure CreateParentRect(out List<PlaceholderDrawingData> drawingData)
         {
-            return CreateParentRect(-1, out drawingData);
+            return GetLeftArrowPathFigure(-1, out drawingData);
         }
     }
 }

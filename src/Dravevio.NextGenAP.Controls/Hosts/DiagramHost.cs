@@ -25,17 +25,17 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         /// <inheritdoc />
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e) 
         {
-            PrepareItemsChange();
+            TrimConnections();
             Synchronize();
             ApplyPrintMode();
             base.OnItemsChanged(e);
             if (ParentSequenceState != null)
             {
-                if (ParentSequenceState.ActiveState != null)
+                if (ParentSequenceState.IsActive)
                 {
                     Messager.Instance.Publish(
                         new UpdateBlockCountIndicatorMessage(
-                            ParentSequenceState.ActiveState.Name, ParentSequenceState.ActiveState.ActiveBlockCount()));
+                            ParentSequenceState.DisplayName, GetBlockElements().Count()));
                 }
             }
         }
@@ -43,7 +43,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         /// <inheritdoc />
         protected override void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
         {
-            PrepareItemsChange();
+            TrimConnections();
             Synchronize();
             ApplyPrintMode();
             base.OnItemsSourceChanged(oldValue, newValue);
@@ -57,9 +57,9 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             List<BlockElement> bodyElements;
             if (body != null)
             {
-                var blocksFromAllStates = body.GetBlocksFromAllStates();
+                var blocksFromAllStates = body.SequenceHost?.GetBlocksFromAllStates() ?? GetBlockElements().ToList();
                 List<BlockElement> localElements = GetBlockElements().ToList();
-                existingIds.AddRange(blocksFromAllStates.Where(x => !localElements.Contains(x)).Select(x => x.UniqueRowId).ToList());
+                existingIds.AddRange(blocksFromAllStates.Where(x => !localElements.Contains(x)).Select(x => x.ExecutionId).ToList());
                 bodyElements = blocksFromAllStates.Where(x => localElements.Contains(x)).ToList();
             }
             else
@@ -73,7 +73,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 {
                     if (!existingIds.Contains(startRow))
                     {
-                        CreateElementIDAt(item, startRow);
+                        item.ExecutionId = startRow;
                         startRow++;
                         break;
                     }
@@ -98,7 +98,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         
         private void ElementParentChangedEventHandler(BlockSizeChangedMessage message)
         {
-            BaseElement element = message.Parent as BaseElement;
+            BaseElement element = message.Element as BaseElement;
             if (element == null)
             {
                 return;
@@ -267,7 +267,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             {
                 if (elementAboveAsBlockElement != null)
                 {
-                    var intersectedBlocksSize = elementAboveHost.CalculateElementSizeIncludingPlaceholders(elementAboveAsBlockElement);
+                    var intersectedBlocksSize = elementAboveHost.GetBlockAreaWithDiagramOutputs(elementAboveAsBlockElement).Size;
                     if (tempY >= elementAbove.Y + intersectedBlocksSize.Height + 60d)
                     {
                         element.SetCurrent(y: tempY);

@@ -4,6 +4,13 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Interactivity;
+using d3qv2yT6FHex920gYR;
+using Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop;
+using Dravevio.NextGenAP.Controls.BlockElements;
+using Dravevio.NextGenAP.Controls.Hosts.CustomAdorners;
+using Dravevio.NextGenAP.Controls.Models.ConnectionFactory;
 using Dravevio.NextGenAP.Controls.Abstract;
 using Dravevio.NextGenAP.Controls.Abstract.Primitives;
 using Dravevio.NextGenAP.Controls.Messages.AppMessages;
@@ -34,14 +41,27 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         public DiagramHost()
         {
             InitializeComponent();
+            Unloaded += OnUnloaded;
 
             ConnectionsWaitingRefresh = new List<BaseConnectionElement>();
+            ConnectionFactory = new DiagramHostConnectionFactory(this);
+            Resources.MergedDictionaries.Add(ResourceDictionaries.ColorsAndBrushes);
+
+            RegisterSelectionDelegate<BlockElement>(SelectDragItem);
+            RegisterSelectionDelegate<BaseDiagramOutputElement>(SelectDragItem);
+            RegisterSelectionDelegate<BaseBlockIoElement>(SelectIoElementDragItem);
+            RegisterSelectionDelegate<BaseConnectionElement>(SelectConnectionDragItem);
+
+            var behaviors = Interaction.GetBehaviors(this);
+            behaviors.Add(new BlockElementDropBehavior());
+            behaviors.Add(new IoElementDropBehavior());
+            behaviors.Add(new ExtensionHandleDropBehavior());
         }
         public override BaseConnectionElement GetConnection(BaseElement element1,
                                                             BaseElement element2)
         {
-            var connections = Connections.Where(c => (c.Start.Equals(element1) && c.End.Equals(element2)) ||
-                                                     c.Start.Equals(element2) && c.End.Equals(element1)).ToList();
+            var connections = Connections.Where(c => (c.InputElement.Equals(element1) && c.OutputElement.Equals(element2)) ||
+                                                     c.InputElement.Equals(element2) && c.OutputElement.Equals(element1)).ToList();
             int connectionCount = connections.Count;
             if (connectionCount > 1)
             {
@@ -57,7 +77,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         {
 
             var host = (DiagramHost)sender;
-            host?.OnIsPrintModeChanged();
+            host?.RecalculateConnections();
         }
 
         public bool IsPrintMode
@@ -78,11 +98,11 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             set { FMs2fXlJgg = value; }
         }
 
-        public int Channel => ParentSequenceState != null && ParentSequenceState.Parent != null
+        public override int Channel => ParentSequenceState != null && ParentSequenceState.Parent != null
                 ? ((SequenceHost)ParentSequenceState.Parent).Channel
                 : -1;
 
-        public int DriveNode => ParentSequenceState != null && ParentSequenceState.Parent != null
+        public override int DriveNode => ParentSequenceState != null && ParentSequenceState.Parent != null
                 ? ((SequenceHost)ParentSequenceState.Parent).DriveNode
                 : -1;
 
@@ -137,9 +157,9 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             foreach (var inputPlaceholder in GetInputPlaceholders())
             {
                 var inputBounds = inputPlaceholder.GetBounds();
-                var newBounds = new Rect(inputBounds.X - (ValueInverter.InverterSize.Width + 3) - 15,
+                var newBounds = new Rect(inputBounds.X - (ValueInverter.InverterItemSize.Width + 3) - 15,
                                          inputBounds.Y,
-                                         ValueInverter.InverterSize.Width + 3 + 15 + inputBounds.Width,
+                                         ValueInverter.InverterItemSize.Width + 3 + 15 + inputBounds.Width,
                                          inputBounds.Height);
                 obstacles.Add(inputPlaceholder,
                               newBounds);
@@ -190,7 +210,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
             foreach (var baseConnectionElement in currentConnections)
             {
-                if (!(baseConnectionElement.End is BlockIoPlaceholder secondBlockInputPlaceholder))
+                if (!(baseConnectionElement.OutputElement is BlockIoPlaceholder secondBlockInputPlaceholder))
                 {
                     Logger.Instance.Error("Errors Found");
                     return null;
@@ -209,8 +229,18 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         }
         protected override void OnLoaded()
         {
-            Messager.Instance.Subscribe<BlockSizeChangedMessage>(HandleDiagramHostChanges);
-            Messager.Instance.Subscribe<AutoScrollMessage>(AutoScroll);
+            DiagramHostHelper.Resolve().SetHost(this);
+            RemoveHandler(UIElement.MouseUpEvent, new MouseButtonEventHandler(OnMouseUp));
+            AddHandler(UIElement.MouseUpEvent, new MouseButtonEventHandler(OnMouseUp));
+
+            if (!IsPrintCopy)
+            {
+                CanvasButtonsAdorner.Initialize(this);
+                ClpLTsatqxLs1BpQhG.Attach(this);
+            }
+
+            Messager.Instance.Subscribe<BlockSizeChangedMessage>(ElementParentChangedEventHandler);
+            Messager.Instance.Subscribe<AutoScrollMessage>(HandleAutoScroll);
 
             AdaptHostPositionsToScrollPosition();
             ScreenScroll();
@@ -219,7 +249,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             AdaptDropTargetPlaceholderState();
             AdjustHostIfInPrintMode();
 
-            AddHandler(BaseHost.IsMaximizedChangedEvent, new EventHandler(OnHostMaximizedAsync));
+            AddHandler(BaseHost.IsMaximizedChangedEvent, new EventHandler(IsMaximized_Changed));
 
             var initialize = true;
             if (ParentSequenceState != null && ParentSequenceState.Parent != null)
@@ -242,10 +272,10 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            Messager.Instance.Unsubscribe<BlockSizeChangedMessage>(HandleDiagramHostChanges);
-            Messager.Instance.Unsubscribe<AutoScrollMessage>(AutoScroll);
+            Messager.Instance.Unsubscribe<BlockSizeChangedMessage>(ElementParentChangedEventHandler);
+            Messager.Instance.Unsubscribe<AutoScrollMessage>(HandleAutoScroll);
             OnHostMinimized();
-            RemoveHandler(BaseHost.IsMaximizedChangedEvent, new EventHandler(OnHostMaximizedAsync));
+            RemoveHandler(BaseHost.IsMaximizedChangedEvent, new EventHandler(IsMaximized_Changed));
         }
 
         private static void ChangeWorkMode(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs args)

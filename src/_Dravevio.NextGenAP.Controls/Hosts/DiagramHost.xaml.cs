@@ -27,8 +27,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         {
             var blocks = GetBlockElements();
             return blocks.Where(block => block.OutputPlaceholder.IoElement != null)
-                         .Select(block => block.OutputPlaceholder.IoElement)
-                         .Union(blocks.SelectMany(block => block.GetAdditionalOutputs()).Select(output => output.IoElement));
+                         .Select(block => (BaseBlockIoElement)block.OutputPlaceholder.IoElement)
+                         .Union(blocks.SelectMany(block => block.GetAdditionalOutputs()).Select(output => (BaseBlockIoElement)output.IoElement));
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             {
                 if (input.IoElement != null)
                 {
-                    result.Add(input.IoElement);
+                    result.Add((BaseBlockIoElement)input.IoElement);
                 }
             }
 
@@ -91,7 +91,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         /// <returns>Point on the surface the block is on (not including Canvas panning)</returns>
         public Point ConvertBlockPointToHostPoint(BlockElement block, Point point)
         {
-            return RemoveClonePointOffset(block.TranslatePoint(new Point(point.X, point.Y)));
+            return block.TranslatePoint(new Point(point.X, point.Y), this);
         }
 
 
@@ -178,7 +178,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             var result = new List<BaseBlockIoElement>();
             foreach (var input in GetBlockIoPlaceholders().Where(p => p.IoElement != null))
             {
-                result.Add(input.IoElement);
+                result.Add((BaseBlockIoElement)input.IoElement);
             }
 
             return result;
@@ -238,7 +238,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         /// <returns></returns>
         public IEnumerable<ValueInverter> GetAllValueInverters()
         {
-            return GetAllInputs().OfType<BooleanIoElement>().Where(e => e.BooleansShouldShowValueInverter).Select(e => e.GetValueInverter()).ToList();
+            return GetAllInputs().OfType<BooleanIoElement>().Where(e => e.ValueInverter != null).Select(e => e.ValueInverter).ToList();
         }
 
         /// <summary>

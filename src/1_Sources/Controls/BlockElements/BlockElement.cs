@@ -46,20 +46,20 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
                         if (ExtensionHandle.AdditiveInputGroups.Count == 1)
                         {
-                            var inputCount = ExtensionHandle.InputCount - 1;
-                            ExtensionHandle.SetNumberOfInputs(inputCount);
+                            var inputCount = ExtensionHandle.NextAdditiveInputInOnlyInputGroup - 1;
+                            ExtensionHandle.NextAdditiveInputInOnlyInputGroup = inputCount;
                         }
                     }
 
                     if (ExtensionHandle.AdditiveInputGroups.Count > 1)
                     {
-                        var handlePosition = ExtensionHandle.AdditiveInputGroupIndex - 1;
+                        var handlePosition = ExtensionHandle.NextAdditiveInputGroup - 1;
                         var handlingInputCount = inputCountOfRemovedInputs;
 
                         while (handlePosition >= 0)
                         {
                             handlingInputCount -= ExtensionHandle.AdditiveInputGroups[handlePosition].Inputs.Count;
-                            ExtensionHandle.AdditiveInputGroupIndex--;
+                            ExtensionHandle.NextAdditiveInputGroup--;
 
                             if (handlingInputCount == 0)
                             {
@@ -82,12 +82,12 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
                     while (inputCountOfHandledAdditiveInputs > 0)
                     {
-                        if (ExtensionHandle.InputCount >= additiveInputGroup.Inputs.Count) return;
+                        if (ExtensionHandle.NextAdditiveInputInOnlyInputGroup >= additiveInputGroup.Inputs.Count) return;
 
-                        AddAdditionalInputsBasesOnType(additiveInputGroup.Inputs[ExtensionHandle.InputCount]);
+                        AddAdditionalInputsBasesOnType(additiveInputGroup.Inputs[ExtensionHandle.NextAdditiveInputInOnlyInputGroup]);
 
-                        var inputCount = ExtensionHandle.InputCount + 1;
-                        ExtensionHandle.SetNumberOfInputs(inputCount);
+                        var inputCount = ExtensionHandle.NextAdditiveInputInOnlyInputGroup + 1;
+                        ExtensionHandle.NextAdditiveInputInOnlyInputGroup = inputCount;
 
                         inputCountOfHandledAdditiveInputs--;
                     }
@@ -96,16 +96,16 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 {
                     while (inputCountOfHandledAdditiveInputs > 0)
                     {
-                        if (ExtensionHandle.AdditiveInputGroupIndex >= ExtensionHandle.AdditiveInputGroups.Count) return;
+                        if (ExtensionHandle.NextAdditiveInputGroup >= ExtensionHandle.AdditiveInputGroups.Count) return;
 
-                        var nextAdditiveInputGroup = ExtensionHandle.AdditiveInputGroups[ExtensionHandle.AdditiveInputGroupIndex];
+                        var nextAdditiveInputGroup = ExtensionHandle.AdditiveInputGroups[ExtensionHandle.NextAdditiveInputGroup];
 
                         if (inputCountOfHandledAdditiveInputs < nextAdditiveInputGroup.Inputs.Count) return;
 
                         foreach (var input in nextAdditiveInputGroup.Inputs)
                             AddAdditionalInputsBasesOnType(input);
 
-                        ExtensionHandle.AdditiveInputGroupIndex++;
+                        ExtensionHandle.NextAdditiveInputGroup++;
                         inputCountOfHandledAdditiveInputs -= nextAdditiveInputGroup.Inputs.Count;
                     }
                 }
@@ -116,13 +116,13 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         {
             BlockIoPlaceholder inputBase = null;
 
-            if (additiveInput.PlaceholderType == ExtensionHandle.AdditiveInput.InputType.Numeric)
+            if (additiveInput.Type == ExtensionHandle.AdditiveInput.InputType.Numeric)
             {
-                inputBase = new AnalogInputPlaceholder(additiveInput.Label);
+                inputBase = new AnalogInputPlaceholder(additiveInput.Name);
             }
-            else if (additiveInput.PlaceholderType == ExtensionHandle.AdditiveInput.InputType.Logical)
+            else if (additiveInput.Type == ExtensionHandle.AdditiveInput.InputType.Boolean)
             {
-                inputBase = new DigitalInputPlaceholder(additiveInput.Label);
+                inputBase = new DigitalInputPlaceholder(additiveInput.Name);
             }
 
 
@@ -138,15 +138,15 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             {
                 foreach (var inputPlaceholder in InputPlaceholders)
                 {
-                    inputPlaceholder.PrintMode = printModeValue;
+                    inputPlaceholder.IsPrintMode = printModeValue;
                 }
 
                 foreach (var outputPlaceholder in _outputPlaceholders)
                 {
-                    outputPlaceholder.PrintMode = printModeValue;
+                    outputPlaceholder.IsPrintMode = printModeValue;
                 }
 
-                AxndCa5Q3m.PrintMode = printModeValue;
+                AxndCa5Q3m.IsPrintMode = printModeValue;
 
                 base.SetPrintMode(printModeValue);
             }
@@ -157,19 +157,19 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
 
                 double maximumLeftAdditionalWidth = InputPlaceholders.Max(
-                                                     inputBase => inputBase.GetDesiredSize().Width)
+                                                     inputBase => inputBase.DesiredSize.Width)
                                                   *2d / 3d;
 
                 double rightAdditionalWidth = OutputPlaceholder.GetTotalBounds().Width * 1d / 3d;
 
-                var lastOutput = (BlockIoPlaceholder)((BaseBlockIoElement)OutputPlaceholder.NextConnection).PreviousConnection;
-                if (lastOutput != null && lastOutput.NextConnection != null)
+                var lastOutput = (BlockIoPlaceholder)((BaseBlockIoElement)OutputPlaceholder.IoElement).DiagramOutputPlaceholder;
+                if (lastOutput != null && lastOutput.IoElement != null)
                 {
                     rightAdditionalWidth = lastOutput.GetTotalBounds().Width;
                 }
 
-            double cx = GetDesiredSize().Width;
-                double cy = GetDesiredSize().Height;
+            double cx = DesiredSize.Width;
+                double cy = DesiredSize.Height;
 
                 return new Rect(X - maximumLeftAdditionalWidth, Y - AxndCa5Q3m.ActualHeight,
                                                      cx + maximumLeftAdditionalWidth + rightAdditionalWidth,
@@ -182,19 +182,19 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
 
                 double maximumLeftAdditionalWidth = InputPlaceholders.Max(
-                                                    inputPort => inputPort.GetDesiredSize().Width)
+                                                    inputPort => inputPort.DesiredSize.Width)
                                                     * 2d / 3d;
 
                 double rightAdditionalWidth = OutputPlaceholder.GetTotalBounds().Width * 1d / 3d;
 
-                var nextOutput = (BlockIoPlaceholder)((BaseBlockIoElement)OutputPlaceholder.NextConnection).PreviousConnection;
-                if (nextOutput != null && nextOutput.NextConnection != null)
+                var nextOutput = (BlockIoPlaceholder)((BaseBlockIoElement)OutputPlaceholder.IoElement).DiagramOutputPlaceholder;
+                if (nextOutput != null && nextOutput.IoElement != null)
                 {
                     rightAdditionalWidth = nextOutput.GetTotalBounds().Width;
                 }
 
-                double cx = GetDesiredSize().Width;
-                double cy = GetDesiredSize().Height;
+                double cx = DesiredSize.Width;
+                double cy = DesiredSize.Height;
 
                 return new Rect(X - maximumLeftAdditionalWidth, Y, cx + maximumLeftAdditionalWidth + rightAdditionalWidth, cy);
             }
@@ -212,15 +212,15 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 var ports = GetAdditionalOutputs().ToList();
 
                 // left most additional output port
-                var port2 = ports[0].NextConnection as BaseBlockIoElement;
+                var port2 = ports[0].IoElement as BaseBlockIoElement;
 
                 // right most additional output port
-                var port1 = ports[ports.Count - 1].NextConnection as BaseBlockIoElement;
+                var port1 = ports[ports.Count - 1].IoElement as BaseBlockIoElement;
 
                 if (port2 == null || port1 == null
-                    || port2.PreviousConnection == null || port1.PreviousConnection == null
-                    || port2.PreviousConnection.NextConnection == null
-                    || port1.PreviousConnection.NextConnection == null)
+                    || port2.DiagramOutputPlaceholder == null || port1.DiagramOutputPlaceholder == null
+                    || port2.DiagramOutputPlaceholder.IoElement == null
+                    || port1.DiagramOutputPlaceholder.IoElement == null)
                 {
                     Trace.TraceWarning("<unreadable>");
                     return new Rect();
@@ -228,23 +228,23 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
                 // total size
                 var x = X + port2.X;
-                var y = Y + port2.PreviousConnection.Y;
+                var y = Y + port2.DiagramOutputPlaceholder.Y;
 
-                var leftAdditionalOutputPortXOffset = port2.GetDesiredSize().Width * 2d / 3d;
+                var leftAdditionalOutputPortXOffset = port2.DesiredSize.Width * 2d / 3d;
 
-                var additionaloutportSizeX = port2.PreviousConnection.NextConnection.GetDesiredSize().Width;
+                var additionaloutportSizeX = port2.DiagramOutputPlaceholder.IoElement.DesiredSize.Width;
 
-                var height = port1.PreviousConnection.Y + port1.PreviousConnection.NextConnection.GetDesiredSize().Height;
+                var height = port1.DiagramOutputPlaceholder.Y + port1.DiagramOutputPlaceholder.IoElement.DesiredSize.Height;
 
                 var totalBounds = new Rect(x, y, leftAdditionalOutputPortXOffset + additionaloutportSizeX, height);
 
                 foreach (var port in ports)
                 {
-                    if (!(port.NextConnection is BooleanIoElement blockPortIoElement)) continue;
-                    if (blockPortIoElement.NegationElement == null) break;
+                    if (!(port.IoElement is BooleanIoElement blockPortIoElement)) continue;
+                    if (blockPortIoElement.ValueInverter == null) break;
 
-                    totalBounds.X -= blockPortIoElement.NegationElement.ActualWidth;
-                    totalBounds.Width += blockPortIoElement.NegationElement.ActualWidth;
+                    totalBounds.X -= blockPortIoElement.ValueInverter.ActualWidth;
+                    totalBounds.Width += blockPortIoElement.ValueInverter.ActualWidth;
                     break;
                 }
 
@@ -290,12 +290,12 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void AddAdditionalOutput(BlockIoPlaceholder blockOutputPlaceholder)
             {
-                blockOutputPlaceholder.SetValue(BlockIoPlaceholder.BlockIoPlaceholderTypeProperty, BlockIoPlaceholderType.Input);
+                blockOutputPlaceholder.Type = BlockIoPlaceholderType.Input;
 
-                var connectionHolderElement = ((BaseBlockIoElement)blockOutputPlaceholder.NextConnection).PreviousConnection;
+                var connectionHolderElement = ((BaseBlockIoElement)blockOutputPlaceholder.IoElement).DiagramOutputPlaceholder;
 
-                connectionHolderElement.SetValue(BlockElementProperty, this);
-                connectionHolderElement.SetValue(BlockIoPlaceholderProperty, blockOutputPlaceholder.NextConnection);
+                connectionHolderElement.ParentBlock = this;
+                connectionHolderElement.ParentIoElement = blockOutputPlaceholder.IoElement;
                 _outputPlaceholders.Add(blockOutputPlaceholder);
             }
         }

@@ -32,6 +32,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
         public NumericIoElement()
         {
             InitializeNumericValueViewer();
+            CreateDiagramOutputPlaceholder();
         }
 
         /// <summary>
@@ -123,7 +124,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
         /// Gets the border brush.
         /// </summary>
         /// <value>The border brush.</value>
-        public override Brush BorderBrush => IsSelected ? (Brush)FindResource("ProcessDataBlockElementSelectedArrow") : (Brush)FindResource("ProcessDataBlockElementArrow");
+        public override Brush BorderBrush => HeaderBrush ?? (IsSelected ? (Brush)FindResource("ProcessDataBlockElementSelectedArrow") : (Brush)FindResource("ProcessDataBlockElementArrow"));
 
         /// <summary>
         /// Render the block elt

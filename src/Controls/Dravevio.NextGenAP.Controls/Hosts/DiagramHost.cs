@@ -131,8 +131,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             List<BlockElement> list = GetBlockElements().ToList();
             if (list.Any((BlockElement elem) => elem.ConnectionModeType == ConnectionModeType.PopOut))
             {
-                double num2 = list.SelectMany((BlockElement elem) => elem.GetInputs()).Max((BlockIoPlaceholder line) => line.X + line.ParentBlock.X + line.ParentBlock.DesiredSize.Width);
-                double num3 = list.SelectMany((BlockElement elem) => elem.GetInputs()).Max((BlockIoPlaceholder line) => line.Y + line.ParentBlock.Y + line.ParentBlock.DesiredSize.Height);
+                double num2 = list.SelectMany((BlockElement elem) => elem.InputPlaceholders).Max((BlockIoPlaceholder line) => line.X + line.ParentBlock.X + line.ParentBlock.DesiredSize.Width);
+                double num3 = list.SelectMany((BlockElement elem) => elem.InputPlaceholders).Max((BlockIoPlaceholder line) => line.Y + line.ParentBlock.Y + line.ParentBlock.DesiredSize.Height);
                 num = Math.Max(num, num2);
                 val = Math.Max(val, num3);
             }
@@ -191,11 +191,11 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 RefreshConnectionsWithoutRecalculation(Connections);
             }
             UpdateElementInspector();
-            if (!(sender is DiagramHost) || ParentSequenceState == null || ParentSequenceState() == null)
+            if (!(sender is DiagramHost) || ParentSequenceState == null || ParentSequenceState == null)
             {
                 return;
             }
-            OnSequenceStateMouseUp(ParentSequenceState(), sender, e);
+            OnSequenceStateMouseUp(ParentSequenceState, sender, e);
         }
     }
 }

@@ -12,5 +12,10 @@ namespace Dravevio.NextGenAP.Controls.Messages.ElementDroppedMessages
         public ExistingIoElementDroppedMessage(FrameworkElement element, Point mousePosition) : base(element, mousePosition)
         {
         }
+
+        public ExistingIoElementDroppedMessage(FrameworkElement element, BaseIoElement originalElement, Point mousePosition) : this(element, mousePosition)
+        {
+            OriginalElement = originalElement;
+        }
     }
 }

@@ -10,5 +10,10 @@ namespace Dravevio.NextGenAP.Controls.Messages.ElementDroppedMessages
         public NewIoElementDroppedMessage(FrameworkElement element, Point mousePosition) : base(element, mousePosition)
         {
         }
+
+        public NewIoElementDroppedMessage(FrameworkElement element, BaseIoElement originalElement, Point mousePosition) : this(element, mousePosition)
+        {
+            OriginalElement = originalElement;
+        }
     }
 }

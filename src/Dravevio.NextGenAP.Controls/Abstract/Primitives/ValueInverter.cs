@@ -254,11 +254,11 @@ namespace Dravevio.NextGenAP.Controls.Abstract.Primitives
 
             if (SelectedItem.ValueType == ValueInverterType.Normal)
             {
-                SelectedItem.RenderNormal(drawingContext, pen, background);
+                SelectedItem.DrawAsStraightLine(drawingContext, pen, background);
             }
             else if (SelectedItem.ValueType == ValueInverterType.Inverted)
             {
-                SelectedItem.RenderInverted(drawingContext, pen, background);
+                SelectedItem.DrawAsCircle(drawingContext, pen, background);
             }
         }
 

@@ -24,7 +24,7 @@ public class BlockElementDragBehavior : BaseDragBehavior<BlockElement>
     [MethodImpl(MethodImplOptions.NoInlining)]
     protected override void PreviewAssociatedObjectOnDrag(MouseEventArgs mouseEventArgs)
     {
-        var blockElement = AssociatedObject;
+        var blockElement = AssociatedObject as BlockElement;
         var diagramHost = DiagramHostHelper.Resolve().GetHost();
 
         if (diagramHost is null)

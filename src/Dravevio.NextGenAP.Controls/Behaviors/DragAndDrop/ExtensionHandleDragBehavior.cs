@@ -87,7 +87,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
                 ExtensionHandleAdorner = new ExtensionHandleAdorner(host);
             }
 
-            ExtensionHandleAdorner.SetHandle(blockElement);
+            ExtensionHandleAdorner.SetElementForCopy(blockElement);
 
             // Add adorner to layer
             adornerLayer.Add(ExtensionHandleAdorner);
@@ -125,7 +125,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
                 return;
 
             // Update adorner
-            ExtensionHandleAdorner.UpdateDragPosition(mouseEventArgs.GetPosition(blockElement));
+            ExtensionHandleAdorner.SetStartDraggingPoint(mouseEventArgs.GetPosition(blockElement));
         }
     }
 }

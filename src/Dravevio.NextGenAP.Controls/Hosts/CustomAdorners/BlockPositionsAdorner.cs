@@ -135,7 +135,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
             {
                 this.draggedBlockCopy = (BlockElement)this.DraggedBlockElement.ShallowCopy();
                 List<PlaceholderDrawingData> drawingDataList;
-                this.placeholderFigure = this.draggedBlockCopy.ToGeometries(out drawingDataList);
+                this.placeholderFigure = this.draggedBlockCopy.CreateParentRect(out drawingDataList);
             }
             foreach (Point lastAvailableBlockPosition in DiagramHostHelper.Resolve().LastAvailableBlockPositions)
             {

@@ -133,7 +133,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
           }
           else
           {
-            blockIoPlaceholder.DrawDiagramOutputPlaceholder(ref pathFigure);
+            blockIoPlaceholder.DrawDiagramOutputElement(ref pathFigure);
           }
         }
 

@@ -42,7 +42,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOu
         {
             if (DisplayMode == IoDisplayMode.Value)
             {
-                return BooleanValueViewer;
+                return ValueCheckBox;
             }
 
             TextBlock textBlock = AddressViewBox.Child as TextBlock;
@@ -72,9 +72,9 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOu
             if (InternalChildren.Contains(ValueViewer))
             {
                 ToolTip = CreateBooleanToolTip();
-                if (BooleanValueViewer != null)
+                if (ValueCheckBox != null)
                 {
-                    BooleanValueViewer.BooleanValueCheckBox.ToolTip = ToolTip;
+                    ValueCheckBox.BooleanValueCheckBox.ToolTip = ToolTip;
                 }
             }
             else

@@ -35,6 +35,11 @@ namespace Dravevio.NextGenAP.Controls.Models
         }
 
         /// <summary>
+        /// Gets or sets the block the element inspector shows, or null
+        /// </summary>
+        public static BlockElement InspectedElement { get; set; }
+
+        /// <summary>
         /// Loads the Documentation in a Flowdocument from the sender
         /// </summary>
         /// <param name="sender">Sender instance</param>

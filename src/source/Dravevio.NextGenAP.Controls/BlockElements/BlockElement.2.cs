@@ -58,7 +58,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             if (_outputPlaceholders.Any())
             {
                 // Set the block type
-                KyBdLJrsly = (OutputPlaceholder is NumericOutputPlaceholder) ? BlockType.ClosedLoop : BlockType.SingleLoop;
+                _blockType = (OutputPlaceholder is NumericOutputPlaceholder) ? BlockType.ClosedLoop : BlockType.SingleLoop;
             }
             ToggleMonitoringState();
             InvalidateMeasure();
@@ -75,7 +75,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             {
                 return;
             }
-            if (ToWdeMr0JI == null)
+            if (lastIOUnderPointer == null)
             {
                 return;
             }
@@ -99,19 +99,19 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             var fontSize = 10d;
             // Get the text
             var text = Text;
-            u6tdm753g2 = new FormattedText(text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
+            cornerText = new FormattedText(text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
                 new Typeface("Arial Bold"), fontSize, Brushes.Black, VisualTreeHelper.GetDpi(this).PixelsPerDip)
             {
                 TextAlignment = TextAlignment.Center,
                 Trimming = TextTrimming.None,
                 MaxTextWidth = DefaultSize.Width - 2
             };
-            if (u6tdm753g2.Width + 4 + 2 > 66)
+            if (cornerText.Width + 4 + 2 > 66)
             {
-                fontSize = fontSize * 60 / u6tdm753g2.Width;
-                u6tdm753g2.SetFontSize(fontSize);
+                fontSize = fontSize * 60 / cornerText.Width;
+                cornerText.SetFontSize(fontSize);
             }
-            u6tdm753g2.SetFontWeight(FontWeights.Bold);
+            cornerText.SetFontWeight(FontWeights.Bold);
         }
 
         /// <summary>
@@ -150,19 +150,19 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             Focusable = true;
             InputPlaceholders = new ObservableCollection<BlockIoPlaceholder>();
             SetOutputPlaceholders(new ObservableCollection<BlockIoPlaceholder>());
-            POrdyElXXo = new Dictionary<BlockIoPlaceholder, BaseIoElement>();
-            ToWdeMr0JI = new List<BaseIoElement>();
+            previousIoElementsPlaceholder = new Dictionary<BlockIoPlaceholder, BaseIoElement>();
+            lastIOUnderPointer = new List<BaseIoElement>();
             ExtensionHandle = new ExtensionHandle();
             AxndCa5Q3m = new SelectionHandle();
             AxndCa5Q3m.SetBinding(SelectionHandle.SelectHandleProperty, new Binding("IsSelected") { Source = this });
-            AxndCa5Q3m.SetBinding(IsSelectedProperty, new Binding("Status") { Source = this });
+            AxndCa5Q3m.SetBinding(IsSelectedProperty, new Binding("IsSelected") { Source = this });
             Tag = "BlockElement";
-            xxfdfoUFqS = OnDiagramOutputSet;
-            bv5dxR63J6 = OnDiagramOutputCleared;
-            wTZdQFZBBe = OnConnectionsChanged;
-            AddHandler(BlockIoPlaceholder.DiagramOutputSetEvent, xxfdfoUFqS);
-            AddHandler(BlockIoPlaceholder.DiagramOutputClearedEvent, bv5dxR63J6);
-            AddHandler(ConnectionsChangedEvent, wTZdQFZBBe);
+            _valueChanged = OutputPlaceholder_ValueChanged;
+            _notUsed = OutputPlaceholder_NotUsed;
+            _isAnyOutputElementPlugged = OnConnectionsChanged;
+            AddHandler(BlockIoPlaceholder.DiagramOutputSetEvent, _valueChanged);
+            AddHandler(BlockIoPlaceholder.DiagramOutputClearedEvent, _notUsed);
+            AddHandler(ConnectionsChangedEvent, _isAnyOutputElementPlugged);
         }
 
         /// <summary>
@@ -170,9 +170,9 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         /// </summary>
         protected override void OnUnloaded()
         {
-            RemoveHandler(BlockIoPlaceholder.DiagramOutputSetEvent, xxfdfoUFqS);
-            RemoveHandler(BlockIoPlaceholder.DiagramOutputClearedEvent, bv5dxR63J6);
-            RemoveHandler(ConnectionsChangedEvent, wTZdQFZBBe);
+            RemoveHandler(BlockIoPlaceholder.DiagramOutputSetEvent, _valueChanged);
+            RemoveHandler(BlockIoPlaceholder.DiagramOutputClearedEvent, _notUsed);
+            RemoveHandler(ConnectionsChangedEvent, _isAnyOutputElementPlugged);
             UnloadSignals();
         }
 
@@ -181,7 +181,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         /// </summary>
         public void AddDiagramOutputClearedEventHandler()
         {
-            AddHandler(BlockIoPlaceholder.DiagramOutputClearedEvent, bv5dxR63J6);
+            AddHandler(BlockIoPlaceholder.DiagramOutputClearedEvent, _notUsed);
         }
 
         /// <summary>
@@ -189,7 +189,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         /// </summary>
         public void RemoveDiagramOutputClearedEventHandler()
         {
-            RemoveHandler(BlockIoPlaceholder.DiagramOutputClearedEvent, bv5dxR63J6);
+            RemoveHandler(BlockIoPlaceholder.DiagramOutputClearedEvent, _notUsed);
         }
 
         /// <summary>
@@ -198,18 +198,18 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         protected override void OnLoaded()
         {
             RemoveHandler(BlockIoPlaceholder.DiagramOutputSetEvent,
-                new EventHandler<ValueChangedEventArgs<BaseDiagramOutputElement>>(OnDiagramOutputSet));
+                new EventHandler<ValueChangedEventArgs<BaseDiagramOutputElement>>(OutputPlaceholder_ValueChanged));
             RemoveHandler(BlockIoPlaceholder.DiagramOutputClearedEvent,
-                new EventHandler<ValueChangedEventArgs<BaseDiagramOutputElement>>(OnDiagramOutputCleared));
+                new EventHandler<ValueChangedEventArgs<BaseDiagramOutputElement>>(OutputPlaceholder_NotUsed));
             RemoveHandler(ConnectionsChangedEvent, new RoutedEventHandler(OnConnectionsChanged));
             AddHandler(BlockIoPlaceholder.DiagramOutputSetEvent,
-                new EventHandler<ValueChangedEventArgs<BaseDiagramOutputElement>>(OnDiagramOutputSet));
+                new EventHandler<ValueChangedEventArgs<BaseDiagramOutputElement>>(OutputPlaceholder_ValueChanged));
             AddHandler(BlockIoPlaceholder.DiagramOutputClearedEvent,
-                new EventHandler<ValueChangedEventArgs<BaseDiagramOutputElement>>(OnDiagramOutputCleared));
+                new EventHandler<ValueChangedEventArgs<BaseDiagramOutputElement>>(OutputPlaceholder_NotUsed));
             AddHandler(ConnectionsChangedEvent, new RoutedEventHandler(OnConnectionsChanged));
             InvalidateMeasure();
             InvalidateVisual();
-            SetIoModules();
+            SetPlaceholdersIoElements();
         }
 
         /// <summary>

@@ -88,9 +88,9 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             }
         }
 
-        public List<BlockIoPlaceholder> VisibleInputPlaceholders => this.InputPlaceholders.Where(x => x.IsVisible).ToList();
+        public List<BlockIoPlaceholder> VisibleInputPlaceholders => this.InputPlaceholders.Where(x => x.Visibility == Visibility.Visible).ToList();
 
-        public List<BlockIoPlaceholder> HiddenInputPlaceholders => this.InputPlaceholders.Where(x => !x.IsVisible).ToList();
+        public List<BlockIoPlaceholder> HiddenInputPlaceholders => this.InputPlaceholders.Where(x => x.Visibility != Visibility.Visible).ToList();
 
         /// <summary>
         /// Bool whether additional outputs are available -> output handle visibility
@@ -141,11 +141,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
         #region Visible Count DependencyProperty
 
-        public static DependencyProperty MinVisibleInputCountProperty = DependencyProperty.Register(
-            "MinVisibleInputCount",
-            typeof(int),
-            typeof(BlockElement),
-            new PropertyMetadata(default(int), new PropertyChangedCallback(OnMinVisibleInputCountChanged)));
+        public static DependencyProperty MinVisibleInputCountProperty;
 
         public int MinVisibleInputCount
         {
@@ -169,11 +165,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             }
         }
 
-        public static DependencyProperty MaxVisibleInputCountProperty = DependencyProperty.Register(
-            "MaxVisibleInputCount",
-            typeof(int),
-            typeof(BlockElement),
-            new PropertyMetadata(default(int), new PropertyChangedCallback(OnMaxVisibleInputCountChanged)));
+        public static DependencyProperty MaxVisibleInputCountProperty;
 
         public int MaxVisibleInputCount
         {
@@ -216,8 +208,8 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             Brushes.Black,
             VisualTreeHelper.GetDpi(new System.Windows.Controls.TextBlock()).PixelsPerDip);
 
-        public static DependencyProperty ExecutionIdProperty = DependencyProperty.Register(nameof(ExecutionId), typeof(uint), typeof(BlockElement), new UIPropertyMetadata(default(uint), OnExecutionIdChanged));
-        public static DependencyProperty IsExtendableProperty = DependencyProperty.Register(nameof(IsExtendable), typeof(bool), typeof(BlockElement), new UIPropertyMetadata(default(bool), OnIsExtendableChanged));
+        public static DependencyProperty ExecutionIdProperty;
+        public static DependencyProperty IsExtendableProperty;
         private double RotationAngle = 0;
 
         private BlockElementState _elementState;
@@ -406,7 +398,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 return;
             }
 
-            ((BaseBlockIoElement)this.OutputPlaceholder.IoElement).Placeholder.IoElement = null;
+            ((BaseBlockIoElement)this.OutputPlaceholder.IoElement).Placeholder.SetIoElement(null);
             this.AddAdditionalOutput(outputIoElement.DataContext as BaseDiagramOutputElement);
         }
 

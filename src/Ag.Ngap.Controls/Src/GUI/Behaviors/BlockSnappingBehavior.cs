@@ -108,7 +108,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
 
             var host = this.AssociatedObject.GetParent<DiagramHost>();
             if (host is null) return;
-            element.DeleteElement(deletedByUser: true, out var isDeleted, true);
+            element.DeleteElement(true, out var isDeleted, true);
             ElementInspector.InspectedElement = null;
             host.InvalidateMeasure();
             if (!isDeleted) return;

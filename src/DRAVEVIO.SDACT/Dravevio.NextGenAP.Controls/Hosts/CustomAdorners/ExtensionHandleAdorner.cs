@@ -186,7 +186,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
                 currentDraggingPoint = new Point(currentDraggingPoint.X, maxHeightElement);
             }
 
-            var highlightGeometry = new PathGeometry(new List<PathFigure> { this.elementCopy.GetHightLightPath(currentDraggingPoint.Y, out var placeholderData) });
+            var highlightGeometry = new PathGeometry(new List<PathFigure> { this.elementCopy.GetLeftArrowPathFigure(currentDraggingPoint.Y, out var placeholderData) });
 
             drawingContext.PushTransform(new TranslateTransform(elementForCopy.X, elementForCopy.Y));
 

@@ -69,6 +69,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
             BooleanValueEditor.DataContext = this;
             ToolTipService.SetShowOnDisabled(this, true);
             BooleanValueEditor.SetBinding(ToggleButton.IsCheckedProperty, btnBinding);
+            CreateDiagramOutputPlaceholder();
         }
 
         public BooleanIoElement(string name, string shortName, IEnumerable<Type> allowedIoGroups) : this(name, shortName) => AllowedIoGroups.AddRange(allowedIoGroups);
@@ -85,7 +86,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
                 InternalChildren.Add(ValueInverter);
 
                 ValueInverter.Measure(constraint);
-                elementSize.Width += ValueInverter.InverterSize.Width + 3;
+                elementSize.Width += ValueInverter.InverterItemSize.Width + 3;
             }
 
             ToolTip = null;

@@ -89,6 +89,14 @@ namespace Dravevio.NextGenAP.Controls.Abstract
             InputElement = inputElement;
         }
 
+        /// <summary>
+        /// Draws the connection again with the crossing points and arrow positions its factory has collected.
+        /// </summary>
+        public void CalculateCrossingPointsAndArrowPositions()
+        {
+            InvalidateVisual();
+        }
+
         public virtual Geometry GetEndingArrowGeometry(Point prevPoint, Point lastPoint)
         {
             return null;

@@ -25,6 +25,13 @@ namespace Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders
             ioElement.StaticValueHelpText = Logic.BlockComponent.Common.Information.NumericInputHelpText;
             ioElement.IsStaticValueRequired = true;
         }
+
+        // Initializes a new instance of the AnalogInputPlaceholder class whose input is labelled with the given text.
+        public AnalogInputPlaceholder(string label) : this()
+        {
+            IoElement.IoLabel.Content = label;
+            IoElement.StaticValueLabel.Content = label;
+        }
     }
 
     // The placeholder for time input elements on the block diagram.
@@ -39,7 +46,6 @@ namespace Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders
             ioElement.StaticValueLabel.Content = Logic.BlockComponent.Common.Information.TimeInputLabel;
             ioElement.StaticValueHelpText = Logic.BlockComponent.Common.Information.TimeInputHelpText;
             ioElement.IsStaticValueRequired = true;
-            ioElement.BorderBrush = BaseIoElement.GetResource("AnalogPortColourBrush");
             ioElement.HeaderBrush = BaseIoElement.GetResource("AnalogPortColourBrush");
         }
     }
@@ -82,7 +88,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders
             base(new NumericIoElement(), BlockIoPlaceholderType.Output)
         {
             IoElement.DiagramOutputPlaceholder.RemoveParameter(IoElement);
-            IoElement.DiagramOutputPlaceholder = this;
+            IoElement.DiagramOutputPlaceholder.ParentIoElement = IoElement;
             ParentIoElement = IoElement;
         }
     }

@@ -48,6 +48,13 @@ namespace Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders
             ioElement.StaticValueHelpText = Logic.BlockComponent.Common.Information.DigitalInputHelpText;
             ioElement.IsStaticValueRequired = true;
         }
+
+        // Initializes a new instance of the DigitalInputPlaceholder class whose input is labelled with the given text.
+        public DigitalInputPlaceholder(string label) : this()
+        {
+            IoElement.IoLabel.Content = label;
+            IoElement.StaticValueLabel.Content = label;
+        }
     }
 
     // The placeholder for boolean output elements on the block diagram.
@@ -58,7 +65,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders
             : base(new BooleanIoElement(), BlockIoPlaceholderType.Output)
         {
             IoElement.DiagramOutputPlaceholder.RemoveParameter(IoElement);
-            IoElement.DiagramOutputPlaceholder = this;
+            IoElement.DiagramOutputPlaceholder.ParentIoElement = IoElement;
             ParentIoElement = IoElement;
         }
     }

@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -138,6 +139,12 @@ public abstract class BlockIoPlaceholder: BaseElement
         this.OnIoElementSet(value);
       }
     }
+
+    /// <summary>
+    /// Gets or sets a size the placeholder takes instead of the size of its io element; the block then draws no
+    /// arrow for it.
+    /// </summary>
+    public Size? CustomSize { get; set; }
 
     /// <summary>
     /// Gets the color of the IoElements fill brush.
@@ -515,6 +522,26 @@ public abstract class BlockIoPlaceholder: BaseElement
       }
 
       base.SetPrintMode(printModeValue);
+    }
+
+    /// <summary>
+    /// Gets the connection of this placeholder the user has selected on <paramref name="host"/>, or null.
+    /// </summary>
+    /// <param name="host">The diagram host of the placeholder.</param>
+    public BaseConnectionElement? TrySelectConnection(DiagramHost host)
+    {
+      return host.GetConnections(this).FirstOrDefault(connection => connection.IsSelected);
+    }
+
+    /// <summary>
+    /// Removes the parameter of <paramref name="element"/>: the io a diagram output is attached to writes no parameter.
+    /// </summary>
+    /// <param name="element">The io element.</param>
+    public void RemoveParameter(BaseIoElement element)
+    {
+      element.FormattedParameterAddress = string.Empty;
+      element.ParameterAddress = 0;
+      element.ParameterAddressType = 0;
     }
 
     /// <summary>

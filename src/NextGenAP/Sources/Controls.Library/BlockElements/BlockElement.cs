@@ -21,35 +21,35 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 nameof (MinVisibleInputCount),
                 typeof (int),
                 typeof (BlockElement),
-                new PropertyMetadata(1, S2PdTcZ5fo));
+                new PropertyMetadata(1, OnMinVisibleInputCountChanged));
             MaxVisibleInputCountProperty = DependencyProperty.Register(
                 nameof (MaxVisibleInputCount),
                 typeof (int),
                 typeof (BlockElement),
-                new PropertyMetadata(8, OHQda8an69));
+                new PropertyMetadata(8, OnMaxVisibleInputCountChanged));
             ExecutionIdProperty = DependencyProperty.Register(nameof (ExecutionId),
                                                               typeof (uint), typeof (BlockElement));
 
             IsExtendableProperty = DependencyProperty.Register(nameof (IsExtendable),
                                                                typeof (bool),
                                                                typeof (BlockElement),
-                                                               new PropertyMetadata(false, lZkdtZQvVP));
+                                                               new PropertyMetadata(false, OnIsExtendableChanged));
         }
 
         bool ISelectable.IsSelected
         {
             get =>
-                this.IsSelected();
+                this.IsSelected;
             set =>
-                this.SelectionChanged(value);
+                this.IsSelected = value;
         }
 
         int IOrdered.Order
         {
             get =>
-                this.GetOrder();
+                this.Order;
             set =>
-                this.SetOrder(value);
+                this.Order = value;
         }
 
         /// <summary>
@@ -105,49 +105,46 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
         internal void RepositionBlockInputPlaceholders()
         {
-            for (int blockInputPlaceholderIndex = 0; blockInputPlaceholderIndex < this.POrdyElXXo.Count; ++blockInputPlaceholderIndex)
+            for (int blockInputPlaceholderIndex = 0; blockInputPlaceholderIndex < this.previousIoElementsPlaceholder.Count; ++blockInputPlaceholderIndex)
             {
                 BaseIoElement linkedIoElement =
-                    this.POrdyElXXo[this.VisibleInputPlaceholders[blockInputPlaceholderIndex]];
+                    this.previousIoElementsPlaceholder[this.VisibleInputPlaceholders[blockInputPlaceholderIndex]];
 
                 double horizontalFixEndPosition =
-                    -2d * S3RMFuH708KLoUuLDsE(this.VisibleInputPlaceholders[blockInputPlaceholderIndex]).Width / 3d;
+                    -2d * this.VisibleInputPlaceholders[blockInputPlaceholderIndex].DesiredSize.Width / 3d;
                 double verticalFixEndPosition    = this.FwrdEtkLHf + 2d + 45d * blockInputPlaceholderIndex;
                 double verticalOffset = verticalFixEndPosition % 15d;
 
                 verticalFixEndPosition += verticalOffset + 2d;
 
-                HVa9N3H6h9SlmtuPQSm(this.VisibleInputPlaceholders[blockInputPlaceholderIndex],
-                                    horizontalFixEndPosition);
-                h1YUfRH8PuUt7p9TpOF(this.VisibleInputPlaceholders[blockInputPlaceholderIndex],
-                                    verticalFixEndPosition);
+                this.VisibleInputPlaceholders[blockInputPlaceholderIndex].X = horizontalFixEndPosition;
+                this.VisibleInputPlaceholders[blockInputPlaceholderIndex].Y = verticalFixEndPosition;
 
                 if (linkedIoElement == null)
                 {
                     continue;
                 }
 
-                aomcG4HkyNdA3nNAEsU(linkedIoElement,
-                                    new Rect(horizontalFixEndPosition,
+                linkedIoElement.Arrange(new Rect(horizontalFixEndPosition,
                                              verticalFixEndPosition,
-                                             JmAn3gHdUOiyPVq2LGY(linkedIoElement).Width,
-                                             JmAn3gHdUOiyPVq2LGY(linkedIoElement).Height));
+                                             linkedIoElement.DesiredSize.Width,
+                                             linkedIoElement.DesiredSize.Height));
             }
 
             for (int linkedScriptBlockInputOrOutputIndex = 0;
-                 linkedScriptBlockInputOrOutputIndex < this.ToWdeMr0JI.Count;
+                 linkedScriptBlockInputOrOutputIndex < this.lastIOUnderPointer.Count;
                  linkedScriptBlockInputOrOutputIndex++)
             {
                 BaseBlockIoElement scriptBlockInput =
-                    (BaseBlockIoElement) this.ToWdeMr0JI[linkedScriptBlockInputOrOutputIndex];
+                    (BaseBlockIoElement) this.lastIOUnderPointer[linkedScriptBlockInputOrOutputIndex];
 
                 if (linkedScriptBlockInputOrOutputIndex == 0)
                 {
-                    this.aHFdXIPWJI(scriptBlockInput);
+                    this.ArrangeBlockIoElementLeft(scriptBlockInput);
                 }
                 else
                 {
-                    this.vlxdrQn5iw(scriptBlockInput, linkedScriptBlockInputOrOutputIndex);
+                    this.ArrangeBlockIoElementRight(scriptBlockInput, linkedScriptBlockInputOrOutputIndex);
                 }
             }
         }
@@ -268,7 +265,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
             if(existingStOutput != null)
             {
-                vxEaqpTwggMsQ6ttJ84(QhgW7gnjjNFxy2xZOgb(existingStOutput), newStOutput);
+                existingStOutput.DiagramOutputPlaceholder.SetIoElement(newStOutput);
             }
         }
 
@@ -343,15 +340,15 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         }
 
         private bool IsConnectionOutputIsNotBlockOutput(BaseConnectionElement connectionElement) =>
-            !connectionElement.OutputPlaceholder.Equals(this.OutputPlaceholder);
+            !connectionElement.OutputElement.Equals(this.OutputPlaceholder);
 
         private bool IsConnectionInputIsNotBlockOutput(BaseConnectionElement connectionElement) =>
-            !connectionElement.InputPlaceholder.Equals(this.OutputPlaceholder);
+            !connectionElement.InputElement.Equals(this.OutputPlaceholder);
 
         private void UnsubscribeFromPropertyChanged(BlockIoPlaceholder placeholder) =>
-            l3GjXkTE98SThNYNhcM(placeholder, this);
+            placeholder.ParentBlock = null;
 
         private void NotifyPropertyChangedSubscriptions(BlockIoPlaceholder placeholder) =>
-            l3GjXkTE98SThNYNhcM(placeholder, this);
+            placeholder.ParentBlock = this;
     }
 }

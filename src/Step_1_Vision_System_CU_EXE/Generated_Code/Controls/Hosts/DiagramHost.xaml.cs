@@ -10,7 +10,6 @@ using Dravevio.NextGenAP.Controls.BlockElements;
 using Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs;
 using Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOutputs;
 using Dravevio.NextGenAP.Controls.SequenceElements;
-using Dravevio.NextGenAP.Core;
 using Dravevio.NextGenAP.Core.BaseClasses;
 using Dravevio.NextGenAP.Core.BaseClasses.Dummy;
 using Dravevio.NextGenAP.Core.Messages.UserInterface;
@@ -22,9 +21,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
   /// </summary>
   public partial class DiagramHost : BaseConnectionHost
   {
-    public static DependencyProperty IsPrintModeProperty = DependencyProperty.Register("IsPrintMode", typeof(bool),
-      typeof(DiagramHost),
-      new PropertyMetadata(false));
+    public static DependencyProperty IsPrintModeProperty;
 
     private SequenceStateElement _dragStateElement;
     private double _dragStateLeftOffset;
@@ -51,7 +48,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     [MethodImpl(MethodImplOptions.NoInlining)]
     public BlockElement GetBlockElement(Guid id)
     {
-      return GetBlockElements().FirstOrDefault(blockElement => blockElement.Info.Guid == id);
+      return GetBlockElements().FirstOrDefault(blockElement => blockElement.Id == id);
     }
 
     /// <summary>
@@ -88,7 +85,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<Rect> GetBlockAreas()
     {
-      return GetBlockElements().Select(block => block.GetArea()).ToList();
+      return GetBlockElements().Select(block => block.Bounds).ToList();
     }
 
     /// <summary>
@@ -99,7 +96,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<Rect> GetBlockAreasWithMargins(Thickness margin)
     {
-      return GetBlockElements().Select(block => block.GetArea()).ToList().Select(blockArea =>
+      return GetBlockElements().Select(block => block.Bounds).ToList().Select(blockArea =>
         new Rect(blockArea.X - margin.Left, blockArea.Y - margin.Top, blockArea.Width + margin.Left + margin.Right,
           blockArea.Height + margin.Top + margin.Bottom)).ToList();
     }
@@ -115,7 +112,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
       return GetBlockElements().Where(block => block is DiagramOutputListElement).Select(block =>
       {
         var diagramOutputList = (DiagramOutputListElement)block;
-        var blockArea = block.GetArea();
+        var blockArea = block.Bounds;
         var diagramOutputsHeight = diagramOutputList.DiagramOutputsMinHeight;
         if (diagramOutputList.ActualHeight >= diagramOutputsHeight)
           diagramOutputsHeight = diagramOutputList.ActualHeight;
@@ -154,14 +151,14 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     {
       if (block is DiagramOutputListElement)
       {
-        var blockArea = block.GetArea();
+        var blockArea = block.Bounds;
         var area = ((DiagramOutputListElement)block).GetDiagramOutputsArea();
         var height = area.Y - blockArea.Y + area.Height;
         if (blockArea.Height > height) height = blockArea.Height;
         return new Rect(blockArea.X, blockArea.Y, area.X - blockArea.X + area.Width, height);
       }
 
-      var blockArea2 = block.GetArea();
+      var blockArea2 = block.Bounds;
       return new Rect(blockArea2.X, blockArea2.Y, blockArea2.Width + 120, blockArea2.Height);
     }
 
@@ -183,7 +180,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<Rect> GetStandAloneIoElementAreas()
     {
-      return Items.OfType<BaseBlockIoElement>().Select(element => element.IoArea).ToList();
+      return Items.OfType<BaseBlockIoElement>().Select(element => element.Bounds).ToList();
     }
 
     /// <summary>
@@ -195,7 +192,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     public IEnumerable<Rect> GetStandAloneIoElementTotalAreas()
     {
       var standAloneIoElementAreas =
-        Items.OfType<BaseBlockIoElement>().Select(element => element.TotalArea).ToList();
+        Items.OfType<BaseBlockIoElement>().Select(element => element.GetTotalBounds()).ToList();
       var areas = new List<Rect>();
       foreach (var area in standAloneIoElementAreas)
         areas.Add(new Rect(area.X, area.Y, area.Width, area.Height));
@@ -211,7 +208,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<Rect> GetStandAloneIoElementAreasWithMargins(Thickness margin)
     {
-      return Items.OfType<BaseBlockIoElement>().Select(element => element.IoArea).ToList().Select(blockArea =>
+      return Items.OfType<BaseBlockIoElement>().Select(element => element.Bounds).ToList().Select(blockArea =>
         new Rect(blockArea.X - margin.Left, blockArea.Y - margin.Top, blockArea.Width + margin.Left + margin.Right,
           blockArea.Height + margin.Top + margin.Bottom)).ToList();
     }
@@ -229,7 +226,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
       {
         var hostPoint = new Point(screenMousePoint.X + searchAreaMargin,
           screenMousePoint.Y + searchAreaMargin);
-        var blockArea = blockElement.GetArea();
+        var blockArea = blockElement.Bounds;
         return blockArea.Contains(hostPoint);
       });
     }
@@ -245,13 +242,13 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     {
       var blockElement = GetBlockElement(screenMousePoint, searchAreaMargin);
       if (blockElement != null)
-        return (BaseBlockIoElement)blockElement.GetOutput();
+        return (BaseBlockIoElement)blockElement.OutputPlaceholder.IoElement;
 
       return GetStandAloneIoElements().FirstOrDefault(standAloneIoElement =>
       {
         var point = new Point(screenMousePoint.X + searchAreaMargin,
           screenMousePoint.Y + searchAreaMargin);
-        return standAloneIoElement.IoArea.Contains(point);
+        return standAloneIoElement.Bounds.Contains(point);
       });
     }
 
@@ -262,7 +259,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<BlockIoPlaceholder> GetInputPlaceholders()
     {
-      return GetBlockElements().SelectMany(blockElement => blockElement.GetInputPlaceholders());
+      return GetBlockElements().SelectMany(blockElement => blockElement.InputPlaceholders);
     }
 
     /// <summary>
@@ -272,7 +269,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<BlockIoPlaceholder> GetAvailableInputPlaceholders()
     {
-      return GetBlockElements().SelectMany(blockElement => blockElement.GetAvailableInputPlaceholders());
+      return GetBlockElements().SelectMany(blockElement => blockElement.VisibleInputPlaceholders);
     }
 
     /// <summary>
@@ -284,13 +281,13 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     public BlockIoPlaceholder GetInputPlaceholder(Point point)
     {
       foreach (var inputPlaceholder in GetBlockElements().SelectMany(blockElement =>
-        blockElement.GetInputPlaceholders()))
+        blockElement.InputPlaceholders))
       {
         Point hostPoint;
-        if (inputPlaceholder.BlockFixed)
+        if (inputPlaceholder.ParentBlock != null)
         {
-          hostPoint = ConvertBlockPointToHostPoint(inputPlaceholder.BlockElement,
-            new Point(inputPlaceholder.Left, inputPlaceholder.Top));
+          hostPoint = ConvertBlockPointToHostPoint(inputPlaceholder.ParentBlock,
+            new Point(inputPlaceholder.X, inputPlaceholder.Y));
         }
         else
         {
@@ -316,8 +313,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts
       {
         if (ioElement is DummyBlockIoElement) return false;
 
-        return ioElement.Info.TypeInfo.Io.Direction == BlockIoDirections.Output;
-      }).Select(ioElement => (BaseIoElement)ioElement);
+        return ioElement.DiagramOutputPlaceholder?.IoElement != null;
+      }).Select(ioElement => ioElement.DiagramOutputPlaceholder.IoElement);
     }
 
     /// <summary>
@@ -327,12 +324,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<StateTransitionDiagramOutput> GetAllStateTransitionOutputElements()
     {
-      return GetBlockOutputsAndStandAloneIoElements().Where(ioElement =>
-      {
-        if (ioElement is DummyBlockIoElement) return false;
-
-        return ioElement.Info.Guid == new Guid("c7becd24-7f07-4dd4-8706-73a17b8291b0");
-      }).Select(ioElement => (StateTransitionDiagramOutput)ioElement);
+      return GetAllDiagramOutputElements().OfType<StateTransitionDiagramOutput>();
     }
 
     /// <summary>
@@ -346,20 +338,20 @@ namespace Dravevio.NextGenAP.Controls.Hosts
       foreach (var outputPlaceholder in GetBlockOutputPlaceholders().ToList())
       {
         var hostPoint = ConvertBlockPointToHostPoint(
-          (BlockElement)(outputPlaceholder.BaseBlockIoElement as BaseBlockIoElement).Block,
-          new Point(outputPlaceholder.Left, outputPlaceholder.Top));
+          outputPlaceholder.ParentBlock,
+          new Point(outputPlaceholder.X, outputPlaceholder.Y));
 
         var outputPlaceholderArea = new Rect(hostPoint.X, hostPoint.Y, outputPlaceholder.ActualWidth,
           outputPlaceholder.ActualHeight);
         if (outputPlaceholderArea.Contains(point)) return outputPlaceholder;
       }
 
-      foreach (var standAloneOutputPlaceholder in GetStandAloneIoElements().Select(element =>
-        new BlockIoPlaceholder { Template = element.DiagramOutputListTemplate, Left = element.Left, Top = element.Top })
+      foreach (var standAloneOutputPlaceholder in GetStandAloneIoElements().Where(element => element.DiagramOutputPlaceholder != null)
+        .Select(element => element.DiagramOutputPlaceholder)
         .ToList())
       {
-        var standAloneOutputPlaceholderArea = new Rect(standAloneOutputPlaceholder.Left,
-          standAloneOutputPlaceholder.Top, standAloneOutputPlaceholder.ActualWidth,
+        var standAloneOutputPlaceholderArea = new Rect(standAloneOutputPlaceholder.X,
+          standAloneOutputPlaceholder.Y, standAloneOutputPlaceholder.ActualWidth,
           standAloneOutputPlaceholder.ActualHeight);
         if (standAloneOutputPlaceholderArea.Contains(point)) return standAloneOutputPlaceholder;
       }
@@ -374,7 +366,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<BlockIoPlaceholder> GetBlockOutputPlaceholders()
     {
-      return GetBlockElements().Select(blockElement => blockElement.GetOutputPlaceholder());
+      return GetBlockElements().Select(blockElement => blockElement.OutputPlaceholder);
     }
   }
 }

@@ -66,6 +66,30 @@ namespace Dravevio.NextGenAP.Controls.Abstract
         /// </summary>
         public List<Type> AllowedIoGroups { get; protected set; }
 
+
+        /// <summary>
+        ///     The label that names the io where its value is edited
+        /// </summary>
+        public Label IoLabel { get; } = new Label();
+
+
+        /// <summary>
+        ///     The label of the constant value the io takes when nothing is connected to it
+        /// </summary>
+        public Label StaticValueLabel { get; } = new Label();
+
+
+        /// <summary>
+        ///     The help text of the constant value of the io
+        /// </summary>
+        public string StaticValueHelpText { get; set; }
+
+
+        /// <summary>
+        ///     Whether the io needs a constant value when nothing is connected to it
+        /// </summary>
+        public bool IsStaticValueRequired { get; set; }
+
         #endregion
 
         #region Constructors

@@ -23,23 +23,23 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             {
                 foreach (var ioChildren in blockElement.InputPlaceholders.Where(x => x?.IoElement != null).Select(x => x.IoElement))
                 {
-                    ioChildren.IsOpen = false;
+                    ioChildren.IsEditMode = false;
                 }
 
-                var leadInElement = blockElement.BlockLeadIn.IoElement as BaseBlockIoElement;
-                if (leadInElement != null && leadInElement.LabelControl.IoElement != null)
+                var leadInElement = blockElement.OutputPlaceholder.IoElement as BaseBlockIoElement;
+                if (leadInElement != null && leadInElement.DiagramOutputPlaceholder.IoElement != null)
                 {
-                    leadInElement.LabelControl.IoElement.IsOpen = false;
+                    leadInElement.DiagramOutputPlaceholder.IoElement.IsEditMode = false;
                 }
 
                 foreach (var ioChildren in blockElement.GetAdditionalOutputs().Where(x => x?.IoElement != null).Select(x => (BaseBlockIoElement)x.IoElement))
                 {
-                    ioChildren.LabelControl.IoElement.IsOpen = false;
+                    ioChildren.DiagramOutputPlaceholder.IoElement.IsEditMode = false;
                 }
             }
             foreach (var standAloneIoElement in this.GetStandAloneIoElements())
             {
-                standAloneIoElement.IsOpen = false;
+                standAloneIoElement.IsEditMode = false;
             }
         }
 
@@ -75,7 +75,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         {
             this.SelectedElement = null;
 
-            foreach (var connectionElement in this.Children.OfType<BaseConnectionElement>())
+            foreach (var connectionElement in this.Connections)
             {
                 connectionElement.IsSelected = false;
             }
@@ -99,11 +99,11 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
             connection.IsSelected = true;
 
-            var sourcePlaceholder = connection.Source as BlockIoPlaceholder;
+            var sourcePlaceholder = connection.OutputElement as BlockIoPlaceholder;
             if (sourcePlaceholder != null)
                 sourcePlaceholder.IoElement.IsSelected = true;
 
-            var targetPlaceholder = connection.Target as BlockIoPlaceholder;
+            var targetPlaceholder = connection.InputElement as BlockIoPlaceholder;
             if (targetPlaceholder != null)
                 targetPlaceholder.IoElement.IsSelected = true;
         }
@@ -119,7 +119,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
             bIioElement.IsSelected = true;
 
-            var connections = GetConnections(bIioElement.Connection).ToList();
+            var connections = GetConnections(bIioElement.Placeholder).ToList();
             if (!connections.Any())
             {
                 return;
@@ -127,8 +127,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
             foreach (var con in connections)
             {
-                con.Source.IsSelected = true;
-                con.Target.IsSelected = true;
+                con.OutputElement.IsSelected = true;
+                con.InputElement.IsSelected = true;
                 con.IsSelected = true;
             }
         }
@@ -148,24 +148,24 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
                     input.IsSelected = false;
                     input.IoElement.IsSelected = false;
-                    input.IoElement.IsOpen = false;
+                    input.IoElement.IsEditMode = false;
                 }
 
                 var ioElementsOfBlockComponent = blockElement.GetAdditionalOutputs().ToList();
-                ioElementsOfBlockComponent.Add((BlockIoPlaceholder)blockElement.BlockLeadIn);
+                ioElementsOfBlockComponent.Add((BlockIoPlaceholder)blockElement.OutputPlaceholder);
 
                 foreach (var ioElement in ioElementsOfBlockComponent)
                 {
                     ioElement.IsSelected = false;
                     ioElement.IoElement.IsSelected = false;
-                    ioElement.IoElement.IsOpen = false;
+                    ioElement.IoElement.IsEditMode = false;
                 }
             }
 
             foreach (var ioElement in GetStandAloneIoElements())
             {
                 ioElement.IsSelected = false;
-                ioElement.IsOpen = false;
+                ioElement.IsEditMode = false;
             }
         }
 
@@ -175,25 +175,25 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             foreach (var blockElement in GetBlockElements())
             {
                 var ioElementsOfBlockComponent = blockElement.GetAdditionalOutputs().ToList();
-                ioElementsOfBlockComponent.Add((BlockIoPlaceholder)blockElement.BlockLeadIn);
+                ioElementsOfBlockComponent.Add((BlockIoPlaceholder)blockElement.OutputPlaceholder);
 
                 foreach (var ioElement in ioElementsOfBlockComponent.Where(x => x?.IoElement != null).Select(x => x.IoElement))
                 {
                     ioElement.IsSelected = false;
-                    ioElement.IsOpen = false;
+                    ioElement.IsEditMode = false;
                 }
             }
 
             foreach (var ioElement in GetStandAloneIoElements())
             {
-                var label = (BaseDiagramOutputElement)ioElement.LabelControl.IoElement;
+                var label = (BaseDiagramOutputElement)ioElement.DiagramOutputPlaceholder.IoElement;
                 if (label == null)
                 {
                     continue;
                 }
 
                 label.IsSelected = false;
-                label.IsOpen = false;
+                label.IsEditMode = false;
             }
         }
 
@@ -219,7 +219,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
             while (noProtectBlockElements.Count > 0)
             {
-                var nextBlock = GetNextBlockInZOrder(noProtectBlockElements);
+                var nextBlock = GetFirstBlock(noProtectBlockElements);
 
                 if (nextBlock == null)
                 {

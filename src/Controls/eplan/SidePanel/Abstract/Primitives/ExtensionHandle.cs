@@ -63,6 +63,25 @@ namespace Dravevio.NextGenAP.Controls.Abstract.Primitives
 
         public int DestinationIndexForNextAdditiveInputGroup;
 
+        /// <summary>
+        /// The size of a handle that has not been dragged.
+        /// </summary>
+        internal static readonly Size HandleSize = new Size(58, 3);
+
+        /// <summary>
+        /// Gets or sets the position of the handle on its block.
+        /// </summary>
+        public Point Location
+        {
+            get => Position;
+            set => SetCurrent(value.X, value.Y);
+        }
+
+        /// <summary>
+        /// Gets or sets the size of the handle.
+        /// </summary>
+        public Size Size { get; set; } = HandleSize;
+
         protected override void InitializeBehaviors(BehaviorCollection behaviors)
         {
             behaviors.Add(new ExtensionHandleDragBehavior());
@@ -70,12 +89,12 @@ namespace Dravevio.NextGenAP.Controls.Abstract.Primitives
 
         protected override Size MeasureOverride(Size constraint)
         {
-            return new Size(58, 3);
+            return Size;
         }
 
         protected override Size ArrangeOverride(Size arrangeBounds)
         {
-            return new Size(58, 3);
+            return Size;
         }
 
         protected override void OnRender(DrawingContext drawingContext)

@@ -19,12 +19,12 @@ namespace Dravevio.NextGenAP.Controls.Abstract.Primitives
 
         protected override Size MeasureOverride(Size constraint)
         {
-            return ValueInverter.DefaultSize;
+            return ValueInverter.InverterItemSize;
         }
 
         protected override Size ArrangeOverride(Size arrangeSize)
         {
-            return ValueInverter.DefaultSize;
+            return ValueInverter.InverterItemSize;
         }
 
         protected override void OnRender(DrawingContext dc)

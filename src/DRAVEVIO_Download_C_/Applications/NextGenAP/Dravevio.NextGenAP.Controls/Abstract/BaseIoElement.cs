@@ -197,6 +197,14 @@ namespace Dravevio.NextGenAP.Controls.Abstract
         #endregion
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="BaseIoElement"/> class with the default settings.
+        /// </summary>
+        protected BaseIoElement()
+        {
+            Default();
+        }
+
+        /// <summary>
         /// Initializes default IO element settings.
         /// </summary>
         private void Default()
@@ -309,6 +317,14 @@ namespace Dravevio.NextGenAP.Controls.Abstract
         {
             base.ArrangeOverride(arrangeBounds);
             return new Size(_defaultSize.Width, _defaultSize.Height);
+        }
+
+        /// <summary>
+        /// Gets the brush of <paramref name="key"/> from the theme of the controls.
+        /// </summary>
+        public static Brush GetResource(string key)
+        {
+            return ResourceDictionaries.ColorsAndBrushes[key] as Brush;
         }
 
         /// <summary>

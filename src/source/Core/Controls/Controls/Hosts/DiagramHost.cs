@@ -72,7 +72,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             // Add elements of the same page
             newBlocks.ForEach(block => clonedDiagram.AddChild(block));
 
-            var oldIo = GetChildren().OfType<BaseBlockIoElement>().ToList();
+            var oldIo = Children.OfType<BaseBlockIoElement>().ToList();
             var newIo = oldIo.Select(element => CloneBlockAndElement.Clone(element)).ToList();
 
             for (int index = 0; index < newIo.Count; index++)
@@ -285,7 +285,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
             var host = sender as BaseHost;
             // when there is no step or no root host
-            if (ParentSequenceState == null || ParentSequenceState.RootHost == null)
+            if (ParentSequenceState == null || ParentSequenceState.SequenceHost == null)
             {
                 Logger.Instance.Debug("DiagramHost", $"IsMaximized_Changed called -> " +
                   $"ParentSequenceState null and maximizedSequenceState null");
@@ -293,7 +293,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             }
 
             // when parent is closed nothing is done
-            if (((SequenceHost)ParentSequenceState.RootHost).IsClosed)
+            if (((SequenceHost)ParentSequenceState.SequenceHost).IsClosed)
             {
                 return;
             }
@@ -303,18 +303,18 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 return;
             }
 
-            ((SequenceHost)this.ParentSequenceState.RootHost).IsChangingMaximizedState = true;
+            ((SequenceHost)this.ParentSequenceState.SequenceHost).IsChangingMaximizedState = true;
 
             // If another step is already maximized, update its diagram.
-            if (((SequenceHost)ParentSequenceState.RootHost).MaximizedSequenceState?.DiagramHost != null
-                && !ParentSequenceState.Equals(((SequenceHost)ParentSequenceState.RootHost).MaximizedSequenceState))
+            if (((SequenceHost)ParentSequenceState.SequenceHost).MaximizedSequenceState?.DiagramHost != null
+                && !ParentSequenceState.Equals(((SequenceHost)ParentSequenceState.SequenceHost).MaximizedSequenceState))
             {
-                ((SequenceHost)this.ParentSequenceState.RootHost).MaximizedSequenceState.DiagramHost.SetVisibilityOnSequenceMode(host.IsMaximized);
-                ((SequenceHost)this.ParentSequenceState.RootHost).MaximizedSequenceState.DiagramHost.UpdateLayout();
+                ((SequenceHost)this.ParentSequenceState.SequenceHost).MaximizedSequenceState.DiagramHost.SetVisibilityOnSequenceMode(host.IsMaximized);
+                ((SequenceHost)this.ParentSequenceState.SequenceHost).MaximizedSequenceState.DiagramHost.UpdateLayout();
             }
 
             // Go through all diagram hosts of the root host and set the Visibility
-            foreach (var state in ((SequenceHost)this.ParentSequenceState.RootHost).GetSequenceStates())
+            foreach (var state in ((SequenceHost)this.ParentSequenceState.SequenceHost).GetSequenceStates())
             {
                 // If it is the same, no further action
                 if (ParentSequenceState.Equals(state))
@@ -328,9 +328,9 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             }
 
             // Publish to event bus to enable the other channels to also have this color of the tab header
-            Messager.Instance.Publish(new IsMaximizedChangedMessage(this.ParentSequenceState.RootHost.UId, this.ParentSequenceState.RootHost.IsMaximized, host.IsMaximized));
+            Messager.Instance.Publish(new IsMaximizedChangedMessage(this.ParentSequenceState.SequenceHost.UId, this.ParentSequenceState.SequenceHost.IsMaximized, host.IsMaximized));
 
-            ((SequenceHost)this.ParentSequenceState.RootHost).IsChangingMaximizedState = false;
+            ((SequenceHost)this.ParentSequenceState.SequenceHost).IsChangingMaximizedState = false;
         }
 
         #endregion

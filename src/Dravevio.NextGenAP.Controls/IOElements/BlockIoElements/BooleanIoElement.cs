@@ -1,0 +1,48 @@
+using Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders;
+
+namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
+{
+    public partial class BooleanIoElement
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="BooleanIoElement"/> class with a name.
+        /// </summary>
+        public BooleanIoElement(string name)
+            : this()
+        {
+            DisplayName = name;
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="BooleanIoElement"/> class with a name and a short name.
+        /// </summary>
+        public BooleanIoElement(string name, string shortName)
+            : this(name)
+        {
+            ShortName = shortName;
+        }
+
+        /// <summary>
+        /// Gets or sets whether the value can't be changed on the diagram.
+        /// </summary>
+        public bool IsReadOnlyInDiagram { get; set; }
+
+        /// <summary>
+        /// Creates the view of the element's parameter anew, e.g. after the configuration of the drive has changed.
+        /// </summary>
+        public void CreateParameterTreeView()
+        {
+            InitializeAddressViewer();
+            UpdateAddressViewer();
+            InvalidateMeasure();
+        }
+
+        /// <summary>
+        /// Gives the element the placeholder a diagram output is attached to.
+        /// </summary>
+        private void CreateDiagramOutputPlaceholder()
+        {
+            DiagramOutputPlaceholder = new BooleanDiagramOutputPlaceholder { ParentIoElement = this };
+        }
+    }
+}
