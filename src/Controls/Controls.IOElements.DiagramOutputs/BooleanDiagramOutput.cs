@@ -44,7 +44,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs
         {
             ValueCheckBox.DataContext = this;
 
-            var binding = new Binding("OutputValue") { Source = this };
+            var binding = new Binding(nameof(Value)) { Source = this };
 
             ValueCheckBox.SetBinding(ToggleButton.IsCheckedProperty, binding);
         }

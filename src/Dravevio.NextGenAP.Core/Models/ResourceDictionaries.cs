@@ -13,7 +13,7 @@ namespace Dravevio.NextGenAP.Core.Models
         /// </summary>
         public static ResourceDictionary ColorsAndBrushes { get; } = new ResourceDictionary
         {
-            Source = new Uri("pack://application:,,,/Dravevio.NextGenAP.Controls;component/Themes/ColorsAndBrushes.xaml", UriKind.Absolute)
+            Source = new Uri("pack://application:,,,/Dravevio.NextGenAP.Controls;component/Dravevio.NextGenAP.Controls/Themes/ColorsAndBrushes.xaml", UriKind.Absolute)
         };
     }
 }

@@ -55,7 +55,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
         public BooleanIoElement()
         {
             Binding btnBinding;
-            btnBinding = new Binding("ValueForDiagram" +
+            btnBinding = new Binding(
                 nameof(BaseBlockIoElement<bool>.Value))
             { Source = this };
 

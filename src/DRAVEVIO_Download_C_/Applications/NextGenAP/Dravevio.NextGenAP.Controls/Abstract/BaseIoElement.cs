@@ -266,7 +266,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
 
             var valueTextBlock = new TextBlock { TextAlignment = TextAlignment.Right };
 
-            var valueBinding = new Binding("FormattedNumericValue")
+            var valueBinding = new Binding("Value")
             {
                 Converter       = new DoubleToShortStringConverter(),
                 ConverterCulture = CultureInfo.CurrentCulture,
@@ -495,7 +495,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
 
             if (!string.IsNullOrEmpty(ShortName))
             {
-                Binding tooltipValueBinding = new Binding("ToolTipValue")
+                Binding tooltipValueBinding = new Binding(nameof(DisplayName))
                 {
                     Source = this,
                 };
@@ -514,7 +514,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
                 return tooltipContent;
             }
 
-            Binding tooltipValueToPrefix = new Binding("FormattedNumericValue")
+            Binding tooltipValueToPrefix = new Binding("Value")
             {
                 Source = this,
             };
