@@ -6,15 +6,6 @@ namespace Dravevio.NextGenAP.Controls.Messages.AppMessages
     // with a DeleteSequenceStateResultMessage.
     public class DeleteSequenceStateRequestMessage
     {
-        public DeleteSequenceStateRequestMessage(string userDefinedSequenceStateName, string sequenceElementName, SequenceStateElement state)
-        {
-            UserDefinedSequenceStateName = userDefinedSequenceStateName;
-            SequenceElementName = sequenceElementName;
-            State = state;
-            Channel = -1;
-            DriveNode = -1;
-        }
-
         public DeleteSequenceStateRequestMessage(int channel, int driveNode, SequenceStateElement state)
         {
             Channel = channel;
@@ -24,8 +15,6 @@ namespace Dravevio.NextGenAP.Controls.Messages.AppMessages
 
         public int Channel { get; private set; }
         public int DriveNode { get; private set; }
-        public string UserDefinedSequenceStateName { get; private set; }
-        public string SequenceElementName { get; private set; }
         public SequenceStateElement State { get; private set; }
     }
 }
