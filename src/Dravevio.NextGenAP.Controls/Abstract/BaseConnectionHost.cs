@@ -129,11 +129,16 @@ namespace Dravevio.NextGenAP.Controls.Abstract
         /// </summary>
         public void RemoveConnections(BaseElement element)
         {
-            foreach (var connection in GetConnections(element))
-            {
-                Connections.Remove(connection);
-                connection.RemoveFromParent();
-            }
+            GetConnections(element).ForEach(RemoveConnection);
+        }
+
+        /// <summary>
+        /// Removes <paramref name="connection"/> from the host.
+        /// </summary>
+        public void RemoveConnection(BaseConnectionElement connection)
+        {
+            Connections.Remove(connection);
+            connection.RemoveFromParent();
         }
 
         /// <summary>

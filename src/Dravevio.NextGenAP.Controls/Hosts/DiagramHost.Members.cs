@@ -50,11 +50,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         /// </summary>
         public void TrimConnections()
         {
-            foreach (var connection in Connections.Where(c => !IsOnDiagram(c.OutputElement) || !IsOnDiagram(c.InputElement)).ToList())
-            {
-                Connections.Remove(connection);
-                connection.RemoveFromParent();
-            }
+            Connections.Where(c => !IsOnDiagram(c.OutputElement) || !IsOnDiagram(c.InputElement)).ToList().ForEach(RemoveConnection);
         }
 
         /// <summary>
@@ -106,8 +102,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             var existing = GetConnection(output, additionalOutput);
             if (existing != null)
             {
-                Connections.Remove(existing);
-                existing.RemoveFromParent();
+                RemoveConnection(existing);
             }
 
             var connection = AddConnection(output, additionalOutput);
