@@ -38,6 +38,13 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs
             }
         }
 
+        /// <summary>
+        /// Gets whether the static constructor has measured the default elements; false only while it runs, when the
+        /// numeric io element it measures must not build a diagram output placeholder, whose shadow diagram output
+        /// would enter this type again.
+        /// </summary>
+        internal static bool IsMeasured => defaultSelfSize != default;
+
         public NumericDiagramOutput()
             : base()
         {

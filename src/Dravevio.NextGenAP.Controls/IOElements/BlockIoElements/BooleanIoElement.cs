@@ -1,4 +1,5 @@
 using Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders;
+using Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs;
 
 namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
 {
@@ -38,10 +39,16 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
         }
 
         /// <summary>
-        /// Gives the element the placeholder a diagram output is attached to.
+        /// Gives the element the placeholder a diagram output is attached to; the element the static constructor of
+        /// <see cref="BooleanDiagramOutput"/> measures gets none.
         /// </summary>
         private void CreateDiagramOutputPlaceholder()
         {
+            if (!BooleanDiagramOutput.IsMeasured)
+            {
+                return;
+            }
+
             DiagramOutputPlaceholder = new BooleanDiagramOutputPlaceholder { ParentIoElement = this };
         }
     }

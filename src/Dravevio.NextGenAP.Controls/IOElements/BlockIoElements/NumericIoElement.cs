@@ -1,5 +1,6 @@
 using System.Windows.Media;
 using Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders;
+using Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs;
 
 namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
 {
@@ -29,10 +30,16 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
         public Brush HeaderBrush { get; set; }
 
         /// <summary>
-        /// Gives the element the placeholder a diagram output is attached to.
+        /// Gives the element the placeholder a diagram output is attached to; the element the static constructor of
+        /// <see cref="NumericDiagramOutput"/> measures gets none.
         /// </summary>
         private void CreateDiagramOutputPlaceholder()
         {
+            if (!NumericDiagramOutput.IsMeasured)
+            {
+                return;
+            }
+
             DiagramOutputPlaceholder = new NumericDiagramOutputPlaceholder { ParentIoElement = this };
         }
     }
