@@ -126,13 +126,13 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
         private Size GetMaxSize()
         {
-            double num = base.Connections.OfType<BaseElement>().Max((BaseElement elem) => elem.Position.X);
-            double val = base.Connections.OfType<BaseElement>().Max((BaseElement elem) => elem.Position.Y);
+            double num = base.Connections.OfType<BaseElement>().Select((BaseElement elem) => elem.Position.X).DefaultIfEmpty().Max();
+            double val = base.Connections.OfType<BaseElement>().Select((BaseElement elem) => elem.Position.Y).DefaultIfEmpty().Max();
             List<BlockElement> list = GetBlockElements().ToList();
             if (list.Any((BlockElement elem) => elem.ConnectionModeType == ConnectionModeType.PopOut))
             {
-                double num2 = list.SelectMany((BlockElement elem) => elem.InputPlaceholders).Max((BlockIoPlaceholder line) => line.X + line.ParentBlock.X + line.ParentBlock.DesiredSize.Width);
-                double num3 = list.SelectMany((BlockElement elem) => elem.InputPlaceholders).Max((BlockIoPlaceholder line) => line.Y + line.ParentBlock.Y + line.ParentBlock.DesiredSize.Height);
+                double num2 = list.SelectMany((BlockElement elem) => elem.InputPlaceholders).Select((BlockIoPlaceholder line) => line.X + line.ParentBlock.X + line.ParentBlock.DesiredSize.Width).DefaultIfEmpty().Max();
+                double num3 = list.SelectMany((BlockElement elem) => elem.InputPlaceholders).Select((BlockIoPlaceholder line) => line.Y + line.ParentBlock.Y + line.ParentBlock.DesiredSize.Height).DefaultIfEmpty().Max();
                 num = Math.Max(num, num2);
                 val = Math.Max(val, num3);
             }
