@@ -56,6 +56,7 @@ namespace Dravevio.NextGenAP.Core.BaseClasses
             SetResourceReference(OnlineModeBackgroundBrushProperty, "OnlineModeBackgroundBrush");
             SetResourceReference(EditModeBackgroundBrushProperty, "EditModeBackgroundBrush");
             SetResourceReference(DisabledBrushProperty, "DisabledBrush");
+            SetResourceReference(BackgroundProperty, "EditModeBackgroundBrush");
 
             Loaded += OnLoadedEvent;
         }
