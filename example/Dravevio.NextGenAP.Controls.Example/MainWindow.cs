@@ -22,8 +22,8 @@ namespace Dravevio.NextGenAP.Controls.Example
             Width = 1000;
             Height = 600;
 
-            var firstState = new SequenceStateElement { ShortName = "State 1", X = 40, Y = 40 };
-            var secondState = new SequenceStateElement { ShortName = "State 2", X = 40, Y = 200 };
+            var firstState = new SequenceStateElement { ShortName = "State ", Order = 1, X = 40, Y = 40 };
+            var secondState = new SequenceStateElement { ShortName = "State ", Order = 2, X = 40, Y = 200 };
             var sequenceHost = new SequenceHost(new[] { firstState, secondState });
 
             // A block with two boolean inputs, each fed by a constant, and a digital output on its output.
