@@ -12,6 +12,13 @@ namespace d3qv2yT6FHex920gYR
     {
         private void OnHostMouseMove(object sender, MouseEventArgs e)
         {
+            if (baoBJMhDRf && e.LeftButton != MouseButtonState.Pressed)
+            {
+                // A drag swallowed the mouse-up that ends the rectangle: remove it.
+                baoBJMhDRf = false;
+                InvalidateVisual();
+            }
+
             if (!baoBJMhDRf)
             {
                 return;

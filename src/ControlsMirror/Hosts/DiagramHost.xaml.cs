@@ -217,6 +217,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             var newSelectedElement = toBeSelected.OfType<BlockElement>().FirstOrDefault();
             SelectedElement = newSelectedElement;
             RefreshConnectionsWithoutRecalculation(Connections);
+            _isRubberBandSelection = true;
         }
 
         public void ValidatePositionsOfBlocks()

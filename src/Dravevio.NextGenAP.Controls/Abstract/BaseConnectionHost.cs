@@ -256,6 +256,20 @@ namespace Dravevio.NextGenAP.Controls.Abstract
 
         #endregion
 
+        /// <summary>
+        /// Takes the keyboard focus when the user presses a mouse button in the host, unless it is already within, so that
+        /// the Delete key reaches <see cref="DeleteCommandExecute"/>.
+        /// </summary>
+        protected override void OnPreviewMouseDown(MouseButtonEventArgs e)
+        {
+            if (!IsKeyboardFocusWithin)
+            {
+                Focus();
+            }
+
+            base.OnPreviewMouseDown(e);
+        }
+
         /// <inheritdoc />
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
         {

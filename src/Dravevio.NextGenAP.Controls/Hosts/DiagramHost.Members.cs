@@ -28,6 +28,11 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         private double FMs2fXlJgg = 1.0;
 
         /// <summary>
+        /// Whether a rubber band has just selected: the host's handler of the same mouse-up keeps that selection.
+        /// </summary>
+        private bool _isRubberBandSelection;
+
+        /// <summary>
         /// Gets or sets whether the host is a copy of a diagram made for printing.
         /// </summary>
         public bool IsPrintCopy { get; set; }

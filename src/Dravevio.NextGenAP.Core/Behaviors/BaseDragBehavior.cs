@@ -123,6 +123,8 @@ namespace Dravevio.NextGenAP.Core.Behaviors
 
         private void OnMouseMove(object sender, MouseEventArgs e)
         {
+            // A drag of an inner element swallows the mouse-up: a move with the button released ends the press.
+            _isMouseDown &= e.LeftButton == MouseButtonState.Pressed;
             if (!_isMouseDown || _isDragging || e.LeftButton != MouseButtonState.Pressed)
             {
                 return;

@@ -169,10 +169,11 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
         public void OnMouseUp(object sender, MouseButtonEventArgs e)
         {
-            if (!Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.RightCtrl))
+            if (!_isRubberBandSelection && !Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.RightCtrl))
             {
                 UnselectAll();
             }
+            _isRubberBandSelection = false;
             CloseAllValueInverterLists();
             BaseConnectionHost.OnSelectExecute onSelectExecute = GetSelectionDelegate(e.OriginalSource.GetType());
             BaseConnectionHost.OnNonSelectExecute onNonSelectExecute = GetNonSelectionDelegate(e.OriginalSource.GetType());
@@ -191,7 +192,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 RefreshConnectionsWithoutRecalculation(Connections);
             }
             UpdateElementInspector();
-            if (!(sender is DiagramHost) || ParentSequenceState == null || ParentSequenceState == null)
+            if (!(sender is DiagramHost) || ParentSequenceState == null)
             {
                 return;
             }
