@@ -1,8 +1,8 @@
-// Stand-in for the Blend SDK's System.Windows.Interactivity (not served by NuGet): the non-generic behaviour base.
+// Stand-in for the Blend SDK's System.Windows.Interactivity (not served by NuGet): the non-generic behavior base.
 namespace System.Windows.Interactivity
 {
     /// <summary>
-    /// A behaviour that attaches to one <see cref="DependencyObject"/> at a time.
+    /// A behavior that attaches to one <see cref="DependencyObject"/> at a time.
     /// </summary>
     public abstract class Behavior : DependencyObject
     {
@@ -15,12 +15,12 @@ namespace System.Windows.Interactivity
         }
 
         /// <summary>
-        /// The object this behaviour is attached to, or null.
+        /// The object this behavior is attached to, or null.
         /// </summary>
         protected DependencyObject AssociatedObject => _associatedObject;
 
         /// <summary>
-        /// Attaches the behaviour to <paramref name="dependencyObject"/>.
+        /// Attaches the behavior to <paramref name="dependencyObject"/>.
         /// </summary>
         public void Attach(DependencyObject dependencyObject)
         {
@@ -44,7 +44,7 @@ namespace System.Windows.Interactivity
         }
 
         /// <summary>
-        /// Detaches the behaviour from its object.
+        /// Detaches the behavior from its object.
         /// </summary>
         public void Detach()
         {
@@ -58,14 +58,14 @@ namespace System.Windows.Interactivity
         }
 
         /// <summary>
-        /// Called after the behaviour is attached.
+        /// Called after the behavior is attached.
         /// </summary>
         protected virtual void OnAttached()
         {
         }
 
         /// <summary>
-        /// Called before the behaviour is detached.
+        /// Called before the behavior is detached.
         /// </summary>
         protected virtual void OnDetaching()
         {
@@ -73,7 +73,7 @@ namespace System.Windows.Interactivity
     }
 
     /// <summary>
-    /// A behaviour that attaches to an object of type <typeparamref name="T"/>.
+    /// A behavior that attaches to an object of type <typeparamref name="T"/>.
     /// </summary>
     public abstract class Behavior<T> : Behavior
         where T : DependencyObject
@@ -84,7 +84,7 @@ namespace System.Windows.Interactivity
         }
 
         /// <summary>
-        /// The object this behaviour is attached to, or null.
+        /// The object this behavior is attached to, or null.
         /// </summary>
         protected new T AssociatedObject => (T)base.AssociatedObject;
     }

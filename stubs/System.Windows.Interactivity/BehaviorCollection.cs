@@ -1,10 +1,10 @@
-// Stand-in for the Blend SDK's System.Windows.Interactivity (not served by NuGet): the behaviours of one object.
+// Stand-in for the Blend SDK's System.Windows.Interactivity (not served by NuGet): the behaviors of one object.
 using System.Collections.ObjectModel;
 
 namespace System.Windows.Interactivity
 {
     /// <summary>
-    /// The behaviours of one owner: adding a behaviour attaches it to the owner, removing it detaches it.
+    /// The behaviors of one owner: adding a behavior attaches it to the owner, removing it detaches it.
     /// </summary>
     public sealed class BehaviorCollection : Collection<Behavior>
     {

@@ -1,8 +1,8 @@
-// Stand-in for the Blend SDK's System.Windows.Interactivity (not served by NuGet): the attached behaviour collection.
+// Stand-in for the Blend SDK's System.Windows.Interactivity (not served by NuGet): the attached behavior collection.
 namespace System.Windows.Interactivity
 {
     /// <summary>
-    /// Holds the behaviours attached to an object.
+    /// Holds the behaviors attached to an object.
     /// </summary>
     public static class Interaction
     {
@@ -10,7 +10,7 @@ namespace System.Windows.Interactivity
             "Behaviors", typeof(BehaviorCollection), typeof(Interaction), new PropertyMetadata(null));
 
         /// <summary>
-        /// The behaviours of <paramref name="obj"/>, created on first use.
+        /// The behaviors of <paramref name="obj"/>, created on first use.
         /// </summary>
         public static BehaviorCollection GetBehaviors(DependencyObject obj)
         {

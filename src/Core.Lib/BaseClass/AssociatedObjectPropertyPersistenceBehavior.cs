@@ -3,16 +3,16 @@ using System.Windows.Interactivity;
 namespace Core.Lib.BaseClass
 {
     /// <summary>
-    /// Keeps the associated object of a behaviour for the whole life of the behaviour.
+    /// Keeps the associated object of a behavior for the whole life of the behavior.
     /// </summary>
     public static class AssociatedObjectPropertyPersistenceBehavior
     {
         /// <summary>
-        /// Applies the persistence to <paramref name="behavior"/>. A behaviour of these controls is attached when its
+        /// Applies the persistence to <paramref name="behavior"/>. A behavior of these controls is attached when its
         /// element is created and is detached only by <c>BaseElement.DetachBehaviors</c>, never when the element is
         /// unloaded, so its associated object already persists and nothing is left to do.
         /// </summary>
-        /// <param name="behavior">The behaviour</param>
+        /// <param name="behavior">The behavior</param>
         public static void CreateAndApplyToBehavior(Behavior behavior)
         {
         }

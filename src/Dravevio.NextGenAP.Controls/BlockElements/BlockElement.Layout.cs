@@ -79,7 +79,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         }
 
         /// <summary>
-        /// Adds the behaviours that show the values of the block while the drive runs; a plain block has none.
+        /// Adds the behaviors that show the values of the block while the drive runs; a plain block has none.
         /// </summary>
         protected virtual void InitializeDataVisBehavior(BehaviorCollection behaviors)
         {

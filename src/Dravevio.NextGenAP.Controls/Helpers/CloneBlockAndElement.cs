@@ -8,7 +8,7 @@ namespace Dravevio.NextGenAP.Controls.Helpers
     public static class CloneBlockAndElement
     {
         /// <summary>
-        /// Gets a deep copy of <paramref name="element"/> without behaviours, so that it reacts to no drag, drop or message.
+        /// Gets a deep copy of <paramref name="element"/> without behaviors, so that it reacts to no drag, drop or message.
         /// </summary>
         public static BaseElement Clone(BaseElement element)
         {

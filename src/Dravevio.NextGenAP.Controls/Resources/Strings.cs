@@ -8,7 +8,7 @@ namespace Dravevio.NextGenAP.Controls.Resources
         public static string Error_CheckLogs => "An error occurred in the sequence chart. See the log for details.";
 
         /// <summary>
-        /// Error texts of the behaviours.
+        /// Error texts of the behaviors.
         /// </summary>
         public static class Resources
         {

@@ -8,7 +8,7 @@ namespace Dravevio.NextGenAP.Core.BaseClasses
 {
     /// <summary>
     /// Base class of the elements drawn on a host: a canvas at a position, with a name, selection and print state,
-    /// the behaviours its subclass gives it, and copies of itself.
+    /// the behaviors its subclass gives it, and copies of itself.
     /// </summary>
     public abstract class BaseElement : Canvas
     {
@@ -198,7 +198,7 @@ namespace Dravevio.NextGenAP.Core.BaseClasses
         }
 
         /// <summary>
-        /// Gets the point connections attach to: by default the centre of the element.
+        /// Gets the point connections attach to: by default the center of the element.
         /// </summary>
         public virtual Point GetPivotPoint()
         {
@@ -248,7 +248,7 @@ namespace Dravevio.NextGenAP.Core.BaseClasses
         }
 
         /// <summary>
-        /// Detaches every behaviour of the element, so that it no longer reacts to drags, drops and messages.
+        /// Detaches every behavior of the element, so that it no longer reacts to drags, drops and messages.
         /// </summary>
         public void DetachBehaviors()
         {
@@ -256,7 +256,7 @@ namespace Dravevio.NextGenAP.Core.BaseClasses
         }
 
         /// <summary>
-        /// Releases the element's subscriptions: its behaviours are detached.
+        /// Releases the element's subscriptions: its behaviors are detached.
         /// </summary>
         public void Unregister()
         {
@@ -293,12 +293,12 @@ namespace Dravevio.NextGenAP.Core.BaseClasses
         #region Protected Methods
 
         /// <summary>
-        /// Adds the behaviours of the element; called once, when it is created.
+        /// Adds the behaviors of the element; called once, when it is created.
         /// </summary>
-        /// <param name="behaviors">The behaviours of the element</param>
+        /// <param name="behaviors">The behaviors of the element</param>
         protected virtual void InitializeBehaviors(BehaviorCollection behaviors)
         {
-            // A plain element has no behaviour.
+            // A plain element has no behavior.
         }
 
         /// <summary>

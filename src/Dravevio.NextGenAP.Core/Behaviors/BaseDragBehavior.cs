@@ -9,7 +9,7 @@ using Dravevio.Tools.Common.Messaging;
 namespace Dravevio.NextGenAP.Core.Behaviors
 {
     /// <summary>
-    /// What the drag behaviours share.
+    /// What the drag behaviors share.
     /// </summary>
     public abstract class BaseDragBehavior : Behavior<FrameworkElement>
     {
@@ -23,7 +23,7 @@ namespace Dravevio.NextGenAP.Core.Behaviors
     /// <summary>
     /// Drags <typeparamref name="T"/> elements, or elements out of a list: once the mouse has moved past the drag
     /// threshold with the left button down, the subclass publishes the data of the dragged element in a
-    /// <see cref="DataObjectOfDraggedElementFetchedMessage"/>, and the behaviour runs the drag and drop operation with it.
+    /// <see cref="DataObjectOfDraggedElementFetchedMessage"/>, and the behavior runs the drag and drop operation with it.
     /// </summary>
     /// <typeparam name="T">Type of the dragged elements</typeparam>
     public abstract class BaseDragBehavior<T> : BaseDragBehavior where T : BaseElement

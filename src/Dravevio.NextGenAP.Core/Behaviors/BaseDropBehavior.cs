@@ -43,7 +43,7 @@ namespace Dravevio.NextGenAP.Core.Behaviors
         }
 
         /// <summary>
-        /// Gets the drop info of the dragged data when the behaviour takes it, or null.
+        /// Gets the drop info of the dragged data when the behavior takes it, or null.
         /// </summary>
         protected abstract BaseElementDropInfo PreviewAssociatedObjectOnDrop(DragEventArgs dragEventArgs);
 
@@ -77,7 +77,7 @@ namespace Dravevio.NextGenAP.Core.Behaviors
         }
 
         /// <summary>
-        /// Puts a new element into the target's items; elements that are placed by their snapping behaviour are not.
+        /// Puts a new element into the target's items; elements that are placed by their snapping behavior are not.
         /// </summary>
         protected virtual void UpdateAssociatedObjectItemsControl(BaseElement element)
         {

@@ -8,7 +8,7 @@ namespace Dravevio.NextGenAP.Core.Models
     public static class RectExtensions
     {
         /// <summary>
-        /// Gets the centre of the left edge.
+        /// Gets the center of the left edge.
         /// </summary>
         public static Point GetLeftCenter(this Rect rect)
         {
@@ -16,7 +16,7 @@ namespace Dravevio.NextGenAP.Core.Models
         }
 
         /// <summary>
-        /// Gets the centre of the right edge.
+        /// Gets the center of the right edge.
         /// </summary>
         public static Point GetRightCenter(this Rect rect)
         {
@@ -24,7 +24,7 @@ namespace Dravevio.NextGenAP.Core.Models
         }
 
         /// <summary>
-        /// Gets the centre of the top edge.
+        /// Gets the center of the top edge.
         /// </summary>
         public static Point GetTopCenter(this Rect rect)
         {

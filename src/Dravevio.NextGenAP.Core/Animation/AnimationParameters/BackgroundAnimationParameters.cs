@@ -7,7 +7,7 @@ using System.Windows.Media.Animation;
 namespace Dravevio.NextGenAP.Core.Animation.AnimationParameters
 {
     /// <summary>
-    /// Fades the colour of an element's background brush.
+    /// Fades the color of an element's background brush.
     /// </summary>
     public class BackgroundAnimationParameters : BaseAnimationParameters
     {
@@ -18,8 +18,8 @@ namespace Dravevio.NextGenAP.Core.Animation.AnimationParameters
 
         /// <param name="duration">Duration of one run</param>
         /// <param name="accelerationRatio">Share of the duration spent accelerating</param>
-        /// <param name="from">Start colour</param>
-        /// <param name="to">End colour</param>
+        /// <param name="from">Start color</param>
+        /// <param name="to">End color</param>
         /// <param name="repeat">Number of runs after the first</param>
         public BackgroundAnimationParameters(TimeSpan duration, double accelerationRatio, Color from, Color to, int repeat)
             : base(duration)

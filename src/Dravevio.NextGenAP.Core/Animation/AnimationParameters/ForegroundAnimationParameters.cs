@@ -7,7 +7,7 @@ using System.Windows.Media.Animation;
 namespace Dravevio.NextGenAP.Core.Animation.AnimationParameters
 {
     /// <summary>
-    /// Fades the colour of an element's foreground brush.
+    /// Fades the color of an element's foreground brush.
     /// </summary>
     public class ForegroundAnimationParameters : BaseAnimationParameters
     {
@@ -16,8 +16,8 @@ namespace Dravevio.NextGenAP.Core.Animation.AnimationParameters
         private readonly int _repeat;
 
         /// <param name="duration">Duration of one run</param>
-        /// <param name="from">Start colour</param>
-        /// <param name="to">End colour</param>
+        /// <param name="from">Start color</param>
+        /// <param name="to">End color</param>
         /// <param name="repeat">Number of runs after the first</param>
         public ForegroundAnimationParameters(TimeSpan duration, Color from, Color to, int repeat)
             : base(duration)

@@ -5,7 +5,7 @@ using Dravevio.NextGenAP.Core.BaseClasses;
 namespace Dravevio.NextGenAP.Core.Messages.UserInterface
 {
     /// <summary>
-    /// A message that is published when the data of a dragged element is ready, so that the drag behaviour of the
+    /// A message that is published when the data of a dragged element is ready, so that the drag behavior of the
     /// source starts the drag and drop operation with it.
     /// </summary>
     public class DataObjectOfDraggedElementFetchedMessage

@@ -26,7 +26,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders
             ioElement.IsStaticValueRequired = true;
         }
 
-        // Initializes a new instance of the AnalogInputPlaceholder class whose input is labelled with the given text.
+        // Initializes a new instance of the AnalogInputPlaceholder class whose input is labeled with the given text.
         public AnalogInputPlaceholder(string label) : this()
         {
             IoElement.IoLabel.Content = label;

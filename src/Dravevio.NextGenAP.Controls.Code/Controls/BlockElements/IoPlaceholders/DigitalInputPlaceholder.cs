@@ -49,7 +49,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders
             ioElement.IsStaticValueRequired = true;
         }
 
-        // Initializes a new instance of the DigitalInputPlaceholder class whose input is labelled with the given text.
+        // Initializes a new instance of the DigitalInputPlaceholder class whose input is labeled with the given text.
         public DigitalInputPlaceholder(string label) : this()
         {
             IoElement.IoLabel.Content = label;
