@@ -147,13 +147,13 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             }
 
             myClone.InputPlaceholders.Clear();
-            var inputs = InputPlaceholders.Select(p => p).ToList();
+            var inputs = InputPlaceholders.Select(p => (BlockIoPlaceholder)p.ShallowCopy()).ToList();
             var placeholders = new ObservableCollection<BlockIoPlaceholder>();
             inputs.ForEach(placeholders.Add);
             myClone.InputPlaceholders = placeholders;
 
             myClone._outputPlaceholders.Clear();
-            var outputs = _outputPlaceholders.Select(p => p).ToList();
+            var outputs = _outputPlaceholders.Select(p => (BlockIoPlaceholder)p.ShallowCopy()).ToList();
             placeholders = new ObservableCollection<BlockIoPlaceholder>();
             outputs.ForEach(placeholders.Add);
             myClone.SetOutputPlaceholders(placeholders);
@@ -161,6 +161,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             myClone.IsExtendable = IsExtendable;
             myClone.MinVisibleInputCount = MinVisibleInputCount;
             myClone.MaxVisibleInputCount = MaxVisibleInputCount;
+            myClone.SetPlaceHolderVisibility();
 
             myClone.ExtensionHandle.AdditiveInputGroups.Clear();
             ExtensionHandle.AdditiveInputGroups.ForEach(myClone.ExtensionHandle.AdditiveInputGroups.Add);

@@ -64,9 +64,9 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 			BlockIoPlaceholder currentPlaceholder) {
 			List<BlockIoPlaceholder> validPlaceholders = GetBlockOutputs()
 				.Where(p => CompatiblePlaceholders(ioElement, p))
-				.Select(s => s.Placeholder)
+				.Select(s => s.DiagramOutputPlaceholder)
 				.ToList();
-			if (currentPlaceholder != null && ((BaseBlockIoElement)currentPlaceholder.IoElement).Placeholder.ParentBlock != null) {
+			if (currentPlaceholder != null && ((BaseBlockIoElement)currentPlaceholder.ParentIoElement).DiagramOutputPlaceholder.ParentBlock != null) {
 				validPlaceholders.Add(currentPlaceholder);
 			}
 
@@ -77,7 +77,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
 			BlockElement parentBlock = null;
 			foreach (var placeholder in validPlaceholders) {
-				var placeholderOwner = placeholder.IoElement as BaseBlockIoElement;
+				var placeholderOwner = placeholder.ParentIoElement as BaseBlockIoElement;
 				if (placeholderOwner == null) {
 					continue;
 				}

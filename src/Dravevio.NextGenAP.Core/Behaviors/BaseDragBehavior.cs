@@ -58,7 +58,8 @@ namespace Dravevio.NextGenAP.Core.Behaviors
         }
 
         /// <summary>
-        /// Called when a drag starts, before the data of the dragged element is requested.
+        /// Called when a drag starts, once the adorner of the drag has been added and before the drag and drop operation
+        /// runs.
         /// </summary>
         protected virtual void PreviewAssociatedObjectOnDrag(MouseEventArgs mouseEventArgs)
         {
@@ -139,7 +140,6 @@ namespace Dravevio.NextGenAP.Core.Behaviors
 
             _isDragging = true;
             e.Handled = true;
-            PreviewAssociatedObjectOnDrag(e);
             SendRequestToGetDataObject(e, _draggingStartingPoint);
         }
 
@@ -161,6 +161,7 @@ namespace Dravevio.NextGenAP.Core.Behaviors
             }
 
             _dragAdornerLayer = CreateAdorner(message.Element);
+            PreviewAssociatedObjectOnDrag(message.MouseEventArgs);
 
             var dragScope = DragScope;
             var scopeAllowedDrop = dragScope?.AllowDrop ?? false;

@@ -85,12 +85,18 @@ namespace Dravevio.NextGenAP.Core.Behaviors
         }
 
         /// <summary>
-        /// Shows whether the dragged data may be dropped here, and scrolls the scroll viewer of the target when the mouse
-        /// is at its right or bottom edge, publishing an <see cref="AutoScrollMessage"/> so that the host grows.
+        /// Shows, when the behavior takes the dragged data, that it may be dropped here, and scrolls the scroll viewer of
+        /// the target when the mouse is at its right or bottom edge, publishing an <see cref="AutoScrollMessage"/> so that
+        /// the host grows. The other drop behaviors of the target leave the effect alone.
         /// </summary>
         protected virtual void AssociatedObjectOnDragOver(DragEventArgs dragEventArgs)
         {
-            dragEventArgs.Effects = PreviewAssociatedObjectOnDrop(dragEventArgs) != null ? DragDropEffects.Move : DragDropEffects.None;
+            if (PreviewAssociatedObjectOnDrop(dragEventArgs) == null)
+            {
+                return;
+            }
+
+            dragEventArgs.Effects = DragDropEffects.Move;
 
             var scrollViewer = AssociatedObject.GetParent<ScrollViewer>();
             if (scrollViewer == null)

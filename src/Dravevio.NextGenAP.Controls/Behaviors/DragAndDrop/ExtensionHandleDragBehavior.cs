@@ -107,6 +107,9 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
             layer.Remove(ExtensionHandleAdorner);
 
             base.RemoveAdorner(layer);
+
+            // The drop is over: the drop behavior of the diagram no longer follows this adorner.
+            ExtensionHandleAdorner = null;
         }
 
         /// <inheritdoc />

@@ -276,9 +276,11 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
                 return;
             }
 
-            if (string.IsNullOrEmpty(originalElement.ShortName))
+            // The host makes no connection when there is none to move or the source's wire is selected.
+            if (string.IsNullOrEmpty(originalElement.ShortName)
+                && ownerHost.AddConnection(originalElement.Placeholder, placeholder) is BaseConnectionElement connection)
             {
-                addedConnections.Add((BaseConnectionElement)ownerHost.AddConnection(originalElement.Placeholder, placeholder));
+                addedConnections.Add(connection);
             }
 
             if (placeholder.Type == BlockIoPlaceholderType.Input && originalElement.Placeholder.Type == BlockIoPlaceholderType.Input)

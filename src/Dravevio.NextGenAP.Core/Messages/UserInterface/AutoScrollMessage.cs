@@ -9,15 +9,15 @@ namespace Dravevio.NextGenAP.Core.Messages.UserInterface
     public class AutoScrollMessage
     {
         /// <summary>
-        /// Directions of an automatic scroll.
+        /// Directions of an automatic scroll; the sequence host names right and down by their axes.
         /// </summary>
         public enum ScrollingDirection
         {
             None,
             Right,
             Down,
-            Horizontal,
-            Vertical
+            Horizontal = Right,
+            Vertical = Down
         }
 
         public AutoScrollMessage(ScrollViewer scrollViewer, ScrollingDirection direction)

@@ -121,6 +121,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
       if (sequenceStateElementDropInfo.GetParent<SequenceHost>() != null)
         return;
 
+      // The next arrange, which InvalidateVisual asks for, gathers the positions for this state before it is dropped.
+      this.m_sequenceStateElement = sequenceStateElementDropInfo;
       m_given = true;
       this.InvalidateVisual();
     }

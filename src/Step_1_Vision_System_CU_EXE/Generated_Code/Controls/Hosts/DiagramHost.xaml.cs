@@ -294,8 +294,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts
           hostPoint = inputPlaceholder.TransformToVisual(this).Transform(new Point());
         }
 
-        var inputPlaceholderArea = new Rect(hostPoint.X, hostPoint.Y, inputPlaceholder.ActualWidth,
-          inputPlaceholder.ActualHeight);
+        var inputPlaceholderArea = new Rect(hostPoint.X, hostPoint.Y, inputPlaceholder.BlockIoElementBounds.Width,
+          inputPlaceholder.BlockIoElementBounds.Height);
         if (inputPlaceholderArea.Contains(point)) return inputPlaceholder;
       }
 
@@ -335,14 +335,14 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     [MethodImpl(MethodImplOptions.NoInlining)]
     public BlockIoPlaceholder GetDiagramOutputPlaceholder(Point point)
     {
-      foreach (var outputPlaceholder in GetBlockOutputPlaceholders().ToList())
+      foreach (var outputPlaceholder in GetBlockOutputs().Select(output => output.DiagramOutputPlaceholder).ToList())
       {
         var hostPoint = ConvertBlockPointToHostPoint(
           outputPlaceholder.ParentBlock,
           new Point(outputPlaceholder.X, outputPlaceholder.Y));
 
-        var outputPlaceholderArea = new Rect(hostPoint.X, hostPoint.Y, outputPlaceholder.ActualWidth,
-          outputPlaceholder.ActualHeight);
+        var outputPlaceholderArea = new Rect(hostPoint.X, hostPoint.Y, outputPlaceholder.BlockIoElementBounds.Width,
+          outputPlaceholder.BlockIoElementBounds.Height);
         if (outputPlaceholderArea.Contains(point)) return outputPlaceholder;
       }
 
