@@ -62,7 +62,8 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
 
             route.Insert(0, start);
             route.Add(end);
-            var points = WithoutStraightPoints(route);
+            // Every grid point the route passes: the merge of sibling wires and the search for wires under a block read them.
+            var points = route.Where((point, index) => index == 0 || route[index - 1] != point).ToList();
 
             return new Path { AllPoints = points, PathPoints = points.ToList(), IsFound = true };
         }
@@ -145,7 +146,11 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
 
                 foreach (var (x, y, direction) in Neighbours(current.X, current.Y, xs.Count, ys.Count))
                 {
-                    if (!IsFree(new Point(xs[current.X], ys[current.Y]), new Point(xs[x], ys[y]), blocked))
+                    // The route leaves its start to the right and enters its end from the left: no move out of the first grid
+                    // point back to the start or beyond, and none into the last grid point from the end or beyond.
+                    if ((current.X == startX && current.Y == startY && xs[x] <= xs[startX] - GridSize)
+                        || (x == goalX && y == goalY && xs[current.X] >= xs[goalX] + GridSize)
+                        || !IsFree(new Point(xs[current.X], ys[current.Y]), new Point(xs[x], ys[y]), blocked))
                     {
                         continue;
                     }
@@ -229,35 +234,6 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
                     return route;
                 }
             }
-        }
-
-        /// <summary>
-        /// Removes the points that lie on a straight line between their neighbours, and repeated points.
-        /// </summary>
-        private static List<Point> WithoutStraightPoints(List<Point> route)
-        {
-            var points = new List<Point>();
-            foreach (var point in route)
-            {
-                if (points.Count > 0 && points[points.Count - 1] == point)
-                {
-                    continue;
-                }
-
-                if (points.Count >= 2)
-                {
-                    var before = points[points.Count - 2];
-                    var last = points[points.Count - 1];
-                    if ((before.X == last.X && last.X == point.X) || (before.Y == last.Y && last.Y == point.Y))
-                    {
-                        points.RemoveAt(points.Count - 1);
-                    }
-                }
-
-                points.Add(point);
-            }
-
-            return points;
         }
     }
 }
