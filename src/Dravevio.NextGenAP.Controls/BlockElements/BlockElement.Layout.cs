@@ -244,13 +244,15 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         }
 
         /// <summary>
-        /// Switches the io elements of the block between showing their values and showing their names.
+        /// Switches the io elements of the block between showing their values, while the diagram is not edited, and
+        /// showing their names, while it is.
         /// </summary>
         private void ToggleMonitoringState()
         {
+            var mode = (this.GetParent<DiagramHost>()?.WorkMode ?? ApWorkMode.Edit) == ApWorkMode.Edit ? IoDisplayMode.Normal : IoDisplayMode.Value;
             foreach (var ioElement in InputPlaceholders.Concat(_outputPlaceholders).Select(p => p.IoElement).Where(io => io != null))
             {
-                ioElement.DisplayMode = ioElement.DisplayMode == IoDisplayMode.Value ? IoDisplayMode.Normal : IoDisplayMode.Value;
+                ioElement.DisplayMode = mode;
             }
         }
 

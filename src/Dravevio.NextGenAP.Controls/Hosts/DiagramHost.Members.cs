@@ -100,10 +100,12 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         }
 
         /// <summary>
-        /// Connects an additional output of a block anew to the block's output.
+        /// Connects an additional output of a block anew to the block's output, after laying the block out so that both
+        /// are on it and the additional output has its place.
         /// </summary>
         public void ResetDynamicConnectionsBetween(BlockIoPlaceholder output, BlockIoPlaceholder additionalOutput)
         {
+            UpdateLayout();
             var existing = GetConnection(output, additionalOutput);
             if (existing != null)
             {

@@ -287,6 +287,9 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             this.SetPlaceHolderVisibility();
 
             this.InvalidateVisual();
+
+            // refresh the outputs: wire the additional outputs to the block's output
+            this.HandleVisDataUpdated();
         }
 
         private void OutputPlaceholder_ValueChanged(object sender, ValueChangedEventArgs<BaseDiagramOutputElement> e)
