@@ -18,6 +18,14 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
     [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "Reviewed.")]
     public class ParameterBooleanIoElement : BooleanIoElement
     {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ParameterBooleanIoElement"/> class with its address viewer.
+        /// </summary>
+        public ParameterBooleanIoElement()
+        {
+            this.InitializeAddressViewer();
+        }
+
         #region Methods
 
         /// <summary>

@@ -13,6 +13,15 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.NumericDiagramOu
 {
 	public class ParameterNumericDiagramOutput : NumericDiagramOutput
 	{
+		/// <summary>
+		/// Initializes a new instance of the <see cref="ParameterNumericDiagramOutput"/> class with its address and value viewers.
+		/// </summary>
+		public ParameterNumericDiagramOutput()
+		{
+			InitializeAddressViewer();
+			InitializeNumericValueViewer();
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void OnLoaded()
 		{

@@ -10,6 +10,14 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOu
 {
     public class ParameterBooleanDiagramOutput : BooleanDiagramOutput
     {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ParameterBooleanDiagramOutput"/> class with its address viewer.
+        /// </summary>
+        public ParameterBooleanDiagramOutput()
+        {
+            InitializeAddressViewer();
+        }
+
         protected override void OnLoaded()
         {
             base.OnLoaded();

@@ -14,6 +14,14 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.DoubleIoElement
     [UsedImplicitly]
     public class ParameterNumericIoElement : NumericIoElement
     {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ParameterNumericIoElement"/> class with its address viewer.
+        /// </summary>
+        public ParameterNumericIoElement()
+        {
+            InitializeAddressViewer();
+        }
+
         #region BaseElements
 
         protected override void OnLoaded()
