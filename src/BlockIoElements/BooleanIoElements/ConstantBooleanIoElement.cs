@@ -107,12 +107,15 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
 
             this.isChecked = true;
 
-            this.Value = !this.Value;
+            // A click raises the event before the box's binding carries it to Value: the new value comes from the event.
+            var isCheckedNow = e.RoutedEvent == ToggleButton.CheckedEvent;
+
+            this.Value = !isCheckedNow;
 
             // [M18365567] Use an other constant for undo button title
             UndoRedo.Instance.SaveStateToUndoStack(Labels.UndoStatus, -1, -1);
 
-            this.Value = !this.Value;
+            this.Value = isCheckedNow;
 
             this.isChecked = false;
         }
