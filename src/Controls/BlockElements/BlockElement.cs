@@ -109,12 +109,14 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             placeholders = new ObservableCollection<BlockIoPlaceholder>();
             outputCopies.ForEach(placeholders.Add);
             myClone.SetOutputPlaceholders(placeholders);
+            myClone.SetPlaceholdersIoElements();
 
             myClone.IsExtendable = IsExtendable;
             myClone.MinVisibleInputCount = MinVisibleInputCount;
             myClone.MaxVisibleInputCount = MaxVisibleInputCount;
             myClone.ExecutionId = ExecutionId;
             myClone.BlockIdentifier = BlockIdentifier;
+            myClone.Text = Text;
 
             myClone.ExtensionHandle.AdditiveInputGroups.Clear();
             ExtensionHandle.AdditiveInputGroups.ForEach(myClone.ExtensionHandle.AdditiveInputGroups.Add);
@@ -169,6 +171,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             myClone.ExtensionHandle.DestinationIndexForNextAdditiveInputGroup = ExtensionHandle.DestinationIndexForNextAdditiveInputGroup;
             myClone.ExtensionHandle.Location = ExtensionHandle.Location;
             myClone.ExtensionHandle.Size = ExtensionHandle.Size;
+            myClone.Text = Text;
 
             return myClone;
         }

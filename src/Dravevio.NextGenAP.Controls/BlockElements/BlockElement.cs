@@ -177,7 +177,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 var offsetY = placeholder.Y + placeholder.DesiredSize.Height / 2;
 
                 ioGroup.RenderIoGroupFigure(drawingContext, new Point(offsetX, offsetY), IsSelected);
-                drawingContext.DrawText(blockText, ioGroup.TextPosition);
+                drawingContext.DrawText(blockText, new Point(offsetX + ioGroup.TextPosition.X, offsetY + ioGroup.TextPosition.Y));
             }
 
             if (!IsCollapsed)

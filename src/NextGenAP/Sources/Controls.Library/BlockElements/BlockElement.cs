@@ -225,8 +225,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             BlockIoPlaceholder diagramOutputPlaceholder =
                 ((BaseBlockIoElement) this.OutputPlaceholder.IoElement).DiagramOutputPlaceholder;
             if((diagramOutputPlaceholder.IoElement != null) &&
-               diagramOutputPlaceholder.IoElement.GetType().IsSubclassOf(
-                   typeof (StateTransitionDiagramOutput)))
+               diagramOutputPlaceholder.IoElement is StateTransitionDiagramOutput)
             {
                 return diagramOutputPlaceholder.IoElement as StateTransitionDiagramOutput;
             }
@@ -239,8 +238,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                     continue;
                 }
 
-                if(ioElement.DiagramOutputPlaceholder.IoElement.GetType()
-                     .IsSubclassOf(typeof (StateTransitionDiagramOutput)))
+                if(ioElement.DiagramOutputPlaceholder.IoElement is StateTransitionDiagramOutput)
                 {
                     return ioElement.DiagramOutputPlaceholder.IoElement as StateTransitionDiagramOutput;
                 }
