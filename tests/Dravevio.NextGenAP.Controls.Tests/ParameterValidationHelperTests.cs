@@ -5,11 +5,13 @@ namespace Dravevio.NextGenAP.Controls.Tests
 {
     public class ParameterValidationHelperTests
     {
-        [Fact]
-        public void ParsesGroupIndexAndBitOfAnAddress()
+        [Theory]
+        [InlineData(" P.12.3 ", "P.12.3.7")]
+        [InlineData("M12/3", "M12/3/7")]
+        public void ParsesGroupIndexAndBitOfAnAddress(string address, string bitAddress)
         {
-            ParameterValidationHelper.ParseGroupAndIndex(" P.12.3 ", out var group, out var index);
-            ParameterValidationHelper.ParseGroupIndexAndBit("P.12.3.7", out var bitGroup, out var bitIndex, out var bit);
+            ParameterValidationHelper.ParseGroupAndIndex(address, out var group, out var index);
+            ParameterValidationHelper.ParseGroupIndexAndBit(bitAddress, out var bitGroup, out var bitIndex, out var bit);
 
             Assert.Equal((12, 3), (group, index));
             Assert.Equal((12, 3, 7), (bitGroup, bitIndex, bit));
@@ -17,7 +19,7 @@ namespace Dravevio.NextGenAP.Controls.Tests
 
         [Theory]
         [InlineData("P.12")]
-        [InlineData("M12/3")]
+        [InlineData("M12")]
         [InlineData("")]
         public void MalformedAddressGivesZeros(string address)
         {

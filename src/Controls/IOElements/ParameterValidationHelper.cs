@@ -112,7 +112,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements
                 List<int> list = new List<int>();
                 if (text.Length >= 2)
                 {
-                    string[] array = text.Remove(0, 2).Split('.');
+                    string[] array = text.Remove(0, text[1] == '.' ? 2 : 1).Split('.', '/');
                     string[] array2 = array;
                     foreach (string text2 in array2)
                     {
@@ -140,7 +140,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements
                 List<int> list = new List<int>();
                 if (text.Length >= 2)
                 {
-                    string[] array = text.Remove(0, 2).Split('.');
+                    string[] array = text.Remove(0, text[1] == '.' ? 2 : 1).Split('.', '/');
                     string[] array2 = array;
                     foreach (string text2 in array2)
                     {
