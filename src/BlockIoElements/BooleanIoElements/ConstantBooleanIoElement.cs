@@ -107,7 +107,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
 
             this.isChecked = true;
 
-            // A click raises the event before the box's binding carries it to Value: the new value comes from the event.
+            // The clicked value comes from the event, whether or not the box's binding has carried it to Value yet.
             var isCheckedNow = e.RoutedEvent == ToggleButton.CheckedEvent;
 
             this.Value = !isCheckedNow;

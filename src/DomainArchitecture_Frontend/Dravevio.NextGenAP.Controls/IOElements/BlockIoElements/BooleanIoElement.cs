@@ -57,7 +57,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
             Binding btnBinding;
             btnBinding = new Binding(
                 nameof(BaseBlockIoElement<bool>.Value))
-            { Source = this, Mode = BindingMode.TwoWay };
+            { Source = this };
 
             BooleanValueEditor = new BooleanValueCheckBoxControl();
 
