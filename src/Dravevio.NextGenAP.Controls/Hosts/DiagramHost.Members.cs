@@ -175,6 +175,22 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         }
 
         /// <summary>
+        /// Gets the placeholders the connections of a block or a stand-alone io element may end at, in an order a copy of
+        /// it shares; null where it has none.
+        /// </summary>
+        private static IEnumerable<BlockIoPlaceholder> GetConnectionEnds(BaseElement element)
+        {
+            if (element is BaseBlockIoElement ioElement)
+            {
+                return new[] { ioElement.Placeholder, ioElement.DiagramOutputPlaceholder };
+            }
+
+            var block = (BlockElement)element;
+            return block.InputPlaceholders.Append(block.OutputPlaceholder).Concat(block.GetAdditionalOutputs())
+                .SelectMany(p => new[] { p, (p?.IoElement as BaseBlockIoElement)?.DiagramOutputPlaceholder });
+        }
+
+        /// <summary>
         /// Shows the selected block in the element inspector.
         /// </summary>
         private void DetermineSelectionInspectorVisibility(BlockElement block)

@@ -90,7 +90,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 return;
             }
 
-            foreach (var element in Items.OfType<BaseElement>())
+            foreach (var element in Items.OfType<BaseElement>().Concat(Connections))
             {
                 element.IsPrintMode = IsPrintMode;
             }
@@ -291,7 +291,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
         private void RecalculateConnections()
         {
-            foreach (var element in Items.OfType<BaseElement>())
+            foreach (var element in Items.OfType<BaseElement>().Concat(Connections))
             {
                 element.IsPrintMode = IsPrintMode;
             }

@@ -240,8 +240,8 @@ namespace Dravevio.NextGenAP.Core.BaseClasses
                 return;
             }
 
-            target.X = X;
-            target.Y = Y;
+            SetLeft(target, GetLeft(this));
+            SetTop(target, GetTop(this));
             target.SetValue(DisplayNameProperty, GetValue(DisplayNameProperty));
             target.SetValue(ShortNameProperty, GetValue(ShortNameProperty));
             target.Order = Order;

@@ -72,16 +72,27 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             // Add elements of the same page
             newBlocks.ForEach(block => clonedDiagram.AddChild(block));
 
-            var oldIo = Children.OfType<BaseBlockIoElement>().ToList();
+            var oldIo = GetStandAloneIoElements().ToList();
             var newIo = oldIo.Select(element => CloneBlockAndElement.Clone(element)).ToList();
 
             for (int index = 0; index < newIo.Count; index++)
             {
                 newIo[index].X = oldIo[index].X;
                 newIo[index].Y = oldIo[index].Y;
+                ((BaseBlockIoElement)newIo[index]).ConvertsToStandAloneInput();
+                oldNewMapping.Add(oldIo[index], newIo[index]);
             }
 
             newIo.ForEach(io => clonedDiagram.AddChild(io));
+
+            // Map the ends of the connections to the ends of the copies
+            foreach (var pair in oldNewMapping.ToList())
+            {
+                foreach (var ends in GetConnectionEnds(pair.Key).Zip(GetConnectionEnds(pair.Value)).Where(ends => ends.First != null))
+                {
+                    oldNewMapping[ends.First] = ends.Second;
+                }
+            }
 
             // clone connections
             foreach (var connection in Connections)
@@ -89,11 +100,15 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 var clonedConnection = CloneBlockAndElement.Clone(connection) as BaseConnectionElement;
 
                 oldNewMapping.Add(connection, clonedConnection);
+                clonedConnection.OutputElement = oldNewMapping.GetValueOrDefault(connection.OutputElement);
+                clonedConnection.InputElement = oldNewMapping.GetValueOrDefault(connection.InputElement);
                 clonedConnection.RemoveFromParent();
                 clonedDiagram.PART_ConnectionCanvas.Children.Add(clonedConnection);
+                clonedDiagram.Connections.Add(clonedConnection);
             }
 
             clonedDiagram.TrimConnections();
+            clonedDiagram.IsPrintMode = true;
 
             // Update diagram sizes
             clonedDiagram.UpdateDiagramSizes();
