@@ -195,11 +195,12 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         /// </summary>
         private void DetermineSelectionInspectorVisibility(BlockElement block)
         {
-            ElementInspector.InspectedElement = block;
-            if (block != null)
+            if (block != null && block != ElementInspector.InspectedElement)
             {
                 ElementInspector.GetDescription(block);
             }
+
+            ElementInspector.InspectedElement = block;
         }
 
         /// <summary>

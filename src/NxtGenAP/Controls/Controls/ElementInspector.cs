@@ -6,7 +6,9 @@ namespace Dravevio.NextGenAP.Controls.Models
     using System.Windows;
     using System.Windows.Documents;
     using Dravevio.NextGenAP.Controls.BlockElements;
+    using Dravevio.NextGenAP.Controls.Messages.AppMessages;
     using Dravevio.Tools.Common.Localization;
+    using Dravevio.Tools.Common.Messaging;
 
     /// <summary>
     /// Provides Business Logic methods for the ElementInspector
@@ -48,6 +50,7 @@ namespace Dravevio.NextGenAP.Controls.Models
             BlockElement element;
             string fullPath;
             string[] parts;
+            FlowDocument doc = new FlowDocument();
             element = (BlockElement)sender;
             if (element != null)
             {
@@ -64,7 +67,6 @@ namespace Dravevio.NextGenAP.Controls.Models
                     {
                         using (FileStream file = File.Open(fullPath, FileMode.Open, FileAccess.Read, FileShare.Read))
                         {
-                            FlowDocument doc = new FlowDocument();
                             new TextRange(doc.ContentStart, doc.ContentEnd).Load(file, DataFormats.Rtf);
                         }
                     }
@@ -73,6 +75,7 @@ namespace Dravevio.NextGenAP.Controls.Models
                         Paragraph documentNotAvailablePara = new Paragraph();
                         string documentNotAvailableText = LocalizationManager.Instance["DocumentNotFoundText"];
                         documentNotAvailablePara.Inlines.Add(documentNotAvailableText);
+                        doc.Blocks.Add(documentNotAvailablePara);
                     }
                 }
                 else
@@ -80,6 +83,7 @@ namespace Dravevio.NextGenAP.Controls.Models
                     Paragraph documentNotAvailablePara = new Paragraph();
                     string documentNotAvailableText = LocalizationManager.Instance["DocumentNotFoundText"];
                     documentNotAvailablePara.Inlines.Add(documentNotAvailableText);
+                    doc.Blocks.Add(documentNotAvailablePara);
                 }
             }
             else
@@ -87,7 +91,10 @@ namespace Dravevio.NextGenAP.Controls.Models
                 Paragraph documentNotAvailablePara = new Paragraph();
                 string documentNotAvailableText = LocalizationManager.Instance["DocumentNotFoundText"];
                 documentNotAvailablePara.Inlines.Add(documentNotAvailableText);
+                doc.Blocks.Add(documentNotAvailablePara);
             }
+
+            Messager.Instance.Publish(new SelectedElementDocumentChangedMessage(doc));
         }
     }
 }
