@@ -51,7 +51,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs
         {
             ValueCheckBox.DataContext = this;
 
-            var binding = new Binding(nameof(Value)) { Source = this };
+            var binding = new Binding(nameof(Value)) { Source = this, Mode = BindingMode.TwoWay };
 
             ValueCheckBox.SetBinding(ToggleButton.IsCheckedProperty, binding);
         }

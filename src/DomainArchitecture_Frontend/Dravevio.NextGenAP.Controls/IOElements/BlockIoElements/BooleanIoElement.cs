@@ -57,7 +57,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
             Binding btnBinding;
             btnBinding = new Binding(
                 nameof(BaseBlockIoElement<bool>.Value))
-            { Source = this };
+            { Source = this, Mode = BindingMode.TwoWay };
 
             BooleanValueEditor = new BooleanValueCheckBoxControl();
 
