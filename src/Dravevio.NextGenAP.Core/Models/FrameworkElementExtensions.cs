@@ -13,7 +13,7 @@ namespace Dravevio.NextGenAP.Core.Models
         /// has none, its logical parent.
         /// </summary>
         /// <typeparam name="T">Type of the wanted ancestor</typeparam>
-        /// <param name="element">The element to start from</param>
+        /// <param name="element">The element to start from; null has no ancestor</param>
         /// <returns>The ancestor or null</returns>
         public static T GetParent<T>(this DependencyObject element) where T : DependencyObject
         {
@@ -42,7 +42,7 @@ namespace Dravevio.NextGenAP.Core.Models
                 }
             }
 
-            return LogicalTreeHelper.GetParent(child);
+            return child == null ? null : LogicalTreeHelper.GetParent(child);
         }
     }
 }
