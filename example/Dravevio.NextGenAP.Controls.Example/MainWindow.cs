@@ -12,7 +12,7 @@ using Dravevio.NextGenAP.Controls.SequenceElements;
 namespace Dravevio.NextGenAP.Controls.Example
 {
     /// <summary>
-    /// A sequence chart with two states and, beside it, the function block diagram of its first state.
+    /// A sequence chart with two states and, beside it, the function block diagram of its first state, each in a scroll viewer.
     /// </summary>
     public class MainWindow : Window
     {
@@ -52,9 +52,12 @@ namespace Dravevio.NextGenAP.Controls.Example
             var grid = new Grid();
             grid.ColumnDefinitions.Add(new ColumnDefinition());
             grid.ColumnDefinitions.Add(new ColumnDefinition());
-            grid.Children.Add(sequenceHost);
-            grid.Children.Add(diagramHost);
-            Grid.SetColumn(diagramHost, 1);
+            // Each host sits in a scroll viewer, as in an application: the hosts size themselves to their content there,
+            // scroll while an element is dragged to the edge, and the diagram draws its maximize button.
+            var diagramScrollViewer = new ScrollViewer { Content = diagramHost, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto };
+            grid.Children.Add(new ScrollViewer { Content = sequenceHost, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto });
+            grid.Children.Add(diagramScrollViewer);
+            Grid.SetColumn(diagramScrollViewer, 1);
             Content = grid;
         }
     }
