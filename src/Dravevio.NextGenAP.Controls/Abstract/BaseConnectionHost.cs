@@ -257,15 +257,19 @@ namespace Dravevio.NextGenAP.Controls.Abstract
         #endregion
 
         /// <summary>
-        /// Takes the keyboard focus when the user presses a mouse button in the host, unless it is already within, so that
-        /// the Delete key reaches <see cref="DeleteCommandExecute"/>.
+        /// Takes the keyboard focus once the user has pressed a mouse button in the host, unless it is already within, so
+        /// that the Delete key reaches <see cref="DeleteCommandExecute"/>: after the press, since a scroll viewer around the
+        /// host focuses itself when the press bubbles to it.
         /// </summary>
         protected override void OnPreviewMouseDown(MouseButtonEventArgs e)
         {
-            if (!IsKeyboardFocusWithin)
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                Focus();
-            }
+                if (!IsKeyboardFocusWithin)
+                {
+                    Focus();
+                }
+            }));
 
             base.OnPreviewMouseDown(e);
         }
