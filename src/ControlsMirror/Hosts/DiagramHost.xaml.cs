@@ -26,14 +26,14 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 return;
             }
 
-            if (ParentSequenceState.SequenceHost.ActiveSequenceState == null)
+            if (ParentSequenceState.SequenceHost.SelectedSequenceState == null)
             {
                 return;
             }
 
-            if (!ParentSequenceState.Equals(ParentSequenceState.SequenceHost.ActiveSequenceState))
+            if (!ParentSequenceState.Equals(ParentSequenceState.SequenceHost.SelectedSequenceState))
             {
-                ParentSequenceState.SequenceHost.ActiveSequenceState.DiagramHost?
+                ParentSequenceState.SequenceHost.SelectedSequenceState.DiagramHost?
                     .DeleteCommandExecute(sender, e);
                 return;
             }
@@ -159,14 +159,14 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             }
 
             if (!elementSelected &&
-                !ParentSequenceState.SequenceHost.ActiveSequenceState.Equals(
+                !ParentSequenceState.SequenceHost.SelectedSequenceState.Equals(
                     ParentSequenceState.SequenceHost.BaseProgramSequenceState))
             {
                 Messager.Instance.Publish(new DeleteSequenceStateRequestMessage(
                     ParentSequenceState.SequenceHost.Channel,
                     ParentSequenceState.SequenceHost.DriveNode,
                     (SequenceStateElement)ParentSequenceState.SequenceHost
-                        .ActiveSequenceState));
+                        .SelectedSequenceState));
                 return;
             }
 

@@ -56,6 +56,12 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         /// The active state.
         /// </summary>
         public SequenceStateElement ActiveSequenceState { get; set; }
+
+        /// <summary>
+        /// The state selected in the chart, or null.
+        /// </summary>
+        public SequenceStateElement SelectedSequenceState => Items.OfType<SequenceStateElement>().FirstOrDefault(x => x.IsSelected);
+
         /// <summary>
         /// A flag to check if positions for <see cref="SequenceStateElement"/>s need to be recalculated when the host is loaded
         /// </summary>
@@ -166,7 +172,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         public void SelectSequenceState(ISelectable item)
         {
             // Unselect other items
-            UnselectSequenceState(Items.OfType<SequenceStateElement>().FirstOrDefault(x => x.IsSelected));
+            UnselectSequenceState(SelectedSequenceState);
 
             // And now select current item
             item.IsSelected = true;
