@@ -157,6 +157,8 @@ namespace Dravevio.NextGenAP.Core.Behaviors
         {
             if (AssociatedObject == null || !ReferenceEquals(message.Source, AssociatedObject))
             {
+                // Another element is dragged: its drag swallows the mouse-up that would end this behavior's press.
+                _isMouseDown = false;
                 return;
             }
 
