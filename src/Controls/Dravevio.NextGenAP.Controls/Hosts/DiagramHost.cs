@@ -173,10 +173,11 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             {
                 UnselectAll();
             }
-            _isRubberBandSelection = false;
             CloseAllValueInverterLists();
-            BaseConnectionHost.OnSelectExecute onSelectExecute = GetSelectionDelegate(e.OriginalSource.GetType());
+            // After a rubber band, no click selection of the element under the mouse.
+            BaseConnectionHost.OnSelectExecute onSelectExecute = _isRubberBandSelection ? null : GetSelectionDelegate(e.OriginalSource.GetType());
             BaseConnectionHost.OnNonSelectExecute onNonSelectExecute = GetNonSelectionDelegate(e.OriginalSource.GetType());
+            _isRubberBandSelection = false;
             if (onSelectExecute != null)
             {
                 onSelectExecute((ISelectable)e.OriginalSource);
