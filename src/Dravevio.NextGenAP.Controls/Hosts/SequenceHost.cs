@@ -470,6 +470,11 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         {
             foreach (var connection in Connections)
             {
+                if (connection.Path?.AllPoints == null)
+                {
+                    continue;
+                }
+
                 var newAllPoints = new List<Point>();
                 foreach (var point in connection.Path.AllPoints)
                 {
