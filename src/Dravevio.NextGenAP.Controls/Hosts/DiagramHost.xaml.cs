@@ -188,10 +188,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                                                        BlockIoPlaceholder endElement)
         {
             RemoveConnections(endElement);
-            return startElement.TrySelectConnection(this) == null
-                ? (BaseConnectionElement)DiagramFactory.CreateConnectionStraightLineBetween(startElement,
-                                                                                            endElement)
-                : null;
+            return (BaseConnectionElement)DiagramFactory.CreateConnectionStraightLineBetween(startElement,
+                                                                                         endElement);
         }
 
         private BaseConnectionElement CreateConnectionFromInputSource(BlockIoPlaceholder oldBlockInputPlaceholder,
@@ -214,11 +212,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 {
                     Logger.Instance.Error("Errors Found");
                     return null;
-                }
-
-                if (secondBlockInputPlaceholder.TrySelectConnection(this) != null)
-                {
-                    continue;
                 }
 
                 return (BaseConnectionElement)DiagramFactory.CreateConnectionStraightLineBetween(secondBlockInputPlaceholder,

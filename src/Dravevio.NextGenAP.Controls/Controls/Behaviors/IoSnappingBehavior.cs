@@ -276,7 +276,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
                 return;
             }
 
-            // The host makes no connection when there is none to move or the source's wire is selected.
+            // The host makes no connection when there is none to move.
             if (string.IsNullOrEmpty(originalElement.ShortName)
                 && ownerHost.AddConnection(originalElement.Placeholder, placeholder) is BaseConnectionElement connection)
             {

@@ -2,7 +2,6 @@
 
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -522,15 +521,6 @@ public abstract class BlockIoPlaceholder: BaseElement
       }
 
       base.SetPrintMode(printModeValue);
-    }
-
-    /// <summary>
-    /// Gets the connection of this placeholder the user has selected on <paramref name="host"/>, or null.
-    /// </summary>
-    /// <param name="host">The diagram host of the placeholder.</param>
-    public BaseConnectionElement? TrySelectConnection(DiagramHost host)
-    {
-      return host.GetConnections(this).FirstOrDefault(connection => connection.IsSelected);
     }
 
     /// <summary>
