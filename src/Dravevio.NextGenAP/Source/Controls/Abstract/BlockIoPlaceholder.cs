@@ -494,7 +494,9 @@ public abstract class BlockIoPlaceholder: BaseElement
           return;
         }
 
+        var removed = host.GetConnections(element);
         host.RemoveConnections(element);
+        host.RefreshConnections(null, removed);
       }
     }
 
