@@ -256,6 +256,15 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 }
             }
 
+            // Additional outputs added before the first layout could not be wired then.
+            foreach (var block in GetBlockElements())
+            {
+                foreach (var output in block.GetAdditionalOutputs().Where(placeholder => !GetConnections(placeholder).Any()))
+                {
+                    ResetDynamicConnectionsBetween(block.OutputPlaceholder, output);
+                }
+            }
+
             if (ConnectionsWaitingRefresh.Any())
             {
                 RefreshConnections(ConnectionsWaitingRefresh, null, false);
