@@ -48,9 +48,11 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
                 var connectionObstacles = obstacles
                     .Concat(inputObstacles.Where(o => !Equals(o.Key, connection.InputElement)).Select(o => o.Value))
                     .Concat(outputObstacles.Where(o => !Equals(o.Key, connection.OutputElement)).Select(o => o.Value));
+                // The wires of other outputs, which the route only crosses; those of its own output may share its trunk.
+                var otherWires = Host.Connections.Where(c => c.Path != null && !Equals(c.OutputElement, connection.OutputElement)).Select(c => c.Path.AllPoints);
 
                 connection.Path = stopwatch.ElapsedMilliseconds < MaxCalculationMilliseconds
-                    ? Pathfinder.FindPath(connection.OutputElement.GetPivotPoint(), connection.InputElement.GetPivotPoint(), connectionObstacles)
+                    ? Pathfinder.FindPath(connection.OutputElement.GetPivotPoint(), connection.InputElement.GetPivotPoint(), connectionObstacles, otherWires)
                     : new Path { IsFound = false };
 
                 if (!connection.Path.IsFound)

@@ -24,6 +24,12 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
         private const double BendCost = 2 * GridSize;
 
         /// <summary>
+        /// The extra cost of a step along the wire of another output, as of two bends, so that the wires of different
+        /// outputs only cross.
+        /// </summary>
+        private const double AlongWireCost = 4 * GridSize;
+
+        /// <summary>
         /// How far the search area reaches beyond the start, the end and the obstacles.
         /// </summary>
         private const double SearchMargin = 4 * GridSize;
@@ -40,21 +46,23 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
 
         /// <summary>
         /// Finds a route from <paramref name="start"/> to <paramref name="end"/> that crosses none of
-        /// <paramref name="obstacles"/>.
+        /// <paramref name="obstacles"/> and runs along none of <paramref name="otherWires"/> where it can help it.
         /// </summary>
+        /// <param name="otherWires">The points of the routes of other outputs' wires</param>
         /// <returns>The route, with <see cref="Path.IsFound"/> false and no points when there is none</returns>
-        public Path FindPath(Point start, Point end, IEnumerable<Rect> obstacles)
+        public Path FindPath(Point start, Point end, IEnumerable<Rect> obstacles, IEnumerable<List<Point>> otherWires)
         {
             _searchedPoints.Clear();
 
             var blocked = obstacles.Where(r => !r.IsEmpty).ToList();
+            var wires = otherWires.SelectMany(w => w.Zip(w.Skip(1), (from, to) => new Rect(from, to))).Where(r => r.Width == 0 || r.Height == 0).ToList();
             var exit = new Point(start.X + GridSize, start.Y);
             var entry = new Point(end.X - GridSize, end.Y);
 
             var xs = GridLines(exit.X, entry.X, blocked.SelectMany(r => new[] { r.Left, r.Right }));
             var ys = GridLines(exit.Y, entry.Y, blocked.SelectMany(r => new[] { r.Top, r.Bottom }));
 
-            var route = Search(xs, ys, xs.IndexOf(exit.X), ys.IndexOf(exit.Y), xs.IndexOf(entry.X), ys.IndexOf(entry.Y), blocked);
+            var route = Search(xs, ys, xs.IndexOf(exit.X), ys.IndexOf(exit.Y), xs.IndexOf(entry.X), ys.IndexOf(entry.Y), blocked, wires);
             if (route == null)
             {
                 return new Path { IsFound = false };
@@ -111,7 +119,7 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
             return lines.ToList();
         }
 
-        private List<Point> Search(List<double> xs, List<double> ys, int startX, int startY, int goalX, int goalY, List<Rect> blocked)
+        private List<Point> Search(List<double> xs, List<double> ys, int startX, int startY, int goalX, int goalY, List<Rect> blocked, List<Rect> wires)
         {
             int Key(int x, int y, int direction) => ((x * ys.Count) + y) * 2 + direction;
             double Estimate(int x, int y) => Math.Abs(xs[x] - xs[goalX]) + Math.Abs(ys[y] - ys[goalY]);
@@ -157,7 +165,8 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
                     }
 
                     var cost = costs[currentKey] + Math.Abs(xs[x] - xs[current.X]) + Math.Abs(ys[y] - ys[current.Y])
-                               + (direction != current.Direction ? BendCost : 0);
+                               + (direction != current.Direction ? BendCost : 0)
+                               + (RunsAlong(new Point(xs[current.X], ys[current.Y]), new Point(xs[x], ys[y]), wires) ? AlongWireCost : 0);
                     var key = Key(x, y, direction);
                     if (costs.TryGetValue(key, out var known) && known <= cost)
                     {
@@ -221,6 +230,16 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
 
             // A segment is a line, so only the inside of an obstacle counts: a route may run along its border.
             return !blocked.Any(r => r.Left < right && r.Right > left && r.Top < bottom && r.Bottom > top);
+        }
+
+        /// <summary>
+        /// Gets whether the segment from <paramref name="from"/> to <paramref name="to"/> runs along one of
+        /// <paramref name="wires"/>: a crossing or a touch has no length in common with the wire.
+        /// </summary>
+        private static bool RunsAlong(Point from, Point to, List<Rect> wires)
+        {
+            var step = new Rect(from, to);
+            return wires.Any(w => Rect.Intersect(step, w) is var common && (common.Width > 0 || common.Height > 0));
         }
 
         private static List<Point> Route(int goalKey, Dictionary<int, int> parents, List<double> xs, List<double> ys)
