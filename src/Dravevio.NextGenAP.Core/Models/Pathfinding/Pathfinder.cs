@@ -155,10 +155,12 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
                 foreach (var (x, y, direction) in Neighbours(current.X, current.Y, xs.Count, ys.Count))
                 {
                     // The route leaves its start to the right and enters its end from the left: no move onto the start (one
-                    // grid line left of the first grid point) unless it is the last grid point, and none into the last grid point
+                    // grid line left of the first grid point) and none out of the first grid point to its left, which would draw
+                    // the wire back over its first stub, unless into the last grid point, and none into the last grid point
                     // from its right, which would draw the wire past its last corner, but straight out of the first grid point,
                     // for an end close right of the start.
                     if ((xs[x] == xs[startX] - GridSize && y == startY && (x != goalX || y != goalY))
+                        || (current.X == startX && current.Y == startY && x < startX && (x != goalX || y != goalY))
                         || (x == goalX && y == goalY && xs[current.X] > xs[goalX] && (current.X != startX || current.Y != startY))
                         || !IsFree(new Point(xs[current.X], ys[current.Y]), new Point(xs[x], ys[y]), blocked))
                     {
