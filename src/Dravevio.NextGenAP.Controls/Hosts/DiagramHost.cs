@@ -121,6 +121,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         public List<BaseConnectionElement> MoveOtherBlocksAndStandAloneInputsOrDownIfNeeded(BlockElement changedBlock, bool recalculateConnections = true)
         {
             IEnumerable<BaseElement> elements = GetBlocksAndStandAloneElements();
+            changedBlock.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
             Rect boundsWithMargin = GetBlockAreaWithDiagramOutputs(changedBlock);
             var totalBoundsWithMargin = new Rect(boundsWithMargin.X, boundsWithMargin.Y - 60d, boundsWithMargin.Width, boundsWithMargin.Height + 120d);
 
@@ -263,7 +264,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
             var elementAboveAsBlockElement = elementAbove as BlockElement;
             var elementAboveAsBlockIoElement = elementAbove as BaseBlockIoElement;
-            while (tempY < elementAboveHost.Height + 600d)
+            while (tempY < elementAboveHost.ActualHeight + 600d)
             {
                 if (elementAboveAsBlockElement != null)
                 {
