@@ -122,6 +122,8 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             ExtensionHandle.AdditiveInputGroups.ForEach(myClone.ExtensionHandle.AdditiveInputGroups.Add);
 
             myClone.ExtensionHandle.DestinationIndexForNextAdditiveInputGroup = ExtensionHandle.DestinationIndexForNextAdditiveInputGroup;
+            myClone.ExtensionHandle.NextAdditiveInputInOnlyInputGroup = ExtensionHandle.NextAdditiveInputInOnlyInputGroup;
+            myClone.ExtensionHandle.NextAdditiveInputGroup = ExtensionHandle.NextAdditiveInputGroup;
             myClone.ExtensionHandle.Location = ExtensionHandle.Location;
             myClone.ExtensionHandle.Size = ExtensionHandle.Size;
 
@@ -169,6 +171,8 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             ExtensionHandle.AdditiveInputGroups.ForEach(myClone.ExtensionHandle.AdditiveInputGroups.Add);
 
             myClone.ExtensionHandle.DestinationIndexForNextAdditiveInputGroup = ExtensionHandle.DestinationIndexForNextAdditiveInputGroup;
+            myClone.ExtensionHandle.NextAdditiveInputInOnlyInputGroup = ExtensionHandle.NextAdditiveInputInOnlyInputGroup;
+            myClone.ExtensionHandle.NextAdditiveInputGroup = ExtensionHandle.NextAdditiveInputGroup;
             myClone.ExtensionHandle.Location = ExtensionHandle.Location;
             myClone.ExtensionHandle.Size = ExtensionHandle.Size;
             myClone.Text = Text;
