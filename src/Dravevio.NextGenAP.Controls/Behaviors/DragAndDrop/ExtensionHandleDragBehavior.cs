@@ -128,7 +128,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
                 return;
 
             // Update adorner
-            ExtensionHandleAdorner.SetStartDraggingPoint(mouseEventArgs.GetPosition(blockElement));
+            ExtensionHandleAdorner?.SetStartDraggingPoint(mouseEventArgs.GetPosition(blockElement));
         }
     }
 }
