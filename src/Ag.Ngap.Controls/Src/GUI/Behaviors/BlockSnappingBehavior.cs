@@ -2,8 +2,10 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
 {
     using System.Linq;
     using System.Windows;
+    using System.Windows.Documents;
     using Dravevio.NextGenAP.Controls.BlockElements;
     using Dravevio.NextGenAP.Controls.Hosts;
+    using Dravevio.NextGenAP.Controls.Hosts.CustomAdorners;
     using Dravevio.NextGenAP.Controls.Messages.ElementDroppedMessages;
     using Dravevio.NextGenAP.Controls.Models;
     using Dravevio.NextGenAP.Core.Models;
@@ -63,7 +65,9 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
                 return;
             }
 
-            var leftTopCorner = new Point(mousePosition.X - this._associatedBlockElement.ActualWidth / 2, mousePosition.Y - this._associatedBlockElement.ActualHeight / 2);
+            // Center on the size BlockPositionsAdorner centered on: the dragged block's, not the size of a new copy that has not been laid out
+            var draggedBlock = AdornerLayer.GetAdornerLayer(host)?.GetAdorners(host)?.OfType<BlockPositionsAdorner>().FirstOrDefault()?.DraggedBlockElement ?? this._associatedBlockElement;
+            var leftTopCorner = new Point(mousePosition.X - draggedBlock.ActualWidth / 2, mousePosition.Y - draggedBlock.ActualHeight / 2);
 
             // Calculation of Point closest from the available block positions
             var closestBlockPosition = availableBlockPositions
