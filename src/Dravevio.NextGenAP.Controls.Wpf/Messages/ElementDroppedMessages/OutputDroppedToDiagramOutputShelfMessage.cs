@@ -7,8 +7,9 @@ namespace Dravevio.NextGenAP.Controls.Messages.ElementDroppedMessages
     {
         public BaseDiagramOutputElement TargetDiagramOutput { get; private set; }
 
-        public BlockOutputDroppedToDiagramOutputShelfMessage(FrameworkElement element, Point mousePosition) : base(element, mousePosition)
+        public BlockOutputDroppedToDiagramOutputShelfMessage(FrameworkElement element, Point mousePosition, BaseDiagramOutputElement targetDiagramOutput = null) : base(element, mousePosition)
         {
+            TargetDiagramOutput = targetDiagramOutput;
         }
     }
 }

@@ -9,6 +9,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
     using Dravevio.NextGenAP.Core.BaseClasses;
     using Dravevio.NextGenAP.Core.Behaviors;
     using Dravevio.NextGenAP.Core.Models;
+    using Dravevio.NextGenAP.Core.Unmanaged;
     using Dravevio.Tools.Common.Messaging;
 
     /// <summary>
@@ -26,6 +27,13 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
         protected override BaseElement CreateNewElement(BaseElementDropInfo elementDropInfo)
         {
             return (BaseElement)elementDropInfo.Element;
+        }
+
+        /// <inheritdoc />
+        protected override void AssociatedObjectOnRemovingExistingElementDrop(BaseElement element, FrameworkElement dropTargetElement)
+        {
+            // A block output sits in its diagram: the application is asked for the diagram output under the mouse as well
+            AssociatedObjectOnNewElementDropEnd(element, element, MouseHelper.GetPosition(dropTargetElement));
         }
 
         /// <inheritdoc />
