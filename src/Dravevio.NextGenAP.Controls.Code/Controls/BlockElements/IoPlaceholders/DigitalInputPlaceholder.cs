@@ -29,7 +29,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders
         public override void Handle(DeviceConfigurationChangedMessage message)
         {
             base.Handle(message);
-            IoElement.CreateParameterTreeView();
+            IoElement?.CreateParameterTreeView();
         }
 
         #endregion
