@@ -47,10 +47,6 @@ namespace Dravevio.NextGenAP.Controls.Abstract
             }
 
             copy.Value = Value;
-            copy.IoElementIdentifier = IoElementIdentifier;
-            copy.ParameterAddress = ParameterAddress;
-            copy.ParameterAddressType = ParameterAddressType;
-            copy.FormattedParameterAddress = FormattedParameterAddress;
 
             if (DiagramOutputPlaceholder != null)
             {

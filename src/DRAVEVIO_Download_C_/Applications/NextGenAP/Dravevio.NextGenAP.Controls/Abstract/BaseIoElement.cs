@@ -14,6 +14,7 @@ using Dravevio.NextGenAP.Controls.IOElements;
 using Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElements;
 using Dravevio.NextGenAP.Controls.Messages;
 using Dravevio.NextGenAP.Controls.Models.Converters;
+using Dravevio.NextGenAP.Core.BaseClasses;
 using Dravevio.NextGenAP.Core.Models;
 using Dravevio.Tools.Common.Messaging;
 using Core.Lib.BaseClass;
@@ -446,6 +447,21 @@ namespace Dravevio.NextGenAP.Controls.Abstract
             }
 
             return formattedParameterAddress;
+        }
+
+        /// <inheritdoc />
+        public override BaseElement DeepCopy()
+        {
+            if (!(base.DeepCopy() is BaseIoElement copy))
+            {
+                return null;
+            }
+
+            copy.IoElementIdentifier = IoElementIdentifier;
+            copy.ParameterAddress = ParameterAddress;
+            copy.ParameterAddressType = ParameterAddressType;
+            copy.FormattedParameterAddress = FormattedParameterAddress;
+            return copy;
         }
 
         /// <summary>
