@@ -57,8 +57,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
                 oldNewMapping.Add(element, blockElement);
 
-                blockElement.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-
                 newBlocks.Add(blockElement);
                 blockElement.RemoveFromParent();
             }
@@ -71,6 +69,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
             // Add elements of the same page
             newBlocks.ForEach(block => clonedDiagram.AddChild(block));
+            newBlocks.ForEach(block => block.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity)));
 
             var oldIo = GetStandAloneIoElements().ToList();
             var newIo = oldIo.Select(element => CloneBlockAndElement.Clone(element)).ToList();
