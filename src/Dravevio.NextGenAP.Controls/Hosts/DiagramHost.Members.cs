@@ -195,7 +195,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         /// </summary>
         private void DetermineSelectionInspectorVisibility(BlockElement block)
         {
-            if (block != null && block != ElementInspector.InspectedElement)
+            if (block != ElementInspector.InspectedElement)
             {
                 ElementInspector.GetDescription(block);
             }
