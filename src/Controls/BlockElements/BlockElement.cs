@@ -58,9 +58,9 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                     continue;
                 }
 
-                LineDrawingOperator.AddArrowSegments(visibleInputPlaceholder, leftArrow, point);
+                visibleInputPlaceholder.DrawBlockInputPlaceholder(leftArrow, point);
 
-                intersectionPoints.Add(LineDrawingOperator.CalculateAndAddArrowPlaceholder(visibleInputPlaceholder, point));
+                intersectionPoints.Add(visibleInputPlaceholder.GetInputPlaceholderDrawingData(point));
             }
 
             leftArrow.IsClosed = true;
