@@ -2,7 +2,6 @@ namespace d3qv2yT6FHex920gYR
 {
     using Dravevio.NextGenAP.Controls.Hosts;
     using System.Windows;
-    using System.Windows.Input;
 
     /// <summary>
     /// Draws the rectangle the user drags with the mouse on a diagram host, and selects the elements in it.

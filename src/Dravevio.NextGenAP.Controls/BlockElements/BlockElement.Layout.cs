@@ -8,19 +8,14 @@ using Dravevio.NextGenAP.Controls.Components;
 using Dravevio.NextGenAP.Controls.Hosts;
 using Dravevio.NextGenAP.Controls.Messages.ElementDroppedMessages;
 using Dravevio.NextGenAP.Controls.SequenceElements;
-using Dravevio.NextGenAP.Core.BaseClasses;
 using Dravevio.NextGenAP.Core.Models;
+using Dravevio.NextGenAP.Core.Models.Pathfinding;
 using Dravevio.Tools.Common.Messaging;
 
 namespace Dravevio.NextGenAP.Controls.BlockElements
 {
     public partial class BlockElement
     {
-        /// <summary>
-        /// The grid the blocks of a diagram are aligned to.
-        /// </summary>
-        private const double GridSize = 15;
-
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register(
             nameof(Text), typeof(string), typeof(BlockElement),
             new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.AffectsRender));
@@ -74,8 +69,8 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         /// </summary>
         public void CorrectionForSnapping()
         {
-            X = Math.Round(X / GridSize) * GridSize;
-            Y = Math.Round(Y / GridSize) * GridSize;
+            X = Math.Round(X / Pathfinder.GridSize) * Pathfinder.GridSize;
+            Y = Math.Round(Y / Pathfinder.GridSize) * Pathfinder.GridSize;
         }
 
         /// <summary>
