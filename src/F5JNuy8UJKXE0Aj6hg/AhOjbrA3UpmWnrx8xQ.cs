@@ -3,7 +3,8 @@ using System.Collections.Generic;
 namespace F5JNuy8UJKXE0Aj6hg
 {
     /// <summary>
-    /// The string table the obfuscator put into the assembly: the strings its callers read by id.
+    /// The strings the controls read by id: the number formats of DoubleToShortStringConverter, the ellipsis of
+    /// TextTrimmingConverter, and the brush keys and geometries of the maximize button and the selection rectangle.
     /// </summary>
     internal static class AhOjbrA3UpmWnrx8xQ
     {

@@ -38,11 +38,8 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs
             }
         }
 
-        /// <summary>
-        /// Gets whether the static constructor has measured the default elements; false only while it runs, when the
-        /// numeric io element it measures must not build a diagram output placeholder, whose shadow diagram output
-        /// would enter this type again.
-        /// </summary>
+        // Whether the static constructor has measured the default elements; false only while it runs, when the
+        // numeric io element it measures must not build a diagram output placeholder (its shadow would enter this type again).
         internal static bool IsMeasured => defaultSelfSize != default;
 
         public NumericDiagramOutput()

@@ -13,9 +13,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.NumericDiagramOu
 {
 	public class ParameterNumericDiagramOutput : NumericDiagramOutput
 	{
-		/// <summary>
-		/// Initializes a new instance of the <see cref="ParameterNumericDiagramOutput"/> class with its address and value viewers.
-		/// </summary>
+		// Initializes a new instance of the ParameterNumericDiagramOutput class with its address and value viewers.
 		public ParameterNumericDiagramOutput()
 		{
 			InitializeAddressViewer();

@@ -10,9 +10,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOu
 {
     public class ParameterBooleanDiagramOutput : BooleanDiagramOutput
     {
-        /// <summary>
-        /// Initializes a new instance of the <see cref="ParameterBooleanDiagramOutput"/> class with its address viewer.
-        /// </summary>
+        // Initializes a new instance of the ParameterBooleanDiagramOutput class with its address viewer.
         public ParameterBooleanDiagramOutput()
         {
             InitializeAddressViewer();

@@ -14,9 +14,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.DoubleIoElement
     [UsedImplicitly]
     public class ParameterNumericIoElement : NumericIoElement
     {
-        /// <summary>
-        /// Initializes a new instance of the <see cref="ParameterNumericIoElement"/> class with its address viewer.
-        /// </summary>
+        // Initializes a new instance of the ParameterNumericIoElement class with its address viewer.
         public ParameterNumericIoElement()
         {
             InitializeAddressViewer();
