@@ -152,7 +152,7 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
                     return null;
                 }
 
-                foreach (var (x, y, direction) in Neighbours(current.X, current.Y, xs.Count, ys.Count))
+                foreach (var (x, y, direction) in Neighbors(current.X, current.Y, xs.Count, ys.Count))
                 {
                     // The route leaves its start to the right and enters its end from the left: no move onto the start (one
                     // grid line left of the first grid point) and none out of the first grid point to its left, which would draw
@@ -198,7 +198,7 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
             return null;
         }
 
-        private static IEnumerable<(int X, int Y, int Direction)> Neighbours(int x, int y, int width, int height)
+        private static IEnumerable<(int X, int Y, int Direction)> Neighbors(int x, int y, int width, int height)
         {
             if (x > 0)
             {
