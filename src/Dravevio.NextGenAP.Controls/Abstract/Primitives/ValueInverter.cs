@@ -242,7 +242,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract.Primitives
         /// <param name="drawingContext">The drawingContext.</param>
         protected override void OnRender(DrawingContext drawingContext)
         {
-            Brush brush = FindResource("HighlightTransparent") as Brush;
+            Brush brush = FindResource("BBlack") as Brush;
             Brush background = FindResource("HighlightTransparent") as Brush;
             Pen pen = new Pen(brush, 1.0);
             if (IsSelected)
