@@ -366,7 +366,9 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
             if (modified)
             {
-                Connections.ForEach(x => x.InvalidateVisual());
+                // A connection without a path (a transition from a state to itself) is not drawn again: its OnRender would
+                // refresh again, and two such connections would redraw each other without end.
+                Connections.Where(x => x.Path != null).ToList().ForEach(x => x.InvalidateVisual());
                 var newEventArgs = new RoutedEventArgs(BaseConnectionElement.ConnectionRenderedEvent);
                 Connections.ForEach(
                     x => { x.RaiseEvent(newEventArgs); });
