@@ -116,6 +116,11 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             if (connection != null)
             {
                 RefreshConnections(new List<BaseConnectionElement> { connection });
+                // Before the host is loaded the block is not arranged yet: OnLoaded routes the wire again.
+                if (!IsLoaded)
+                {
+                    ConnectionsWaitingRefresh.Add(connection);
+                }
             }
         }
 
