@@ -55,7 +55,10 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
             _searchedPoints.Clear();
 
             var blocked = obstacles.Where(r => !r.IsEmpty).ToList();
-            var wires = otherWires.SelectMany(w => w.Zip(w.Skip(1), (from, to) => new Rect(from, to))).Where(r => r.Width == 0 || r.Height == 0).ToList();
+            // The segments of the other wires on each line, horizontal ones by their y and vertical ones by their x: a step can
+            // only run along those on its own line.
+            var wires = otherWires.SelectMany(w => w.Zip(w.Skip(1), (from, to) => new Rect(from, to))).Where(r => r.Width == 0 || r.Height == 0)
+                .ToLookup(r => r.Height == 0 ? (Horizontal, r.Y) : (Vertical, r.X));
             var exit = new Point(start.X + GridSize, start.Y);
             var entry = new Point(end.X - GridSize, end.Y);
 
@@ -119,7 +122,7 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
             return lines.ToList();
         }
 
-        private List<Point> Search(List<double> xs, List<double> ys, int startX, int startY, int goalX, int goalY, List<Rect> blocked, List<Rect> wires)
+        private List<Point> Search(List<double> xs, List<double> ys, int startX, int startY, int goalX, int goalY, List<Rect> blocked, ILookup<(int, double), Rect> wires)
         {
             int Key(int x, int y, int direction) => ((x * ys.Count) + y) * 2 + direction;
             double Estimate(int x, int y) => Math.Abs(xs[x] - xs[goalX]) + Math.Abs(ys[y] - ys[goalY]);
@@ -237,12 +240,12 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
 
         /// <summary>
         /// Gets whether the segment from <paramref name="from"/> to <paramref name="to"/> runs along one of
-        /// <paramref name="wires"/>: a crossing or a touch has no length in common with the wire.
+        /// <paramref name="wires"/> on its line: a crossing or a touch has no length in common with the wire.
         /// </summary>
-        private static bool RunsAlong(Point from, Point to, List<Rect> wires)
+        private static bool RunsAlong(Point from, Point to, ILookup<(int, double), Rect> wires)
         {
             var step = new Rect(from, to);
-            return wires.Any(w => Rect.Intersect(step, w) is var common && (common.Width > 0 || common.Height > 0));
+            return wires[from.Y == to.Y ? (Horizontal, from.Y) : (Vertical, from.X)].Any(w => Rect.Intersect(step, w) is var common && (common.Width > 0 || common.Height > 0));
         }
 
         private static List<Point> Route(int goalKey, Dictionary<int, int> parents, List<double> xs, List<double> ys)
