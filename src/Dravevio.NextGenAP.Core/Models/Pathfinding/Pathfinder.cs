@@ -71,6 +71,13 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
                 return new Path { IsFound = false };
             }
 
+            // A route that turns left out of its first grid point turns into a column between the start and that point: it runs
+            // straight from the start to that column.
+            if (route.Count > 1 && route[1].X < route[0].X)
+            {
+                route.RemoveAt(0);
+            }
+
             route.Insert(0, start);
             route.Add(end);
             // Every grid point the route passes: the merge of sibling wires and the search for wires under a block read them.
@@ -158,12 +165,10 @@ namespace Dravevio.NextGenAP.Core.Models.Pathfinding
                 foreach (var (x, y, direction) in Neighbors(current.X, current.Y, xs.Count, ys.Count))
                 {
                     // The route leaves its start to the right and enters its end from the left: no move onto the start (one
-                    // grid line left of the first grid point) and none out of the first grid point to its left, which would draw
-                    // the wire back over its first stub, unless into the last grid point, and none into the last grid point
+                    // grid line left of the first grid point), unless it is the last grid point, and none into the last grid point
                     // from its right, which would draw the wire past its last corner, but straight out of the first grid point,
                     // for an end close right of the start.
                     if ((xs[x] == xs[startX] - GridSize && y == startY && (x != goalX || y != goalY))
-                        || (current.X == startX && current.Y == startY && x < startX && (x != goalX || y != goalY))
                         || (x == goalX && y == goalY && xs[current.X] > xs[goalX] && (current.X != startX || current.Y != startY))
                         || !IsFree(new Point(xs[current.X], ys[current.Y]), new Point(xs[x], ys[y]), blocked))
                     {
