@@ -70,6 +70,11 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             // Add elements of the same page
             newBlocks.ForEach(block => clonedDiagram.AddChild(block));
             newBlocks.ForEach(block => block.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity)));
+            // The inputs' io elements were measured through their placeholders before their block held them, so without a host
+            // and a value viewer: measured again inside the copy
+            var inputIoElements = newBlocks.SelectMany(block => block.VisibleInputPlaceholders).Select(p => p.IoElement).Where(io => io != null).ToList();
+            inputIoElements.ForEach(io => io.InvalidateMeasure());
+            inputIoElements.ForEach(io => io.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity)));
 
             var oldIo = GetStandAloneIoElements().ToList();
             var newIo = oldIo.Select(element => CloneBlockAndElement.Clone(element)).ToList();
