@@ -252,6 +252,15 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         }
 
         /// <summary>
+        /// Switches the io elements of the block to the new work mode of its host, and lays the block out and draws it again.
+        /// </summary>
+        public override void WorkModeChanged()
+        {
+            ToggleMonitoringState();
+            base.WorkModeChanged();
+        }
+
+        /// <summary>
         /// Follows a change of the block's connections, while the block tracks them.
         /// </summary>
         private void OnConnectionsChanged(object sender, RoutedEventArgs e)

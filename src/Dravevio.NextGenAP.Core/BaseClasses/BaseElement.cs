@@ -282,7 +282,7 @@ namespace Dravevio.NextGenAP.Core.BaseClasses
         /// <summary>
         /// Tells the element that the work mode of its host has changed, so that it is laid out and drawn again.
         /// </summary>
-        public void WorkModeChanged()
+        public virtual void WorkModeChanged()
         {
             InvalidateMeasure();
             InvalidateVisual();
