@@ -1,3 +1,4 @@
+// Stand-in for the maker's Dravevio.Tools.Common (which can't be had): the messages of the controls.
 namespace Dravevio.Tools.Common.Localization.Localization
 {
     /// <summary>

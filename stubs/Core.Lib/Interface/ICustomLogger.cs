@@ -1,3 +1,4 @@
+// Stand-in for the maker's Core.Lib (which can't be had): the logger interface.
 namespace Core.Lib.Interface
 {
     /// <summary>

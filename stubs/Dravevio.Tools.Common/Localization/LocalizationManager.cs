@@ -1,3 +1,4 @@
+// Stand-in for the maker's Dravevio.Tools.Common (which can't be had): the texts of the user interface.
 using System.Collections.Generic;
 
 namespace Dravevio.Tools.Common.Localization

@@ -1,3 +1,4 @@
+// Stand-in for the maker's Core.Lib (which can't be had): the extension methods for WPF visuals.
 using System.Windows;
 using System.Windows.Media;
 

@@ -1,3 +1,4 @@
+// Stand-in for the maker's Core.Lib (which can't be had): the persistence of a behavior's associated object.
 using System.Windows.Interactivity;
 
 namespace Core.Lib.BaseClass

@@ -1,3 +1,4 @@
+// Stand-in for the maker's Dravevio.Tools.Common (which can't be had): access to the texts of the user interface.
 namespace Dravevio.Tools.Common.Localization
 {
     /// <summary>

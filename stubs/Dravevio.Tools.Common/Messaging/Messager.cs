@@ -1,3 +1,4 @@
+// Stand-in for the maker's Dravevio.Tools.Common (which can't be had): the message bus.
 using System;
 using System.Collections.Generic;
 using System.Linq;
