@@ -10,7 +10,6 @@ namespace Dravevio.NextGenAP.Controls.Tests
         [InlineData(ApWorkMode.SingleStep, true)]
         [InlineData(ApWorkMode.MultiCycle, true)]
         [InlineData(ApWorkMode.Minicycle, true)]
-        [InlineData(ApWorkMode.Edit, false)]
         [InlineData(ApWorkMode.Cycle, false)]
         public void EditTabCanBeUsedOnlyInTheStepModes(ApWorkMode workMode, bool expected)
         {

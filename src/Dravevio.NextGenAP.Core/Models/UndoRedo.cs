@@ -15,11 +15,6 @@ namespace Dravevio.NextGenAP.Core.Models
         /// </summary>
         public static UndoRedo Instance { get; } = new UndoRedo();
 
-        /// <summary>
-        /// Gets the saved entries, the newest first.
-        /// </summary>
-        public IEnumerable<(string Description, int Channel, int DriveNode)> UndoStack => _undoStack;
-
         /// <inheritdoc />
         public void SaveStateToUndoStack(string description, int channel = -1, int driveNode = -1)
         {
