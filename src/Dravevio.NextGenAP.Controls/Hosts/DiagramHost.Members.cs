@@ -196,7 +196,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         }
 
         /// <summary>
-        /// Shows the selected block in the element inspector.
+        /// Shows the selected block in the element inspector; with no block selected (null), the inspector publishes its
+        /// "not found" document.
         /// </summary>
         private void DetermineSelectionInspectorVisibility(BlockElement block)
         {

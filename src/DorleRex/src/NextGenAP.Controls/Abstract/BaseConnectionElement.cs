@@ -89,9 +89,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
             InputElement = inputElement;
         }
 
-        /// <summary>
-        /// Draws the connection again with the crossing points and arrow positions its factory has collected.
-        /// </summary>
+        // Draws the connection again with the crossing points and arrow positions its factory has collected.
         public void CalculateCrossingPointsAndArrowPositions()
         {
             InvalidateVisual();

@@ -63,23 +63,17 @@ namespace Dravevio.NextGenAP.Controls.Abstract.Primitives
 
         public int DestinationIndexForNextAdditiveInputGroup;
 
-        /// <summary>
-        /// The size of a handle that has not been dragged.
-        /// </summary>
+        // The size of a handle that has not been dragged.
         internal static readonly Size HandleSize = new Size(58, 3);
 
-        /// <summary>
-        /// Gets or sets the position of the handle on its block.
-        /// </summary>
+        // Gets or sets the position of the handle on its block.
         public Point Location
         {
             get => Position;
             set => SetCurrent(value.X, value.Y);
         }
 
-        /// <summary>
-        /// Gets or sets the size of the handle.
-        /// </summary>
+        // Gets or sets the size of the handle.
         public Size Size { get; set; } = HandleSize;
 
         protected override void InitializeBehaviors(BehaviorCollection behaviors)
