@@ -111,7 +111,7 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 			var siblingWithCommonPoints = new Dictionary<BaseConnectionElement, List<Point>>();
 			var siblingMergedPoints = new Dictionary<BaseConnectionElement, List<Point>>();
 			var siblingPathPoints = new Dictionary<BaseConnectionElement, List<Point>>();
-			if (!TryGetMergedPointsOfSiblings(siblingConnections, distinctedPath, siblingWithCommonPoints, siblingPathPoints, siblingMergedPoints)) {
+			if (!TryGetMergedPointsOfSiblings(siblingConnections, distinctedPath, siblingWithCommonPoints, siblingPathPoints, siblingMergedPoints) || siblingMergedPoints.Count == 0) {
 				connection.Path.AllPoints = distinctedPath;
 				connection.Path.PathPoints = distinctedPath;
 				return;
