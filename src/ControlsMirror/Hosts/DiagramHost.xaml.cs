@@ -260,6 +260,9 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
         public void OnWorkModeChanged()
         {
+            // The stand-alone io elements and the diagram outputs show values, as the blocks' io elements do, while the diagram is not edited.
+            var displayMode = WorkMode is ApWorkMode.Edit or ApWorkMode.Diagram ? IoDisplayMode.Normal : IoDisplayMode.Value;
+            GetStandAloneIoElements().Concat<BaseIoElement>(GetAllDiagramOutputElements()).ToList().ForEach(io => io.DisplayMode = displayMode);
             GetBlockElements().ToList().ForEach(iel => iel.WorkModeChanged());
             GetStandAloneIoElements().ToList().ForEach(iel => iel.WorkModeChanged());
             GetBlockIoElements().ForEach(iel => iel.WorkModeChanged());
