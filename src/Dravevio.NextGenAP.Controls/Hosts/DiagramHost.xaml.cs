@@ -222,12 +222,12 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         }
         protected override void OnLoaded()
         {
-            DiagramHostHelper.Resolve().SetHost(this);
             RemoveHandler(UIElement.MouseUpEvent, new MouseButtonEventHandler(OnMouseUp));
             AddHandler(UIElement.MouseUpEvent, new MouseButtonEventHandler(OnMouseUp));
 
             if (!IsPrintCopy)
             {
+                DiagramHostHelper.Resolve().SetHost(this);
                 CanvasButtonsAdorner.Initialize(this);
                 ClpLTsatqxLs1BpQhG.Attach(this);
             }
