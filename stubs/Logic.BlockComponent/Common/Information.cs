@@ -1,3 +1,4 @@
+// Stand-in for the maker's Logic.BlockComponent (which can't be had): the labels and help texts of the blocks' inputs.
 namespace Logic.BlockComponent.Common
 {
     /// <summary>
