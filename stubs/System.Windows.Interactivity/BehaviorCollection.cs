@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 namespace System.Windows.Interactivity
 {
     /// <summary>
-    /// The behaviors of one owner: adding a behavior attaches it to the owner, removing it detaches it.
+    /// The behaviors of one owner: adding a behavior attaches it to the owner, clearing them detaches them.
     /// </summary>
     public sealed class BehaviorCollection : Collection<Behavior>
     {
@@ -19,19 +19,6 @@ namespace System.Windows.Interactivity
         {
             item.Attach(_owner);
             base.InsertItem(index, item);
-        }
-
-        protected override void SetItem(int index, Behavior item)
-        {
-            this[index].Detach();
-            item.Attach(_owner);
-            base.SetItem(index, item);
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            this[index].Detach();
-            base.RemoveItem(index);
         }
 
         protected override void ClearItems()

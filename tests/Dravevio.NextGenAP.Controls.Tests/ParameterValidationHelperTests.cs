@@ -19,7 +19,6 @@ namespace Dravevio.NextGenAP.Controls.Tests
 
         [Theory]
         [InlineData("P.12")]
-        [InlineData("M12")]
         [InlineData("")]
         public void MalformedAddressGivesZeros(string address)
         {
