@@ -258,11 +258,13 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             return new Point(nextX, nextY);
         }
 
+        // How the io elements show themselves in the work mode: values while the diagram is not edited, names while it is.
+        internal IoDisplayMode WorkModeDisplayMode => WorkMode is ApWorkMode.Edit or ApWorkMode.Diagram ? IoDisplayMode.Normal : IoDisplayMode.Value;
+
         public void OnWorkModeChanged()
         {
-            // The stand-alone io elements and the diagram outputs show values, as the blocks' io elements do, while the diagram is not edited.
-            var displayMode = WorkMode is ApWorkMode.Edit or ApWorkMode.Diagram ? IoDisplayMode.Normal : IoDisplayMode.Value;
-            GetStandAloneIoElements().Concat<BaseIoElement>(GetAllDiagramOutputElements()).ToList().ForEach(io => io.DisplayMode = displayMode);
+            // The stand-alone io elements and the diagram outputs follow the work mode, as the blocks' io elements do.
+            GetStandAloneIoElements().Concat<BaseIoElement>(GetAllDiagramOutputElements()).ToList().ForEach(io => io.DisplayMode = WorkModeDisplayMode);
             GetBlockElements().ToList().ForEach(iel => iel.WorkModeChanged());
             GetStandAloneIoElements().ToList().ForEach(iel => iel.WorkModeChanged());
             GetBlockIoElements().ForEach(iel => iel.WorkModeChanged());

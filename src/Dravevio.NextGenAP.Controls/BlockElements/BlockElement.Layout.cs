@@ -244,7 +244,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         /// </summary>
         private void ToggleMonitoringState()
         {
-            var mode = (this.GetParent<DiagramHost>()?.WorkMode ?? ApWorkMode.Edit) is ApWorkMode.Edit or ApWorkMode.Diagram ? IoDisplayMode.Normal : IoDisplayMode.Value;
+            var mode = this.GetParent<DiagramHost>()?.WorkModeDisplayMode ?? IoDisplayMode.Normal;
             foreach (var ioElement in InputPlaceholders.Concat(_outputPlaceholders).Select(p => p.IoElement).Where(io => io != null))
             {
                 ioElement.DisplayMode = mode;
