@@ -280,7 +280,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                         height = rect2.Y - Y + rect2.Height;
                     }
 
-                    rect = new Rect(X, Y, rect2.X + rect2.Width, height);
+                    rect = new Rect(totalBoundsWithoutAdditionalOutputs.X, Y, Math.Max(totalBoundsWithoutAdditionalOutputs.Width, rect2.X + rect2.Width - totalBoundsWithoutAdditionalOutputs.X), height);
                 }
 
                 return rect;
