@@ -131,7 +131,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
         /// </summary>
         public void Render(DrawingContext drawingContext, double x = 0, double y = 0)
         {
-            var fillBrush = IsSelected ? (Brush)FindResource("ProcessDataBlockElementSelectedBackground") : (Brush)FindResource("ProcessDataBlockElementBackground");
+            var textBrush = IsSelected ? (Brush)FindResource("ProcessDataBlockElementSelectedArrow") : (Brush)FindResource("ProcessDataBlockElementArrow");
 
             var figure = GetFigure();
 
@@ -144,7 +144,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
                 var displayText = ShortName;
 
                 var dt = new FormattedText(displayText, CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
-                    ResourceConstants.DefaultTypeface, 11, fillBrush, this.GetPixelsPerDip());
+                    ResourceConstants.DefaultTypeface, 11, textBrush, this.GetPixelsPerDip());
 
                 dt.Trimming = TextTrimming.CharacterEllipsis;
                 dt.MaxTextWidth = (DefaultSize.Width - 2);
@@ -200,7 +200,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
             {
                 textBlockElement.Foreground = string.IsNullOrEmpty(ShortName)
                     ? (Brush)FindResource("ProcessDataBlockElementHighlightText")
-                    : (Brush)FindResource("ProcessDataBlockElementBackground");
+                    : (Brush)FindResource("ProcessDataBlockElementArrow");
             }
 
             return ValueViewBox;
