@@ -60,14 +60,14 @@ namespace Dravevio.NextGenAP.Controls.Converters
 
             if (culture.NumberFormat.NumberDecimalSeparator == ",")
             {
-                if (double.TryParse(value.ToString().Replace(".", ","), out val))
+                if (double.TryParse(value.ToString().Replace(".", ","), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, culture, out val))
                 {
                     return val;
                 }
             }
             else if (culture.NumberFormat.NumberDecimalSeparator == ".")
             {
-                if (double.TryParse(value.ToString().Replace(",", "."), out val))
+                if (double.TryParse(value.ToString().Replace(",", "."), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, culture, out val))
                 {
                     return val;
                 }
