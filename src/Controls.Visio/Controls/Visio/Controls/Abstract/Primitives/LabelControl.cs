@@ -39,8 +39,8 @@ namespace Dravevio.NextGenAP.Controls.Abstract.Primitives
 		{
 			LabelHeaderProperty = DependencyProperty.Register("LabelHeader", typeof(string), typeof(LabelControl), new PropertyMetadata(string.Empty));
 			LabelContentProperty = DependencyProperty.Register("LabelContent", typeof(string), typeof(LabelControl), new PropertyMetadata(string.Empty));
-			DisplayNameProperty = DependencyProperty.Register("DisplayName", typeof(string), typeof(LabelControl), new PropertyMetadata(string.Empty));
-			ShortNameProperty = DependencyProperty.Register("ShortName", typeof(string), typeof(LabelControl), new PropertyMetadata(string.Empty));
+			DisplayNameProperty = DependencyProperty.Register("LabelDisplayName", typeof(string), typeof(LabelControl), new PropertyMetadata(string.Empty));
+			ShortNameProperty = DependencyProperty.Register("LabelShortName", typeof(string), typeof(LabelControl), new PropertyMetadata(string.Empty));
 		}
 
 		// LabelHeader
