@@ -533,18 +533,18 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
         {
             if (HasNameChanged) return;
 
-            if (OldName == DisplayName) return;
+            if (OldName == ShortName) return;
 
             _isEditing = false;
             HasNameChanged = true;
 
-            var newName = DisplayName;
-            DisplayName = OldName;
+            var newName = ShortName;
+            ShortName = OldName;
 
             ((IUndoRedoManager)UndoRedo.Instance).SaveStateToUndoStack((string)Resource.ChangedSequenceState, -1, -1);
 
-            DisplayName = newName;
-            OldName = DisplayName;
+            ShortName = newName;
+            OldName = ShortName;
             HasNameChanged = false;
         }
 
@@ -711,7 +711,7 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
 
         private void OnEditorLoaded(object sender, RoutedEventArgs e)
         {
-            OldName = DisplayName;
+            OldName = ShortName;
 
             _textBox.Focus();
             _textBox.SelectAll();
