@@ -361,11 +361,12 @@ namespace Dravevio.NextGenAP.Controls.Abstract
                 return Bounds;
 
             var outputBounds = DiagramOutputPlaceholder.IoElement.Bounds;
+            var top = Math.Min(Y, outputBounds.Y);
 
             var rect = new Rect(X,
-                outputBounds.Y,
+                top,
                 Bounds.Width * 2 / 3 + outputBounds.Width,
-                outputBounds.Height);
+                Math.Max(Bounds.Bottom, outputBounds.Bottom) - top);
 
             return rect;
         }
