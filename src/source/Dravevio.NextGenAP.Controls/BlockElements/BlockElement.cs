@@ -159,7 +159,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         private static void OnMinVisibleInputCountChanged(object d, DependencyPropertyChangedEventArgs e)
         {
             var thisBlock = (BlockElement)d;
-            if (thisBlock.MaxVisibleInputCount >= (int)e.NewValue)
+            if (thisBlock.MaxVisibleInputCount < (int)e.NewValue)
             {
                 Debug.WriteLine("Value for min input count can't be bigger than value for max input count");
             }
@@ -187,7 +187,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             {
                 Debug.WriteLine("Value for max input count need to be minimum 1");
             }
-            else if (thisBlock.MinVisibleInputCount <= (int)e.NewValue)
+            else if (thisBlock.MinVisibleInputCount > (int)e.NewValue)
             {
                 Debug.WriteLine("Value for max input count can't be smaller or equal than value for min input count");
             }
