@@ -79,7 +79,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements
                 }
                 if (list[2] < 0)
                 {
-                    return new ValidationResult(false, Controls.Properties.Resources.STR_INVALID_BOARD_NUMBER);
+                    return new ValidationResult(false, Controls.Properties.Resources.STR_INVALID_BIT_NUMBER);
                 }
                 if (list[2] > 15)
                 {
