@@ -37,7 +37,8 @@ namespace Dravevio.NextGenAP.Controls.Extensions
 
         public int GetHashCode(Point obj)
         {
-            return obj.X.GetHashCode() + obj.Y.GetHashCode();
+            // A point equals the points a tolerance away on either axis, and they equal theirs, so only one hash agrees with Equals.
+            return 0;
         }
     }
 }
