@@ -175,6 +175,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         {
             LastClosestAvailableStandAlonePosition = default(Rect);
             LastClosestAvailableIoElementPosition = null;
+            ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastClosestAvailableIoElementPosition = null;
+            ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastClosestAvailableStandAlonePosition = new Rect(-1, -1, 0, 0);
         }
 
         /// <summary>
@@ -259,6 +261,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
             if (di == null)
             {
                 this.CurrentDraggedElement = null;
+                this.ButtonIsDown = false;
                 return;
             }
 
