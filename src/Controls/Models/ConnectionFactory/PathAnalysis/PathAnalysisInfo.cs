@@ -22,7 +22,7 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory.PathAnalysis
 
         public double Weight
         {
-            get { return (BlocksOnPossibleWayCount + 1) * XDistance * YDistance; }
+            get { return (BlocksOnPossibleWayCount + 1) * (XDistance + YDistance); }
         }
 
         public double StraightLineLength { get { return new Vector(EndPoint.X - StartPoint.X, EndPoint.Y - StartPoint.Y).Length; } }
