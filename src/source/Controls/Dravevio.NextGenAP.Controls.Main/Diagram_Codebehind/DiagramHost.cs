@@ -34,7 +34,10 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
                 foreach (var ioChildren in blockElement.GetAdditionalOutputs().Where(x => x?.IoElement != null).Select(x => (BaseBlockIoElement)x.IoElement))
                 {
-                    ioChildren.DiagramOutputPlaceholder.IoElement.IsEditMode = false;
+                    if (ioChildren.DiagramOutputPlaceholder.IoElement != null)
+                    {
+                        ioChildren.DiagramOutputPlaceholder.IoElement.IsEditMode = false;
+                    }
                 }
             }
             foreach (var standAloneIoElement in this.GetStandAloneIoElements())
@@ -156,6 +159,11 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
                 foreach (var ioElement in ioElementsOfBlockComponent)
                 {
+                    if (ioElement.IoElement == null)
+                    {
+                        continue;
+                    }
+
                     ioElement.IsSelected = false;
                     ioElement.IoElement.IsSelected = false;
                     ioElement.IoElement.IsEditMode = false;
