@@ -124,12 +124,16 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
                     if (outputElement == null)
                     {
                         Logger.Instance.Error($"{nameof(outputElement)} is null!");
-                        return;
+                        continue;
                     }
 
                     Panel.SetZIndex(outputElement, 2);
                     Panel.SetZIndex(outputElement.DiagramOutputPlaceholder, 2);
-                    Panel.SetZIndex(outputElement.DiagramOutputPlaceholder.IoElement, 2);
+
+                    if (outputElement.DiagramOutputPlaceholder.IoElement != null)
+                    {
+                        Panel.SetZIndex(outputElement.DiagramOutputPlaceholder.IoElement, 2);
+                    }
                 }
             }
 
@@ -182,7 +186,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
 
                 foreach (var additionalOutput in additionalOutputIoElements)
                 {
-                    if (additionalOutput.DiagramOutputPlaceholder.IoElement.Equals(_labeledElement))
+                    if (additionalOutput?.DiagramOutputPlaceholder.IoElement == null || additionalOutput.DiagramOutputPlaceholder.IoElement.Equals(_labeledElement))
                     {
                         continue;
                     }
