@@ -14,12 +14,13 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         private void HandleMouseUp(object sender, MouseButtonEventArgs e)
         {
             Point position = e.GetPosition((IInputElement)xmbBuwtRnF);
+            PCbBTwMAkw = false;
             if (!position.IsInsideRect(new Rect(Bt7BaA2nGY, new Size(36d, 36d)), 0d))
             {
+                InvalidateVisual();
                 return;
             }
 
-            PCbBTwMAkw = false;
             BaseHost host = (BaseHost)xmbBuwtRnF;
             host.IsMaximized = !host.IsMaximized;
             InvalidateVisual();
