@@ -319,7 +319,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             var result = GetConnectionsOfBlock(block);
             result.AddRange(GetConnectionsInArea(block));
 
-            return result;
+            return result.Distinct().ToList();
         }
 
         /// <summary>
