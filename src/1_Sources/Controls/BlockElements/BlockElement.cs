@@ -234,7 +234,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
                 var additionaloutportSizeX = port2.DiagramOutputPlaceholder.IoElement.DesiredSize.Width;
 
-                var height = port1.DiagramOutputPlaceholder.Y + port1.DiagramOutputPlaceholder.IoElement.DesiredSize.Height;
+                var height = port1.DiagramOutputPlaceholder.Y + port1.DiagramOutputPlaceholder.IoElement.DesiredSize.Height - port2.DiagramOutputPlaceholder.Y;
 
                 var totalBounds = new Rect(x, y, leftAdditionalOutputPortXOffset + additionaloutportSizeX, height);
 
