@@ -140,6 +140,10 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
             {
                 this.SetClosestAvailableStandAlonePosition(potentialClosestPositionStandAloneElement);
             }
+            else
+            {
+                this.ClearClosestAvailablePositions();
+            }
 
             this.InvalidateVisual();
         }
