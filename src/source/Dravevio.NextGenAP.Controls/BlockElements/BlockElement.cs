@@ -189,7 +189,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             }
             else if (thisBlock.MinVisibleInputCount > (int)e.NewValue)
             {
-                Debug.WriteLine("Value for max input count can't be smaller or equal than value for min input count");
+                Debug.WriteLine("Value for max input count can't be smaller than value for min input count");
             }
         }
         #endregion
