@@ -1,6 +1,7 @@
-namespace d3qv2yT6FHex920gYR
+namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
 {
     using Dravevio.NextGenAP.Controls.Hosts;
+    using Dravevio.NextGenAP.Controls.Resources;
     using Dravevio.NextGenAP.Core.Models;
     using System.Linq;
     using System.Windows;
@@ -8,24 +9,24 @@ namespace d3qv2yT6FHex920gYR
     using System.Windows.Input;
     using System.Windows.Media;
 
-    internal partial class ClpLTsatqxLs1BpQhG : Adorner
+    internal partial class SelectionRectangleAdorner : Adorner
     {
         private void OnHostMouseMove(object sender, MouseEventArgs e)
         {
-            if (baoBJMhDRf && e.LeftButton != MouseButtonState.Pressed)
+            if (_isMouseDown && e.LeftButton != MouseButtonState.Pressed)
             {
                 // A drag swallowed the mouse-up that ends the rectangle: remove it.
-                baoBJMhDRf = false;
+                _isMouseDown = false;
                 InvalidateVisual();
             }
 
-            if (!baoBJMhDRf)
+            if (!_isMouseDown)
             {
                 return;
             }
 
-            YYeB92cIHY = e.GetPosition(tFEB88OL79);
-            if (PqpBlaXgn5.DistanceTo(YYeB92cIHY) < 5d)
+            _endPoint = e.GetPosition(_host);
+            if (_startPoint.DistanceTo(_endPoint) < 5d)
             {
                 return;
             }
@@ -35,34 +36,34 @@ namespace d3qv2yT6FHex920gYR
 
         private void OnHostMouseUp(object sender, MouseButtonEventArgs e)
         {
-            baoBJMhDRf = false;
+            _isMouseDown = false;
             InvalidateVisual();
-            if (PqpBlaXgn5.DistanceTo(YYeB92cIHY) >= 5d)
+            if (_startPoint.DistanceTo(_endPoint) >= 5d)
             {
-                tFEB88OL79.SelectElementsInRect(new Rect(PqpBlaXgn5, YYeB92cIHY));
+                _host.SelectElementsInRect(new Rect(_startPoint, _endPoint));
             }
 
-            PqpBlaXgn5 = e.GetPosition(tFEB88OL79);
-            YYeB92cIHY = e.GetPosition(tFEB88OL79);
+            _startPoint = e.GetPosition(_host);
+            _endPoint = e.GetPosition(_host);
         }
 
         private void OnHostMouseDown(object sender, MouseButtonEventArgs e)
         {
-            baoBJMhDRf = true;
-            PqpBlaXgn5 = e.GetPosition(tFEB88OL79);
-            YYeB92cIHY = e.GetPosition(tFEB88OL79);
+            _isMouseDown = true;
+            _startPoint = e.GetPosition(_host);
+            _endPoint = e.GetPosition(_host);
         }
 
         protected override void OnRender(DrawingContext drawingContext)
         {
-            if (!baoBJMhDRf)
+            if (!_isMouseDown)
             {
                 return;
             }
 
-            Brush fill = FindResource(F5JNuy8UJKXE0Aj6hg.AhOjbrA3UpmWnrx8xQ.bKYk88yTsD(9096)) as Brush;
-            Pen border = new Pen(FindResource(F5JNuy8UJKXE0Aj6hg.AhOjbrA3UpmWnrx8xQ.bKYk88yTsD(9144)) as Brush, 0.6);
-            drawingContext.DrawRectangle(fill, border, new Rect(PqpBlaXgn5, YYeB92cIHY));
+            Brush fill = FindResource(StringTable.GetString(9096)) as Brush;
+            Pen border = new Pen(FindResource(StringTable.GetString(9144)) as Brush, 0.6);
+            drawingContext.DrawRectangle(fill, border, new Rect(_startPoint, _endPoint));
         }
 
         public static void Attach(object element)
@@ -74,9 +75,9 @@ namespace d3qv2yT6FHex920gYR
             }
 
             Adorner[] adorners = layer.GetAdorners((UIElement)element);
-            if (adorners == null || !adorners.OfType<ClpLTsatqxLs1BpQhG>().Any())
+            if (adorners == null || !adorners.OfType<SelectionRectangleAdorner>().Any())
             {
-                layer.Add(new ClpLTsatqxLs1BpQhG((UIElement)element));
+                layer.Add(new SelectionRectangleAdorner((UIElement)element));
             }
         }
     }

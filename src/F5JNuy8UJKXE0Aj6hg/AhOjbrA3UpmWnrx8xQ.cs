@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 
-namespace F5JNuy8UJKXE0Aj6hg
+namespace Dravevio.NextGenAP.Controls.Resources
 {
     /// <summary>
     /// The strings the controls read by id: the number formats of DoubleToShortStringConverter, the ellipsis of
     /// TextTrimmingConverter, and the brush keys and geometries of the maximize button and the selection rectangle.
     /// </summary>
-    internal static class AhOjbrA3UpmWnrx8xQ
+    internal static class StringTable
     {
         private static readonly Dictionary<int, string> Strings = new Dictionary<int, string>
         {
@@ -38,7 +38,7 @@ namespace F5JNuy8UJKXE0Aj6hg
         /// <summary>
         /// Gets the string of <paramref name="id"/>.
         /// </summary>
-        internal static object bKYk88yTsD(int id)
+        internal static string GetString(int id)
         {
             return Strings[id];
         }

@@ -1,4 +1,4 @@
-namespace d3qv2yT6FHex920gYR
+namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
 {
     using Dravevio.NextGenAP.Controls.Hosts;
     using System.Windows;
@@ -6,36 +6,36 @@ namespace d3qv2yT6FHex920gYR
     /// <summary>
     /// Draws the rectangle the user drags with the mouse on a diagram host, and selects the elements in it.
     /// </summary>
-    internal partial class ClpLTsatqxLs1BpQhG
+    internal partial class SelectionRectangleAdorner
     {
         /// <summary>
         /// The diagram host the rectangle is drawn on.
         /// </summary>
-        private readonly DiagramHost tFEB88OL79;
+        private readonly DiagramHost _host;
 
         /// <summary>
         /// Whether the mouse button is down on the host.
         /// </summary>
-        private bool baoBJMhDRf;
+        private bool _isMouseDown;
 
         /// <summary>
         /// The corner where the rectangle started.
         /// </summary>
-        private Point PqpBlaXgn5;
+        private Point _startPoint;
 
         /// <summary>
         /// The corner at the mouse.
         /// </summary>
-        private Point YYeB92cIHY;
+        private Point _endPoint;
 
-        public ClpLTsatqxLs1BpQhG(UIElement adornedElement)
+        public SelectionRectangleAdorner(UIElement adornedElement)
             : base(adornedElement)
         {
             IsHitTestVisible = false;
-            tFEB88OL79 = (DiagramHost)adornedElement;
-            tFEB88OL79.MouseLeftButtonDown += OnHostMouseDown;
-            tFEB88OL79.MouseMove += OnHostMouseMove;
-            tFEB88OL79.MouseLeftButtonUp += OnHostMouseUp;
+            _host = (DiagramHost)adornedElement;
+            _host.MouseLeftButtonDown += OnHostMouseDown;
+            _host.MouseMove += OnHostMouseMove;
+            _host.MouseLeftButtonUp += OnHostMouseUp;
         }
     }
 }

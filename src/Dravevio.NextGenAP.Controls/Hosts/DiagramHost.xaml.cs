@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interactivity;
-using d3qv2yT6FHex920gYR;
 using Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop;
 using Dravevio.NextGenAP.Controls.BlockElements;
 using Dravevio.NextGenAP.Controls.Hosts.CustomAdorners;
@@ -229,7 +228,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             {
                 DiagramHostHelper.Resolve().SetHost(this);
                 CanvasButtonsAdorner.Initialize(this);
-                ClpLTsatqxLs1BpQhG.Attach(this);
+                SelectionRectangleAdorner.Attach(this);
             }
 
             Messager.Instance.Subscribe<BlockSizeChangedMessage>(ElementParentChangedEventHandler);

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Dravevio.NextGenAP.Core.Models;
 using Dravevio.NextGenAP.Core.BaseClasses;
+using Dravevio.NextGenAP.Controls.Resources;
 
 namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
 {
@@ -13,28 +14,28 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
     {
         private void HandleMouseUp(object sender, MouseButtonEventArgs e)
         {
-            Point position = e.GetPosition((IInputElement)xmbBuwtRnF);
-            PCbBTwMAkw = false;
-            if (!position.IsInsideRect(new Rect(Bt7BaA2nGY, new Size(36d, 36d)), 0d))
+            Point position = e.GetPosition((IInputElement)_host);
+            _isButtonPressed = false;
+            if (!position.IsInsideRect(new Rect(_buttonPosition, new Size(36d, 36d)), 0d))
             {
                 InvalidateVisual();
                 return;
             }
 
-            BaseHost host = (BaseHost)xmbBuwtRnF;
+            BaseHost host = (BaseHost)_host;
             host.IsMaximized = !host.IsMaximized;
             InvalidateVisual();
         }
 
         private void HandleMouseDown(object sender, MouseButtonEventArgs e)
         {
-            PCbBTwMAkw = true;
+            _isButtonPressed = true;
             InvalidateVisual();
         }
 
         protected override void OnRender(DrawingContext drawingContext)
         {
-            BaseHost host = (BaseHost)xmbBuwtRnF;
+            BaseHost host = (BaseHost)_host;
             if (host.WorkMode != ApWorkMode.Edit && host.WorkMode != ApWorkMode.Simulation)
             {
                 return;
@@ -52,25 +53,25 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
 
         private void DrawMaximizeButton(DrawingContext drawingContext)
         {
-            Brush iconBrush = FindResource(GetText(PCbBTwMAkw ? 8398 : 8338)) as Brush;
-            Brush borderBrush = FindResource(GetText(PCbBTwMAkw ? 8398 : 8466)) as Brush;
+            Brush iconBrush = FindResource(GetText(_isButtonPressed ? 8398 : 8338)) as Brush;
+            Brush borderBrush = FindResource(GetText(_isButtonPressed ? 8398 : 8466)) as Brush;
             Brush backgroundBrush = FindResource(GetText(8528)) as Brush;
             Geometry background = Geometry.Parse(GetText(8598));
             Geometry firstIcon = Geometry.Parse(GetText(8672));
             Geometry secondIcon = Geometry.Parse(GetText(8722));
 
-            FrameworkElement hostElement = (FrameworkElement)xmbBuwtRnF;
+            FrameworkElement hostElement = (FrameworkElement)_host;
             ScrollViewer scrollViewer = hostElement.GetParent<ScrollViewer>();
             if (scrollViewer == null)
             {
                 return;
             }
 
-            Bt7BaA2nGY = new Point(
+            _buttonPosition = new Point(
                 scrollViewer.HorizontalOffset + scrollViewer.ViewportWidth - 36d - 18d,
                 hostElement.ActualHeight - (ActualHeight - scrollViewer.VerticalOffset) + 10d);
 
-            drawingContext.PushTransform(new TranslateTransform(Bt7BaA2nGY.X, Bt7BaA2nGY.Y));
+            drawingContext.PushTransform(new TranslateTransform(_buttonPosition.X, _buttonPosition.Y));
             drawingContext.DrawGeometry(backgroundBrush, new Pen(borderBrush, 1d), background);
             drawingContext.DrawGeometry(iconBrush, new Pen(iconBrush, 1d), firstIcon);
             drawingContext.DrawGeometry(iconBrush, new Pen(iconBrush, 1d), secondIcon);
@@ -79,25 +80,25 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
 
         private void DrawRestoreButton(DrawingContext drawingContext)
         {
-            Brush iconBrush = FindResource(GetText(PCbBTwMAkw ? 8398 : 8338)) as Brush;
-            Brush borderBrush = FindResource(GetText(PCbBTwMAkw ? 8398 : 8466)) as Brush;
+            Brush iconBrush = FindResource(GetText(_isButtonPressed ? 8398 : 8338)) as Brush;
+            Brush borderBrush = FindResource(GetText(_isButtonPressed ? 8398 : 8466)) as Brush;
             Brush backgroundBrush = FindResource(GetText(8528)) as Brush;
             Geometry background = Geometry.Parse(GetText(8598));
             Geometry firstIcon = Geometry.Parse(GetText(8776));
             Geometry secondIcon = Geometry.Parse(GetText(8854));
 
-            FrameworkElement hostElement = (FrameworkElement)xmbBuwtRnF;
+            FrameworkElement hostElement = (FrameworkElement)_host;
             ScrollViewer scrollViewer = hostElement.GetParent<ScrollViewer>();
             if (scrollViewer == null)
             {
                 return;
             }
 
-            Bt7BaA2nGY = new Point(
+            _buttonPosition = new Point(
                 scrollViewer.HorizontalOffset + scrollViewer.ViewportWidth - 36d - 18d,
                 hostElement.ActualHeight - (ActualHeight - scrollViewer.VerticalOffset) + 10d);
 
-            drawingContext.PushTransform(new TranslateTransform(Bt7BaA2nGY.X, Bt7BaA2nGY.Y));
+            drawingContext.PushTransform(new TranslateTransform(_buttonPosition.X, _buttonPosition.Y));
             drawingContext.DrawGeometry(backgroundBrush, new Pen(borderBrush, 1d), background);
             drawingContext.DrawGeometry(iconBrush, new Pen(iconBrush, 1d), firstIcon);
             drawingContext.DrawGeometry(iconBrush, new Pen(iconBrush, 1d), secondIcon);
@@ -151,7 +152,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
 
         private static string GetText(int id)
         {
-            return (string)F5JNuy8UJKXE0Aj6hg.AhOjbrA3UpmWnrx8xQ.bKYk88yTsD(id);
+            return StringTable.GetString(id);
         }
     }
 }

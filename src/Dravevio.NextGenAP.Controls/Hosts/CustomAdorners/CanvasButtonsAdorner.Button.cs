@@ -7,17 +7,17 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         /// <summary>
         /// The diagram host whose maximize and restore button the adorner draws.
         /// </summary>
-        private readonly UIElement xmbBuwtRnF;
+        private readonly UIElement _host;
 
         /// <summary>
         /// The top left of the button.
         /// </summary>
-        private Point Bt7BaA2nGY;
+        private Point _buttonPosition;
 
         /// <summary>
         /// Whether the button is pressed.
         /// </summary>
-        private bool PCbBTwMAkw;
+        private bool _isButtonPressed;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="CanvasButtonsAdorner"/> class, which draws the maximize and
@@ -26,7 +26,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         public CanvasButtonsAdorner(DiagramHost host)
             : base(host)
         {
-            xmbBuwtRnF = host;
+            _host = host;
             MouseLeftButtonDown += HandleMouseDown;
             MouseLeftButtonUp += HandleMouseUp;
         }

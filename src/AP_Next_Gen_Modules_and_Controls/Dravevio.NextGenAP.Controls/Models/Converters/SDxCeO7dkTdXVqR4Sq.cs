@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Data;
+using Dravevio.NextGenAP.Controls.Resources;
 
 namespace Dravevio.NextGenAP.Controls.Models.Converters
 {
@@ -39,7 +40,7 @@ namespace Dravevio.NextGenAP.Controls.Models.Converters
 
         private static string GetText(int id)
         {
-            return (string)F5JNuy8UJKXE0Aj6hg.AhOjbrA3UpmWnrx8xQ.bKYk88yTsD(id);
+            return StringTable.GetString(id);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
 using Core.Lib.Extensions;
+using Dravevio.NextGenAP.Controls.Resources;
 using System.Linq;
 
 namespace Dravevio.NextGenAP.Controls.Models.Converters
@@ -64,7 +65,7 @@ namespace Dravevio.NextGenAP.Controls.Models.Converters
 
         private static string GetText(int id)
         {
-            return (string)F5JNuy8UJKXE0Aj6hg.AhOjbrA3UpmWnrx8xQ.bKYk88yTsD(id);
+            return StringTable.GetString(id);
         }
     }
 }
