@@ -24,8 +24,8 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
             var fill = new List<StateConnection>();
             var stateYPositions = new List<double>();
 
-            int upCount, downCount;
-            int[,] gapCheckUp, gapCheckDown;
+            int downCount, upCount;
+            int[,] gapCheckDown, gapCheckUp;
 
             if (connections.Any())
             {
@@ -47,37 +47,37 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
                 }
             }
             
-            upCount =0;
-            downCount = 0;
+            downCount =0;
+            upCount = 0;
             foreach (var baseConnectionElement in connections)
             {
-                var targetStatePos = baseConnectionElement.OutputElement.Order;
-                var statePos = baseConnectionElement.InputElement.Order;
-                var stateConnection = new  StateConnection{State = targetStatePos, TargetState = statePos, Connection = baseConnectionElement};
+                var statePos = baseConnectionElement.OutputElement.Order;
+                var targetStatePos = baseConnectionElement.InputElement.Order;
+                var stateConnection = new  StateConnection{State = statePos, TargetState = targetStatePos, Connection = baseConnectionElement};
 
-                if (statePos - targetStatePos == 1)
+                if (targetStatePos - statePos == 1)
                 {
                     stateConnection.Length = 1;
                     fill.Add(stateConnection);
                 }
-                else if (statePos - targetStatePos > 1)
-                {
-                    stateConnection.Length = (statePos-targetStatePos);
-                    down.Add(stateConnection);
-
-                    if (statePos > upCount)
-                    {
-                        upCount = statePos;
-                    }
-                }
-                else if (statePos - targetStatePos < 0)
+                else if (targetStatePos - statePos > 1)
                 {
                     stateConnection.Length = (targetStatePos-statePos);
-                    up.Add(stateConnection);
-                    
+                    down.Add(stateConnection);
+
                     if (targetStatePos > downCount)
                     {
                         downCount = targetStatePos;
+                    }
+                }
+                else if (targetStatePos - statePos < 0)
+                {
+                    stateConnection.Length = (statePos-targetStatePos);
+                    up.Add(stateConnection);
+                    
+                    if (statePos > upCount)
+                    {
+                        upCount = statePos;
                     }
                 }
             }
@@ -85,12 +85,12 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
             down = down.OrderBy(con => con.Length).ThenBy(con => con.State).ToList();
             up = up.OrderBy(con => con.Length).ThenByDescending(con => con.State).ToList();
             
-            gapCheckUp = new int[down.Count, upCount];
-            gapCheckDown = new int[up.Count, downCount];
+            gapCheckDown = new int[down.Count, downCount];
+            gapCheckUp = new int[up.Count, upCount];
 
-            CalculateDown(down, gapCheckUp, stateYPositions);
+            CalculateDown(down, gapCheckDown, stateYPositions);
             MergeConnections(down);
-            CalculateUp(up, gapCheckDown, stateYPositions);
+            CalculateUp(up, gapCheckUp, stateYPositions);
             MergeConnections(up);
             CalculateFill(fill);
             
