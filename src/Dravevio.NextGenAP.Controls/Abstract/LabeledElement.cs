@@ -430,28 +430,28 @@ namespace Dravevio.NextGenAP.Controls.Abstract
 
         #region Private Methods
 
-        private void OnLabelMouseDown(object sender, MouseButtonEventArgs a)
+        private void OnLabelMouseDown(object sender, MouseButtonEventArgs e)
         {
-            a.Handled = true;
+            e.Handled = true;
         }
 
-        private void OnLabelDisplayMouseUp(object sender, MouseButtonEventArgs a)
+        private void OnLabelDisplayMouseUp(object sender, MouseButtonEventArgs e)
         {
-            a.Handled = true;
+            e.Handled = true;
             IsEditMode = !IsEditMode;
         }
 
-        private void OnLabelEditMouseUp(object sender, MouseButtonEventArgs a)
+        private void OnLabelEditMouseUp(object sender, MouseButtonEventArgs e)
         {
-            a.Handled = true;
+            e.Handled = true;
         }
 
-        private void OnLabelEditKeyUp(object sender, KeyEventArgs a)
+        private void OnLabelEditKeyUp(object sender, KeyEventArgs e)
         {
-            if (a.Key == Key.Return) IsEditMode = false;
+            if (e.Key == Key.Return) IsEditMode = false;
         }
 
-        private void OnTextBoxGotKeyboardFocus(object sender, RoutedEventArgs a)
+        private void OnTextBoxGotKeyboardFocus(object sender, RoutedEventArgs e)
         {
             TextBox textbox = sender as TextBox;
             if (textbox == null) return;
@@ -530,7 +530,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
             BaseBlockIoElement changedElement = labeledElement as BaseBlockIoElement;
             if (changedElement == null) return;
 
-            Hosts.SequenceHost host = (Hosts.SequenceHost)Hosts.SequenceHostHelper.Resolve().GetHost();
+            Hosts.SequenceHost host = Hosts.SequenceHostHelper.Resolve().GetHost();
             if (host == null) return;
 
             foreach (SequenceStateElement state in host.Items.OfType<SequenceStateElement>())
@@ -564,7 +564,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
             BaseBlockIoElement changedElement = labeledElement as BaseBlockIoElement;
             if (changedElement == null) return;
 
-            Hosts.SequenceHost host = (Hosts.SequenceHost)Hosts.SequenceHostHelper.Resolve().GetHost();
+            Hosts.SequenceHost host = Hosts.SequenceHostHelper.Resolve().GetHost();
             if (host == null) return;
 
             foreach (SequenceStateElement state in host.Items.OfType<SequenceStateElement>())

@@ -24,8 +24,8 @@ public class SequenceHostConnectionElement : BaseConnectionElement
 
     internal override Brush? GetWireBrush()
     {
-        if (OutputElement is SequenceStateElement inputElement)
-            return inputElement.FillBrush;
+        if (OutputElement is SequenceStateElement outputElement)
+            return outputElement.FillBrush;
 
         return null;
     }

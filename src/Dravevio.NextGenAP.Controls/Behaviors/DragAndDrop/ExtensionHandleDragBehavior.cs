@@ -44,17 +44,17 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void SendRequestToGetDataObject(MouseEventArgs mouseEventArgs, Point draggingStartingPoint)
         {
-            var ioConfigureSelectionHandle = AssociatedObject as ExtensionHandle;
-            if (ioConfigureSelectionHandle == null)
+            var extensionHandle = AssociatedObject as ExtensionHandle;
+            if (extensionHandle == null)
                 return;
 
             var dataObject = new DataObject();
 
-            var elementDropInfo = new ExtensionHandleDropInfo(ioConfigureSelectionHandle);
+            var elementDropInfo = new ExtensionHandleDropInfo(extensionHandle);
             dataObject.SetData(typeof(BaseElementDropInfo), elementDropInfo);
 
-            Messager.Instance.Publish(new DataObjectOfDraggedElementFetchedMessage(ioConfigureSelectionHandle,
-                mouseEventArgs, dataObject, ioConfigureSelectionHandle));
+            Messager.Instance.Publish(new DataObjectOfDraggedElementFetchedMessage(extensionHandle,
+                mouseEventArgs, dataObject, extensionHandle));
         }
 
         /// <inheritdoc />
@@ -121,9 +121,9 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void PreviewAssociatedObjectOnDrag(MouseEventArgs mouseEventArgs)
         {
-            var ioConfigureSelectionHandle = AssociatedObject as ExtensionHandle;
+            var extensionHandle = AssociatedObject as ExtensionHandle;
 
-            var blockElement = ioConfigureSelectionHandle?.GetParent<BlockElement>();
+            var blockElement = extensionHandle?.GetParent<BlockElement>();
             if (blockElement == null)
                 return;
 

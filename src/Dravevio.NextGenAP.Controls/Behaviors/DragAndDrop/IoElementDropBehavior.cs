@@ -70,17 +70,17 @@ public class IoElementDropBehavior : BaseDropBehavior<BaseIoElement>
         if (elementToReturn is BaseBlockIoElement)
         {
             var baseBlockIoElement = (BaseBlockIoElement)element;
-            var varToReturn = (BaseBlockIoElement)elementToReturn;
+            var blockIoElementToReturn = (BaseBlockIoElement)elementToReturn;
 
             foreach (var type in baseBlockIoElement.AllowedIoGroups)
             {
-                if (!varToReturn.AllowedIoGroups.Contains(type))
+                if (!blockIoElementToReturn.AllowedIoGroups.Contains(type))
                 {
-                    varToReturn.AllowedIoGroups.Add(type);
+                    blockIoElementToReturn.AllowedIoGroups.Add(type);
                 }
             }
 
-            return varToReturn;
+            return blockIoElementToReturn;
         }
         else
         {

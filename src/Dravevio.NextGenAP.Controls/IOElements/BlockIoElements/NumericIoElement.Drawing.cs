@@ -24,7 +24,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
         /// <summary>
         /// A parameterless NumericIo element 
         /// </summary>
-        private static NumericIoElement _actionView = new NumericIoElement();
+        private static NumericIoElement _sizeReference = new NumericIoElement();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="NumericIoElement"/> class.
@@ -90,7 +90,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
         /// </summary>
         public static PathFigure GetFigure()
         {
-            var defaultSize = _actionView.DefaultSize;
+            var defaultSize = _sizeReference.DefaultSize;
             PathFigure pathFigure = new PathFigure();
             pathFigure.Segments.Add(new LineSegment(new Point(0, 0), true));
             pathFigure.Segments.Add(new LineSegment(new Point(2 * defaultSize.Width / 3, 0), true));
