@@ -115,8 +115,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
         public string GetStringValue()
         {
             StringBuilder stringValue = new StringBuilder();
-            object value = GetValue();
-            stringValue.AppendFormat(CultureInfo.CurrentUICulture, "{0}", value);
+            stringValue.AppendFormat(CultureInfo.CurrentUICulture, "{0}", GetValue());
             return stringValue.ToString();
         }
 
@@ -365,8 +364,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
             var zeroByte = BitConverter.GetBytes(0)[0];
             byte[] addressBytes = { zeroByte, zeroByte, groupByte, indexByte };
             Array.Reverse(addressBytes);
-            uint tempParameterAddress = BitConverter.ToUInt32(addressBytes, 0);
-            ParameterAddress = tempParameterAddress;
+            ParameterAddress = BitConverter.ToUInt32(addressBytes, 0);
         }
 
         /// <summary>

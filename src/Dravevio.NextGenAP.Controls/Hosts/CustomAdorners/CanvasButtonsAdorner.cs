@@ -14,7 +14,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
     {
         private void HandleMouseUp(object sender, MouseButtonEventArgs e)
         {
-            Point position = e.GetPosition((IInputElement)_host);
+            Point position = e.GetPosition(_host);
             _isButtonPressed = false;
             if (!position.IsInsideRect(new Rect(_buttonPosition, new Size(36d, 36d)), 0d))
             {

@@ -113,8 +113,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.DoubleIoElement
             _textChanged = true;
             double newValue = Value;
             Value = _oldValue;
-            IUndoRedoManager collection = UndoRedo.Instance;
-            collection.SaveStateToUndoStack(Controls.Resources.UndoStackMessage.DiagramObjectValueChange, -1, -1);
+            UndoRedo.Instance.SaveStateToUndoStack(Controls.Resources.UndoStackMessage.DiagramObjectValueChange, -1, -1);
             Value = newValue;
             _oldValue = Value;
             _textChanged = false;
