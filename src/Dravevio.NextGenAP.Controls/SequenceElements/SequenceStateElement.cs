@@ -43,21 +43,21 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
 
         #region EditField
         private bool _isEditing = false;
-        private UIElement _editField;
+        private UIElement _nameViewer;
         private FormattedText _formattedText;
         private TextBox _textBox;
         private Viewbox _viewer;
 
-        private bool HasNameChanged = false;
+        private bool _isSavingRename = false;
         private string OldName;
         #endregion EditField
 
         #region DependencyProperty / Events
         public static DependencyProperty DiagramHostProperty =
             DependencyProperty.Register("DiagramHost", typeof(DiagramHost), typeof(SequenceStateElement),
-                new PropertyMetadata(null, OnPropertyChanged));
+                new PropertyMetadata(null, OnDiagramHostPropertyChanged));
 
-        private static void OnPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnDiagramHostPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (e.NewValue == null) return;
 
@@ -297,11 +297,11 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
         {
             get
             {
-                if (_editField == null)
+                if (_nameViewer == null)
                 {
-                    _editField = GetNameViewer();
+                    _nameViewer = GetNameViewer();
                 }
-                return _editField;
+                return _nameViewer;
             }
         }
 
@@ -371,17 +371,16 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
                 fillBrush = FindResource("ITCBackgroundSelected") as Brush;
             }
 
-            Brush chosenBrush;
+            Brush borderBrush;
             if (IsSelected)
             {
-                chosenBrush = FindResource("ITCBackgroundSelected") as Brush;
+                borderBrush = FindResource("ITCBackgroundSelected") as Brush;
             }
             else
             {
-                chosenBrush = FindResource("ITCBackground") as Brush;
+                borderBrush = FindResource("ITCBackground") as Brush;
             }
-            Brush borderBrush = chosenBrush;
-            var colorTransparent = new SolidColorBrush(Colors.White);
+            var whiteBrush = new SolidColorBrush(Colors.White);
 
             UpdateNameViewerForeground();
             NameViewer.InvalidateVisual();
@@ -391,7 +390,7 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
             //Draw extended rectangle around the state name
             if (IsSelected && SequenceHost != null)
             {
-                dc.DrawRoundedRectangle(colorTransparent, null, new Rect(-SelectionRectMargins,
+                dc.DrawRoundedRectangle(whiteBrush, null, new Rect(-SelectionRectMargins,
                     -SelectionRectMargins, DefaultSize.Width + SelectionRectMargins * 2.0,
                     DefaultSize.Height + SelectionRectMargins * 2), _centerLineDistance + SelectionRectMargins / 2,
                     _centerLineDistance + SelectionRectMargins / 2);
@@ -400,7 +399,7 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
                 var lineWidth = SequenceHost.ActualWidth - X - DefaultSize.Width + _centerLineDistance;
                 if (lineWidth > 0)
                 {
-                    dc.DrawRectangle(colorTransparent, null,
+                    dc.DrawRectangle(whiteBrush, null,
                         new Rect(DefaultSize.Width - _centerLineDistance, -SelectionRectMargins, lineWidth,
                             DefaultSize.Height + SelectionRectMargins * 2));
                 }
@@ -435,7 +434,7 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
             }
         }
 
-        public System.Windows.Media.Brush FillBrush => FindResource("ITCBackground") as Brush;
+        public Brush FillBrush => FindResource("ITCBackground") as Brush;
 
         private UIElement GetEditorField()
         {
@@ -449,12 +448,12 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
                 return _textBox;
             }
 
-            var y = DefaultSize.Width
+            var nameFieldWidth = DefaultSize.Width
                 - _centerLineDistance * 2
                 - _formattedText.Width
                 - 4;
 
-            _textBox = new TextBox { MinWidth = y, MaxWidth = y, FontSize = 13, VerticalAlignment = VerticalAlignment.Center, BorderThickness = new Thickness(0), BorderBrush = null, Background = new SolidColorBrush(Colors.White), Foreground = new SolidColorBrush(Colors.Black), MaxLength = 32 };
+            _textBox = new TextBox { MinWidth = nameFieldWidth, MaxWidth = nameFieldWidth, FontSize = 13, VerticalAlignment = VerticalAlignment.Center, BorderThickness = new Thickness(0), BorderBrush = null, Background = new SolidColorBrush(Colors.White), Foreground = new SolidColorBrush(Colors.Black), MaxLength = 32 };
 
             var binding = new Binding("ShortName")
             {
@@ -485,10 +484,10 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
                     FlowDirection.LeftToRight, typeface, 13, Brushes.Black, this.GetPixelsPerDip());
             }
 
-            var y = DefaultSize.Width - _centerLineDistance * 2 - _formattedText.Width - 4;
+            var nameFieldWidth = DefaultSize.Width - _centerLineDistance * 2 - _formattedText.Width - 4;
 
-            var tBlock = new TextBlock() { FontSize = 13, MinWidth = y };
-            _viewer = new Viewbox { MinWidth = y, MaxWidth = y, Stretch = Stretch.None, Child = tBlock };
+            var tBlock = new TextBlock() { FontSize = 13, MinWidth = nameFieldWidth };
+            _viewer = new Viewbox { MinWidth = nameFieldWidth, MaxWidth = nameFieldWidth, Stretch = Stretch.None, Child = tBlock };
 
             tBlock.FontFamily = typeface.FontFamily;
             tBlock.Foreground = GetFillBrush();
@@ -501,7 +500,7 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
 
             if (this.GetParent<SequenceHost>() != null)
             {
-                binding.Converter = new TextTrimmingConverter(y, typeface, 13);
+                binding.Converter = new TextTrimmingConverter(nameFieldWidth, typeface, 13);
             }
 
             tBlock.SetBinding(TextBlock.TextProperty, binding);
@@ -531,21 +530,21 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
 
         private void OnEditorUnloaded(object sender, RoutedEventArgs e)
         {
-            if (HasNameChanged) return;
+            if (_isSavingRename) return;
 
             if (OldName == ShortName) return;
 
             _isEditing = false;
-            HasNameChanged = true;
+            _isSavingRename = true;
 
             var newName = ShortName;
             ShortName = OldName;
 
-            ((IUndoRedoManager)UndoRedo.Instance).SaveStateToUndoStack((string)Resource.ChangedSequenceState, -1, -1);
+            UndoRedo.Instance.SaveStateToUndoStack(Resource.ChangedSequenceState, -1, -1);
 
             ShortName = newName;
             OldName = ShortName;
-            HasNameChanged = false;
+            _isSavingRename = false;
         }
 
         public override Point GetPivotPoint()
@@ -570,11 +569,11 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
 
             var diagramOutputs = DiagramHost.GetAllDiagramOutputElements();
 
-            foreach (var t in diagramOutputs)
+            foreach (var diagramOutputElement in diagramOutputs)
             {
-                if (t is StateTransitionDiagramOutput)
+                if (diagramOutputElement is StateTransitionDiagramOutput)
                 {
-                    ((StateTransitionDiagramOutput)t).DeleteElement(false, false);
+                    ((StateTransitionDiagramOutput)diagramOutputElement).DeleteElement(false, false);
                 }
             }
 
@@ -585,29 +584,29 @@ namespace Dravevio.NextGenAP.Controls.SequenceElements
                 var deletedOutputs = new List<BaseConnectionElement>();
 
                 var outputs = stateElement.DiagramHost.GetAllDiagramOutputElements();
-                foreach (var ionElement in outputs)
+                foreach (var outputElement in outputs)
                 {
-                    var diagramOutput = ionElement as StateTransitionDiagramOutput;
+                    var diagramOutput = outputElement as StateTransitionDiagramOutput;
                     if (diagramOutput == null || diagramOutput.Order != Order)
                     {
                         continue;
                     }
 
-                    var temp = diagramOutput.DiagramOutputPlaceholder.ParentIoElement as BaseBlockIoElement;
+                    var parentIoElement = diagramOutput.DiagramOutputPlaceholder.ParentIoElement as BaseBlockIoElement;
 
                     deletedOutputs.AddRange(diagramOutput.DeleteElement(false, false));
 
-                    if (temp?.Placeholder?.ParentBlock == null)
+                    if (parentIoElement?.Placeholder?.ParentBlock == null)
                     {
                         continue;
                     }
 
-                    if (temp.Placeholder.Equals(temp.Placeholder.ParentBlock.OutputPlaceholder))
+                    if (parentIoElement.Placeholder.Equals(parentIoElement.Placeholder.ParentBlock.OutputPlaceholder))
                     {
                         continue;
                     }
 
-                    diagramOutput.DiagramOutputPlaceholder.ParentBlock.RemoveOutputPlaceholder(temp.Placeholder);
+                    diagramOutput.DiagramOutputPlaceholder.ParentBlock.RemoveOutputPlaceholder(parentIoElement.Placeholder);
                 }
 
                 if (deletedOutputs.Any())
