@@ -45,8 +45,7 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 			CrossingPoints.Clear();
 			ArrowPositions.Clear();
 
-			var connections = Host.Connections;
-			foreach (var connection in connections) {
+			foreach (var connection in Host.Connections) {
 				CollectCrossingPoints(connection);
 				CollectArrowPositions(connection);
 			}
@@ -71,15 +70,15 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 					foreach (var otherSibling in otherSiblings) {
 
 						if (otherSibling.CrossingInfos.ContainsKey(mergedPoint)) {
-							var cx = otherSibling.CrossingInfos.FirstOrDefault(x => x.Key == mergedPoint);
+							var otherCrossing = otherSibling.CrossingInfos.FirstOrDefault(x => x.Key == mergedPoint);
 							if (!firstSiblingCrossing.ContainsKey(mergedPoint))
-								firstSiblingCrossing.Add(mergedPoint, cx.Value);
+								firstSiblingCrossing.Add(mergedPoint, otherCrossing.Value);
 						}
 
 						if (sibling.CrossingInfos.ContainsKey(mergedPoint)) {
-							var cy = sibling.CrossingInfos.FirstOrDefault(x => x.Key == mergedPoint);
+							var ownCrossing = sibling.CrossingInfos.FirstOrDefault(x => x.Key == mergedPoint);
 							if (!otherSibling.CrossingInfos.ContainsKey(mergedPoint))
-								otherSibling.CrossingInfos.Add(mergedPoint, cy.Value);
+								otherSibling.CrossingInfos.Add(mergedPoint, ownCrossing.Value);
 						}
 					}
 
@@ -118,25 +117,25 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 			}
 			var maxCount = siblingMergedPoints.Max(x => x.Value.Count);
 			var siblingWithMostMergedPoints = siblingMergedPoints.FirstOrDefault(x => x.Value.Count == maxCount);
-			var maxPathPointsCount = siblingPathPoints.FirstOrDefault(x => x.Key == siblingWithMostMergedPoints.Key);
+			var pathPointsOfSibling = siblingPathPoints.FirstOrDefault(x => x.Key == siblingWithMostMergedPoints.Key);
 
 
 			connection.Path.AllPoints.Clear();
 			connection.Path.AllPoints.AddRange(siblingWithMostMergedPoints.Value);
-			connection.Path.AllPoints.AddRange(maxPathPointsCount.Value);
-			connection.Path.PathPoints = maxPathPointsCount.Value;
+			connection.Path.AllPoints.AddRange(pathPointsOfSibling.Value);
+			connection.Path.PathPoints = pathPointsOfSibling.Value;
 			connection.Path.MergedPoints = siblingWithMostMergedPoints.Value;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private bool TryGetMergedPointsOfSiblings(List<BaseConnectionElement> siblingConnections, List<Point> distinctedPath, Dictionary<BaseConnectionElement, List<Point>> siblingWithCommonPoints, Dictionary<BaseConnectionElement, List<Point>> siblingPathPoints, Dictionary<BaseConnectionElement, List<Point>> siblingMergedPointsX, bool considerY = true, bool reverse = false)
+		private bool TryGetMergedPointsOfSiblings(List<BaseConnectionElement> siblingConnections, List<Point> distinctedPath, Dictionary<BaseConnectionElement, List<Point>> siblingWithCommonPoints, Dictionary<BaseConnectionElement, List<Point>> siblingPathPoints, Dictionary<BaseConnectionElement, List<Point>> siblingMergedPoints, bool considerY = true, bool reverse = false)
 		{
-			var counter = distinctedPath;
+			var orderedPath = distinctedPath;
 			if (reverse) {
-				counter = distinctedPath.Reverse<Point>().ToList();
+				orderedPath = distinctedPath.Reverse<Point>().ToList();
 			}
-			var first = counter.FirstOrDefault();
-			foreach (var commonPoint in counter) {
+			var first = orderedPath.FirstOrDefault();
+			foreach (var commonPoint in orderedPath) {
 
 				foreach (var sibling in siblingConnections) {
 					var siblingPath = sibling.Path.AllPoints;
@@ -170,24 +169,23 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 			}
 
 			foreach (var node in siblingWithCommonPoints) {
-				var commmonPoint = node;
 				var nodePoint = node.Value.LastOrDefault();
 				int indexOfMergedPoint = 0;
-				for (int i = 0; i < counter.Count; i++) {
-					if (counter[i] == nodePoint) {
+				for (int i = 0; i < orderedPath.Count; i++) {
+					if (orderedPath[i] == nodePoint) {
 						indexOfMergedPoint = i;
 						break;
 					}
 				}
-				for (int i = indexOfMergedPoint; i < counter.Count; i++) {
-					if (siblingPathPoints.ContainsKey(commmonPoint.Key) && !siblingPathPoints[commmonPoint.Key].Contains(counter[i])) {
-						siblingPathPoints[commmonPoint.Key].Add(counter[i]);
+				for (int i = indexOfMergedPoint; i < orderedPath.Count; i++) {
+					if (siblingPathPoints.ContainsKey(node.Key) && !siblingPathPoints[node.Key].Contains(orderedPath[i])) {
+						siblingPathPoints[node.Key].Add(orderedPath[i]);
 					} else {
-						if (!siblingMergedPointsX.ContainsKey(commmonPoint.Key))
-							siblingPathPoints.Add(commmonPoint.Key, new List<Point> { counter[i] });
+						if (!siblingMergedPoints.ContainsKey(node.Key))
+							siblingPathPoints.Add(node.Key, new List<Point> { orderedPath[i] });
 					}
 				}
-				var siblingOfNode = siblingConnections.FirstOrDefault(x => commmonPoint.Key.Equals(x));
+				var siblingOfNode = siblingConnections.FirstOrDefault(x => node.Key.Equals(x));
 				if (siblingOfNode == null) {
 					return false;
 				}
@@ -200,10 +198,10 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 					var p = siblingPathOfNode[i];
 					if (p == nodePoint)
 						break;
-					if (siblingMergedPointsX.ContainsKey(commmonPoint.Key) && !siblingMergedPointsX[commmonPoint.Key].Contains(p)) {
-						siblingMergedPointsX[commmonPoint.Key].Add(p);
-					} else if (!siblingMergedPointsX.ContainsKey(commmonPoint.Key)) {
-						siblingMergedPointsX.Add(commmonPoint.Key, new List<Point>() { p });
+					if (siblingMergedPoints.ContainsKey(node.Key) && !siblingMergedPoints[node.Key].Contains(p)) {
+						siblingMergedPoints[node.Key].Add(p);
+					} else if (!siblingMergedPoints.ContainsKey(node.Key)) {
+						siblingMergedPoints.Add(node.Key, new List<Point>() { p });
 					}
 				}
 			}
@@ -213,9 +211,9 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 					var key = siblingWithCommonPoints.Keys.ToList()[i];
 					siblingWithCommonPoints[key] = siblingWithCommonPoints[key].Reverse<Point>().ToList();
 				}
-				for (int i = 0; i < siblingMergedPointsX.Count; i++) {
-					var key = siblingMergedPointsX.Keys.ToList()[i];
-					siblingMergedPointsX[key] = siblingMergedPointsX[key].Reverse<Point>().ToList();
+				for (int i = 0; i < siblingMergedPoints.Count; i++) {
+					var key = siblingMergedPoints.Keys.ToList()[i];
+					siblingMergedPoints[key] = siblingMergedPoints[key].Reverse<Point>().ToList();
 				}
 				for (int i = 0; i < siblingPathPoints.Count; i++) {
 					var key = siblingPathPoints.Keys.ToList()[i];
@@ -294,15 +292,15 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 			if (siblingMergedPointsOfStart.Any()) {
 				var maxCountOfStart = siblingMergedPointsOfStart.Max(x => x.Value.Count);
 				var siblingWithMostMergedPointsOfStart = siblingMergedPointsOfStart.FirstOrDefault(x => x.Value.Count == maxCountOfStart);
-				var maxPathPointsCountOfStart = siblingPathPoints.FirstOrDefault(x => x.Key == siblingWithMostMergedPointsOfStart.Key);
-				allPoints = maxPathPointsCountOfStart.Value;
+				var pathPointsOfStartSibling = siblingPathPoints.FirstOrDefault(x => x.Key == siblingWithMostMergedPointsOfStart.Key);
+				allPoints = pathPointsOfStartSibling.Value;
 				allMergedPoints = siblingWithMostMergedPointsOfStart.Value;
 			}
 			if (siblingMergedPointsOfEnd.Any()) {
 				var maxCountOfEnd = siblingMergedPointsOfEnd.Max(x => x.Value.Count);
 				var siblingWithMostMergedPointsOfEnd = siblingMergedPointsOfEnd.FirstOrDefault(x => x.Value.Count == maxCountOfEnd);
-				var maxPathPointsCountOfEnd = siblingPathPointsOfEnd.FirstOrDefault(x => x.Key == siblingWithMostMergedPointsOfEnd.Key);
-				allPointsOfEnd = maxPathPointsCountOfEnd.Value;
+				var pathPointsOfEndSibling = siblingPathPointsOfEnd.FirstOrDefault(x => x.Key == siblingWithMostMergedPointsOfEnd.Key);
+				allPointsOfEnd = pathPointsOfEndSibling.Value;
 				allMergedPointsOfEnd = siblingWithMostMergedPointsOfEnd.Value;
 			}
 
@@ -347,10 +345,7 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 				if (first.X != second.X && first.Y != second.Y)
 					continue;
 
-				Func<BaseConnectionElement, bool> predicate =
-				   x => !x.OutputElement.Equals(connection.OutputElement);
-
-				var connections = Host.Connections.Where(predicate);
+				var connections = Host.Connections.Where(x => !x.OutputElement.Equals(connection.OutputElement));
 				foreach (var item in connections) {
 					if (item.Path == null) {
 						continue;
@@ -370,41 +365,41 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void CrossingCheck(BaseConnectionElement b, Point c, Point p, Point p1, Point p2)
+		private void CrossingCheck(BaseConnectionElement connection, Point start, Point end, Point otherStart, Point otherEnd)
 		{
-			if (c.Y == p.Y) // horizontal line
+			if (start.Y == end.Y) // horizontal line
 			{
-				if (!(c.X <= p1.X && p1.X < p.X) && !(p.X < p1.X && p1.X <= c.X))
+				if (!(start.X <= otherStart.X && otherStart.X < end.X) && !(end.X < otherStart.X && otherStart.X <= start.X))
 					return;
-				if (!(p1.Y <= c.Y && c.Y < p2.Y) && !(p2.Y < c.Y && c.Y <= p1.Y))
+				if (!(otherStart.Y <= start.Y && start.Y < otherEnd.Y) && !(otherEnd.Y < start.Y && start.Y <= otherStart.Y))
 					return;
-				var lp = new Point(p1.X, c.Y);
-				AddCrossingPoint(b, lp, BaseConnectionElement.CrossingStatus.Horizontal);
-				if (!b.Path.AllPoints.Contains(lp)) {
-					b.Path.AllPoints.Insert(b.Path.AllPoints.IndexOf(c) + 1, lp);
+				var crossingPoint = new Point(otherStart.X, start.Y);
+				AddCrossingPoint(connection, crossingPoint, BaseConnectionElement.CrossingStatus.Horizontal);
+				if (!connection.Path.AllPoints.Contains(crossingPoint)) {
+					connection.Path.AllPoints.Insert(connection.Path.AllPoints.IndexOf(start) + 1, crossingPoint);
 				}
-			} else if (c.X == p.X) // vertical line
+			} else if (start.X == end.X) // vertical line
 			{
-				if (!(c.Y <= p1.Y && p1.Y < p.Y) && !(p.Y < p1.Y && p1.Y <= c.Y))
+				if (!(start.Y <= otherStart.Y && otherStart.Y < end.Y) && !(end.Y < otherStart.Y && otherStart.Y <= start.Y))
 					return;
-				if (!(p1.X <= c.X && c.X < p2.X) && !(p2.X < c.X && c.X <= p1.X))
+				if (!(otherStart.X <= start.X && start.X < otherEnd.X) && !(otherEnd.X < start.X && start.X <= otherStart.X))
 					return;
-				var lp = new Point(c.X, p1.Y);
-				AddCrossingPoint(b, lp, BaseConnectionElement.CrossingStatus.Vertical);
-				if (!b.Path.AllPoints.Contains(lp)) {
-					b.Path.AllPoints.Insert(b.Path.AllPoints.IndexOf(c) + 1, lp);
+				var crossingPoint = new Point(start.X, otherStart.Y);
+				AddCrossingPoint(connection, crossingPoint, BaseConnectionElement.CrossingStatus.Vertical);
+				if (!connection.Path.AllPoints.Contains(crossingPoint)) {
+					connection.Path.AllPoints.Insert(connection.Path.AllPoints.IndexOf(start) + 1, crossingPoint);
 				}
 			}
 		}
 
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void AddCrossingPoint(BaseConnectionElement b, Point hashedPoint, BaseConnectionElement.CrossingStatus status)
+		private void AddCrossingPoint(BaseConnectionElement connection, Point crossingPoint, BaseConnectionElement.CrossingStatus status)
 		{
-			if (CrossingPoints.Contains(hashedPoint))
+			if (CrossingPoints.Contains(crossingPoint))
 				return;
-			CrossingPoints.Add(hashedPoint);
-			b.CrossingInfos.Add(hashedPoint, status);
+			CrossingPoints.Add(crossingPoint);
+			connection.CrossingInfos.Add(crossingPoint, status);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -430,8 +425,7 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public virtual bool IsValidForArrow(Point point, Point prevPoint, Point nextPoint, Point firstPoint, Point lastPoint, ref Point prevCornerPoint, ref bool prevCornerPointUpdated, Point prevArrowPoint)
 		{
-			bool validArrow = false;
-			return validArrow;
+			return false;
 		}
 	}
 }
