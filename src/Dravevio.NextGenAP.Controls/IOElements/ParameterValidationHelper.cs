@@ -22,81 +22,80 @@ namespace Dravevio.NextGenAP.Controls.IOElements
         }
         private static ValidationResult Validate(object value, bool isBitAddress)
         {
-            string text = ((value == null) ? string.Empty : value.ToString());
-            List<int> list = null;
-            if (string.IsNullOrWhiteSpace(text))
+            string address = value == null ? string.Empty : value.ToString();
+            if (string.IsNullOrWhiteSpace(address))
             {
                 return new ValidationResult(false, Controls.Properties.Resources.STR_INVALID_IO_ADDRESS);
             }
-            text = text.Trim(' ');
-            if (text.Length < 2)
+            address = address.Trim(' ');
+            if (address.Length < 2)
             {
                 return new ValidationResult(false, Controls.Properties.Resources.STR_INVALID_IO_ADDRESS);
             }
-            if (text.EndsWith(Controls.Properties.Resources.DISABLED_ADDRESS))
+            if (address.EndsWith(Controls.Properties.Resources.DISABLED_ADDRESS))
             {
                 return new ValidationResult(false, Controls.Properties.Resources.STR_DISABLED_ADDRESS);
             }
-            if (text.Length > 2)
+            if (address.Length > 2)
             {
-                if (!text[0].Equals('P'))
+                if (!address[0].Equals('P'))
                 {
                     return new ValidationResult(false, Controls.Properties.Resources.STR_INVALID_IO_ADDRESS);
                 }
-                if (!text[1].Equals('.'))
+                if (!address[1].Equals('.'))
                 {
                     return new ValidationResult(false, Controls.Properties.Resources.STR_INVALID_IO_ADDRESS);
                 }
             }
-            list = new List<int>();
-            string[] array = text.Remove(0, 2).Split('.');
-            for (int i = 0; i < array.Length; i++)
+            List<int> numbers = new List<int>();
+            string[] parts = address.Remove(0, 2).Split('.');
+            for (int i = 0; i < parts.Length; i++)
             {
-                string text2 = array[i];
-                if (string.IsNullOrWhiteSpace(text2))
+                string part = parts[i];
+                if (string.IsNullOrWhiteSpace(part))
                 {
                     continue;
                 }
-                if (!int.TryParse(text2, out var result))
+                if (!int.TryParse(part, out var result))
                 {
                     return new ValidationResult(false, Controls.Properties.Resources.STR_NON_NUMERIC_ADDRESS);
                 }
-                list.Add(result);
+                numbers.Add(result);
             }
             if (isBitAddress)
             {
-                if (list.Count != 3)
+                if (numbers.Count != 3)
                 {
                     return new ValidationResult(false, Controls.Properties.Resources.STR_INVALID_BIT_ADDRESS);
                 }
-                if (list[0] < 0)
+                if (numbers[0] < 0)
                 {
                     return new ValidationResult(false, Controls.Properties.Resources.STR_INVALID_BOARD_NUMBER);
                 }
-                if (list[1] < 0)
+                if (numbers[1] < 0)
                 {
                     return new ValidationResult(false, Controls.Properties.Resources.STR_INVALID_BOARD_NUMBER);
                 }
-                if (list[2] < 0)
+                if (numbers[2] < 0)
                 {
                     return new ValidationResult(false, Controls.Properties.Resources.STR_INVALID_BIT_NUMBER);
                 }
-                if (list[2] > 15)
+                if (numbers[2] > 15)
                 {
                     return new ValidationResult(false, Controls.Properties.Resources.STR_INVALID_BIT_NUMBER);
                 }
             }
             else
             {
-                if (list.Count != 2)
+                if (numbers.Count != 2)
                 {
                     return new ValidationResult(false, Controls.Properties.Resources.STR_INVALID_ADDRESS);
                 }
-                if (list[0] < 0)
+                if (numbers[0] < 0)
                 {
                     return new ValidationResult(false, Controls.Properties.Resources.STR_INVALID_CHANNEL_NUMBER);
                 }
-                if (list[1] < 0)
+                if (numbers[1] < 0)
                 {
                     return new ValidationResult(false, Controls.Properties.Resources.STR_INVALID_CHANNEL_NUMBER);
                 }
@@ -106,24 +105,23 @@ namespace Dravevio.NextGenAP.Controls.IOElements
 
         public static void ParseGroupAndIndex(string formattedAddress, out int group, out int index)
         {
-            string text = formattedAddress.Trim(' ');
+            string address = formattedAddress.Trim(' ');
             try
             {
-                List<int> list = new List<int>();
-                if (text.Length >= 2)
+                List<int> numbers = new List<int>();
+                if (address.Length >= 2)
                 {
-                    string[] array = text.Remove(0, text[1] == '.' ? 2 : 1).Split('.', '/');
-                    string[] array2 = array;
-                    foreach (string text2 in array2)
+                    string[] parts = address.Remove(0, address[1] == '.' ? 2 : 1).Split('.', '/');
+                    foreach (string part in parts)
                     {
-                        if (int.TryParse(text2, out var result))
+                        if (int.TryParse(part, out var result))
                         {
-                            list.Add(result);
+                            numbers.Add(result);
                         }
                     }
                 }
-                group = list[0];
-                index = list[1];
+                group = numbers[0];
+                index = numbers[1];
             }
             catch (Exception)
             {
@@ -134,25 +132,24 @@ namespace Dravevio.NextGenAP.Controls.IOElements
 
         public static void ParseGroupIndexAndBit(string formattedAddress, out int group, out int index, out int bit)
         {
-            string text = formattedAddress.Trim(' ');
+            string address = formattedAddress.Trim(' ');
             try
             {
-                List<int> list = new List<int>();
-                if (text.Length >= 2)
+                List<int> numbers = new List<int>();
+                if (address.Length >= 2)
                 {
-                    string[] array = text.Remove(0, text[1] == '.' ? 2 : 1).Split('.', '/');
-                    string[] array2 = array;
-                    foreach (string text2 in array2)
+                    string[] parts = address.Remove(0, address[1] == '.' ? 2 : 1).Split('.', '/');
+                    foreach (string part in parts)
                     {
-                        if (int.TryParse(text2, out var result))
+                        if (int.TryParse(part, out var result))
                         {
-                            list.Add(result);
+                            numbers.Add(result);
                         }
                     }
                 }
-                group = list[0];
-                index = list[1];
-                bit = list[2];
+                group = numbers[0];
+                index = numbers[1];
+                bit = numbers[2];
             }
             catch (Exception)
             {
