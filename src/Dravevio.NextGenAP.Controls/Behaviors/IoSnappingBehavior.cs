@@ -47,7 +47,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
 
             if (droppedElement == AssociatedElement)
             {
-                HandleElementDropped(droppedElement, (BaseIoElement) message.OriginalElement);
+                HandleElementDropped(droppedElement, message.OriginalElement);
             }
         }
 
@@ -60,7 +60,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
                 return;
             }
 
-            HandleElementDropped(droppedElement, (BaseIoElement)message.OriginalElement);
+            HandleElementDropped(droppedElement, message.OriginalElement);
         }
 
         public void ExistingIoElementDroppedToShelf(ExistingIoElementDroppedToShelfMessage message)
@@ -72,7 +72,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
                 return;
             }
 
-            BlockElement blockElement = (BlockElement)element.Placeholder.ParentBlock;
+            BlockElement blockElement = element.Placeholder.ParentBlock;
 
             if ((element.Placeholder.GetType() == typeof(NumericOutputPlaceholder) || element.Placeholder.GetType() == typeof(BooleanOutputPlaceholder)) && blockElement != null)
             {
@@ -139,7 +139,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
 
         private void SnapToPlaceholder(BlockIoPlaceholder placeholder, BaseBlockIoElement originalElement, BaseBlockIoElement droppedElement)
         {
-            DiagramHost ownerHost = placeholder.ParentBlock.GetParent<DiagramHost>() as DiagramHost;
+            DiagramHost ownerHost = placeholder.ParentBlock.GetParent<DiagramHost>();
 
             if (ownerHost == null)
             {
@@ -148,7 +148,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
 
             if (
                 ownerHost.GetBlockElements().
-                    SelectMany(x => x.GetAdditionalOutputs()).Select(x => (BaseIoElement)x.IoElement).Any(
+                    SelectMany(x => x.GetAdditionalOutputs()).Select(x => x.IoElement).Any(
                         x => x == originalElement))
             {
                 return;
@@ -184,7 +184,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
 
             if (ownerHost == null)
             {
-                ownerHost = (DiagramHost)DiagramHostHelper.Resolve().GetHost();
+                ownerHost = DiagramHostHelper.Resolve().GetHost();
                 ownerHost.Items.Add(element);
             }
 
@@ -327,7 +327,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
 
             if (element == null)
             {
-                DiagramOutputPositionsAdorner.ClearAdorner(DiagramHostHelper.Resolve().GetHost() as BaseConnectionHost);
+                DiagramOutputPositionsAdorner.ClearAdorner(DiagramHostHelper.Resolve().GetHost());
                 return;
             }
 
@@ -365,10 +365,10 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
             }
             
             Point mousePosition = MouseHelper.GetPosition(ownerHost).ToDpiSavePoint(ownerHost);
-            BlockElement blockElement1 = element.GetParent<BlockElement>();
-            Point pointFromMouse = blockElement1 != null ? mousePosition.Translate(0, -blockElement1.Y - element.Y) : mousePosition.Translate(0, -element.Y);
+            BlockElement parentBlock = element.GetParent<BlockElement>();
+            Point pointFromMouse = parentBlock != null ? mousePosition.Translate(0, -parentBlock.Y - element.Y) : mousePosition.Translate(0, -element.Y);
 
-            AnimationManager.SetAnimationOnEvent(baseDiagramOutputElement, default(AnimationEvents), new AggregateAnimationParameters(new BaseAnimationParameters[]
+            AnimationManager.SetAnimationOnEvent(baseDiagramOutputElement, AnimationEvents.Loaded, new AggregateAnimationParameters(new BaseAnimationParameters[]
             {
                 new TranslateAnimationParameters(TimeSpan.FromMilliseconds(700), pointFromMouse, new Point(0, 0)),
                 new OpacityAnimationParameters(TimeSpan.FromMilliseconds(600), 0, 1)
@@ -376,14 +376,14 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
 
             List<BaseConnectionElement> diagramOutputConnections = new List<BaseConnectionElement>();
 
-            if (blockElement1 != null)
+            if (parentBlock != null)
             {
                 if (baseDiagramOutputElement is StateTransitionDiagramOutput)
                 {
-                    diagramOutputConnections.AddRange(blockElement1.AddStateTransitionOutput(baseDiagramOutputElement));                        
+                    diagramOutputConnections.AddRange(parentBlock.AddStateTransitionOutput(baseDiagramOutputElement));                        
                 }
                 else
-                    diagramOutputConnections.AddRange(blockElement1.AddDiagramOutput(baseDiagramOutputElement));
+                    diagramOutputConnections.AddRange(parentBlock.AddDiagramOutput(baseDiagramOutputElement));
             }
 
             element.Arrange(new Rect(element.X, element.Y, element.DesiredSize.Width, element.DesiredSize.Height));
