@@ -118,8 +118,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract.Primitives
             InverterItems = new ObservableCollection<ValueInverterItem>();
             ValueInverterItem valueInverterItem = new ValueInverterItem(0, ValueInverterType.Normal, this);
             InverterItems.Add(valueInverterItem);
-            ValueInverterItem valueInverterItem2 = new ValueInverterItem(1, ValueInverterType.Inverted, this);
-            InverterItems.Add(valueInverterItem2);
+            InverterItems.Add(new ValueInverterItem(1, ValueInverterType.Inverted, this));
             SelectedItem = valueInverterItem;
         }
 
@@ -162,7 +161,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract.Primitives
         /// <param name="e">The <see cref="MouseButtonEventArgs"/>.</param>
         private void ClickedOnValueInverter(object sender, MouseButtonEventArgs e)
         {
-            DiagramHost parent = FrameworkElementExtensions.GetParent<DiagramHost>(this);
+            DiagramHost parent = this.GetParent<DiagramHost>();
             if (parent == null)
             {
                 return;
@@ -179,8 +178,8 @@ namespace Dravevio.NextGenAP.Controls.Abstract.Primitives
 
             if (!(e.OriginalSource is ValueInverterItem))
             {
-                ((IUndoRedoManager)UndoRedo.Instance).SaveStateToUndoStack("Toggle value inverter", -1, -1);
-                SelectedItem = InverterItems.First((ValueInverterItem p) => p != SelectedItem);
+                UndoRedo.Instance.SaveStateToUndoStack("Toggle value inverter", -1, -1);
+                SelectedItem = InverterItems.First(p => p != SelectedItem);
             }
             e.Handled = true;
         }
@@ -220,7 +219,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract.Primitives
         /// <returns>The <see cref="Size"/>.</returns>
         protected override Size ArrangeOverride(Size arrangeBounds)
         {
-            int num = 1;
+            int listPosition = 1;
             if (IsListOpen)
             {
                 foreach (ValueInverterItem current in InverterItems)
@@ -229,8 +228,8 @@ namespace Dravevio.NextGenAP.Controls.Abstract.Primitives
                     {
                         continue;
                     }
-                    current.Arrange(new Rect(0.0, -(InverterItemSize.Height + 2.0) * num, InverterItemSize.Width, InverterItemSize.Height));
-                    num++;
+                    current.Arrange(new Rect(0.0, -(InverterItemSize.Height + 2.0) * listPosition, InverterItemSize.Width, InverterItemSize.Height));
+                    listPosition++;
                 }
             }
             return InverterItemSize;
@@ -247,9 +246,9 @@ namespace Dravevio.NextGenAP.Controls.Abstract.Primitives
             Pen pen = new Pen(brush, 1.0);
             if (IsSelected)
             {
-                Brush brush2 = FindResource("SelectionBluePrintColor") as Brush;
-                background = (FindResource("SelectionBluePrintFillNoOpacity") as Brush);
-                pen = new Pen(brush2, 2.0);
+                Brush selectionBrush = FindResource("SelectionBluePrintColor") as Brush;
+                background = FindResource("SelectionBluePrintFillNoOpacity") as Brush;
+                pen = new Pen(selectionBrush, 2.0);
             }
 
             if (SelectedItem.ValueType == ValueInverterType.Normal)
@@ -273,7 +272,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract.Primitives
             {
                 return null;
             }
-            valueInverter.SelectedItem = valueInverter.InverterItems.FirstOrDefault((ValueInverterItem p) => p.Index == SelectedItem.Index);
+            valueInverter.SelectedItem = valueInverter.InverterItems.FirstOrDefault(p => p.Index == SelectedItem.Index);
             return valueInverter;
         }
         #endregion
