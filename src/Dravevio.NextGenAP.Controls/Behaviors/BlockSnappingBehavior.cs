@@ -43,7 +43,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
         /// <param name="message">Message containing the element and the drop coordinates</param>
         public void NewElementDropped(NewBlockDroppedMessage message)
         {
-            if ((message.Element as BlockElement) is not { } blockElement) return;
+            if (message.Element is not BlockElement blockElement) return;
             if (blockElement.Equals(this._associatedBlockElement))
                 this.SnapBlockIntoExistingConnection(blockElement, message.MousePosition);
         }
@@ -100,14 +100,14 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
         /// <param name="message">Message containing the element and the drop coordinates</param>
         public void ExistingElementDropped(ExistingBlockDroppedMessage message)
         {
-            if ((message.Element as BlockElement) is not { } blockElement) return;
+            if (message.Element is not BlockElement blockElement) return;
             if (blockElement.Equals(this._associatedBlockElement))
                 this.SnapBlockIntoExistingConnection(blockElement, message.MousePosition, true);
         }
 
         private void ExistingElementDroppedOnShelf(ExistingBlockDroppedToShelfMessage message)
         {
-            if ((message.Element as BlockElement) is not { } element) return;
+            if (message.Element is not BlockElement element) return;
             if (!element.Equals(this._associatedBlockElement)) return;
 
             var host = this.AssociatedObject.GetParent<DiagramHost>();

@@ -24,9 +24,7 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory.PathAnalysis
                 info.EndPoint = el.GetPivotPoint();
 
                 var connectionArea = new Rect(info.StartPoint, info.EndPoint);
-                var count = obstacles.Count(b => b.IntersectsWith(connectionArea));
-                
-                info.BlocksOnPossibleWayCount = count;
+                info.BlocksOnPossibleWayCount = obstacles.Count(b => b.IntersectsWith(connectionArea));
 
                 infos.Add(info);
             }
