@@ -9,7 +9,6 @@ using Dravevio.Tools.Common.Messaging;
 using System;
 using System.Diagnostics;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows;
 
 namespace Dravevio.NextGenAP.Controls.BlockElements
@@ -17,7 +16,6 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 	public partial class BlockElement : BaseElement, ISelectable, IOrdered
 	{
         #region public methods
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetInputCount(int newInputCount, bool updateConnections = false)
             {
                 if (newInputCount < MinVisibleInputCount)
@@ -111,7 +109,6 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 }
             }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void AddAdditionalInputsBasesOnType(ExtensionHandle.AdditiveInput additiveInput)
         {
             BlockIoPlaceholder inputBase = null;
@@ -133,7 +130,6 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
             protected override void SetPrintMode(bool printModeValue)
             {
                 foreach (var inputPlaceholder in InputPlaceholders)
@@ -151,7 +147,6 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 base.SetPrintMode(printModeValue);
             }
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public Rect GetTotalBoundsWithoutAdditionalOutputs()
             {
                 Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
@@ -176,7 +171,6 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                                                      cy + AxndCa5Q3m.ActualHeight);
             }
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public Rect GetTotalBoundsWithoutAdditionalOutputsAndOrderLabel()
             {
                 Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
@@ -199,7 +193,6 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 return new Rect(X - maximumLeftAdditionalWidth, Y, cx + maximumLeftAdditionalWidth + rightAdditionalWidth, cy);
             }
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public Rect GetTotalBoundsOfAdditionalOutputList()
             {
                 Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
@@ -250,7 +243,6 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
                 return totalBounds;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public override Rect GetTotalBounds()
             {
                 var totalBounds = GetTotalBoundsWithDiagramOutputList();
@@ -258,7 +250,6 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 return totalBounds;
             }
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public Rect GetTotalBoundsWithDiagramOutputList()
             {
                 Rect rect;
@@ -287,7 +278,6 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             }
             #endregion
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public void AddAdditionalOutput(BlockIoPlaceholder blockOutputPlaceholder)
             {
                 blockOutputPlaceholder.Type = BlockIoPlaceholderType.Input;

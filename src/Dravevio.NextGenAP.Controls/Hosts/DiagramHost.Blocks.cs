@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using Dravevio.NextGenAP.Controls.Abstract;
@@ -34,7 +33,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     ///   Gets the block elements (only the elements and not the surrounding containers).
     /// </summary>
     /// <returns>The <see cref="BlockElement" />s.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<BlockElement> GetBlockElements()
     {
       return Items.OfType<BlockElement>().ToList();
@@ -45,7 +43,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     /// </summary>
     /// <param name="id">The id.</param>
     /// <returns>The <see cref="BlockElement" /> or null.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public BlockElement GetBlockElement(Guid id)
     {
       return GetBlockElements().FirstOrDefault(blockElement => blockElement.Id == id);
@@ -55,7 +52,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     ///   Gets the blocks and stand alone elements.
     /// </summary>
     /// <returns>The <see cref="IEnumerable{BaseElement}" />.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<BaseElement> GetBlocksAndStandAloneElements()
     {
       var elements = new List<BaseElement>();
@@ -68,7 +64,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     ///   Gets the block outputs and the stand alone io elements.
     /// </summary>
     /// <returns>The <see cref="List{BaseBlockIoElement}" />.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<BaseBlockIoElement> GetBlockOutputsAndStandAloneIoElements()
     {
       var elements = new List<BaseBlockIoElement>();
@@ -82,7 +77,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     ///   The rectangles' points and size refer to the Diagram.
     /// </summary>
     /// <returns>The <see cref="Rect" />s.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<Rect> GetBlockAreas()
     {
       return GetBlockElements().Select(block => block.Bounds).ToList();
@@ -93,7 +87,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     /// </summary>
     /// <param name="margin">The margin.</param>
     /// <returns>The <see cref="Rect" />s.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<Rect> GetBlockAreasWithMargins(Thickness margin)
     {
       return GetBlockElements().Select(block => block.Bounds).ToList().Select(blockArea =>
@@ -106,7 +99,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     /// </summary>
     /// <param name="margin">The margin.</param>
     /// <returns>The <see cref="Rect" />s.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<Rect> GetDiagramOutputListAreasWithMargins(Thickness margin)
     {
       return GetBlockElements().Where(block => block is DiagramOutputListElement).Select(block =>
@@ -127,7 +119,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     ///   Gets the combined area for blocks without diagram outputs including the diagram output areas.
     /// </summary>
     /// <returns>The area.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<Rect> GetBlockAreasWithDiagramOutputs()
     {
       var blocks = GetBlockElements();
@@ -146,7 +137,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     /// </summary>
     /// <param name="block">The block.</param>
     /// <returns>The area.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public Rect GetBlockAreaWithDiagramOutputs(BlockElement block)
     {
       if (block is DiagramOutputListElement)
@@ -166,7 +156,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     ///   Gets the stand alone io elements.
     /// </summary>
     /// <returns>The <see cref="IEnumerable{BaseBlockIoElement}" />.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<BaseBlockIoElement> GetStandAloneIoElements()
     {
       return Items.OfType<BaseBlockIoElement>().ToList();
@@ -177,7 +166,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     ///   The rectangles' points and size refer to the Diagram.
     /// </summary>
     /// <returns>The <see cref="Rect" />s.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<Rect> GetStandAloneIoElementAreas()
     {
       return Items.OfType<BaseBlockIoElement>().Select(element => element.Bounds).ToList();
@@ -188,7 +176,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     ///   The rectangles' points and size refer to the Diagram.
     /// </summary>
     /// <returns>The <see cref="Rect" />s.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<Rect> GetStandAloneIoElementTotalAreas()
     {
       var standAloneIoElementAreas =
@@ -205,7 +192,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     /// </summary>
     /// <param name="margin">The margin.</param>
     /// <returns>The <see cref="Rect" />s.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<Rect> GetStandAloneIoElementAreasWithMargins(Thickness margin)
     {
       return Items.OfType<BaseBlockIoElement>().Select(element => element.Bounds).ToList().Select(blockArea =>
@@ -219,7 +205,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     /// <param name="screenMousePoint">The screen point.</param>
     /// <param name="searchAreaMargin">The search area margin.</param>
     /// <returns>The <see cref="BlockElement" /> or null if no block element was found that contains the given point.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public BlockElement GetBlockElement(Point screenMousePoint, double searchAreaMargin)
     {
       return GetBlockElements().FirstOrDefault(blockElement =>
@@ -237,7 +222,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     /// <param name="screenMousePoint">The screen mouse point.</param>
     /// <param name="searchAreaMargin">The search area margin.</param>
     /// <returns>The <see cref="BaseBlockIoElement" /> or null if no element is found at the given point.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public BaseBlockIoElement GetBlockOutputOrStandAloneIoElement(Point screenMousePoint, double searchAreaMargin)
     {
       var blockElement = GetBlockElement(screenMousePoint, searchAreaMargin);
@@ -256,7 +240,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     ///   Gets the input placeholders.
     /// </summary>
     /// <returns>The <see cref="IEnumerable{BlockIoPlaceholder}" />.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<BlockIoPlaceholder> GetInputPlaceholders()
     {
       return GetBlockElements().SelectMany(blockElement => blockElement.InputPlaceholders);
@@ -266,7 +249,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     ///   Gets the available input placeholders.
     /// </summary>
     /// <returns>The <see cref="IEnumerable{BlockIoPlaceholder}" />.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<BlockIoPlaceholder> GetAvailableInputPlaceholders()
     {
       return GetBlockElements().SelectMany(blockElement => blockElement.VisibleInputPlaceholders);
@@ -277,7 +259,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     /// </summary>
     /// <param name="point">The point.</param>
     /// <returns>The <see cref="BlockIoPlaceholder" /> or null.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public BlockIoPlaceholder GetInputPlaceholder(Point point)
     {
       foreach (var inputPlaceholder in GetBlockElements().SelectMany(blockElement =>
@@ -306,7 +287,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     ///   Gets all diagram output elements.
     /// </summary>
     /// <returns>The <see cref="IEnumerable{BaseIoElement}" />.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<BaseIoElement> GetAllDiagramOutputElements()
     {
       return GetBlockOutputsAndStandAloneIoElements().Where(ioElement =>
@@ -321,7 +301,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     ///   Gets all state transition output elements.
     /// </summary>
     /// <returns>The <see cref="IEnumerable{StateTransitionDiagramOutput}" />.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<StateTransitionDiagramOutput> GetAllStateTransitionOutputElements()
     {
       return GetAllDiagramOutputElements().OfType<StateTransitionDiagramOutput>();
@@ -332,7 +311,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     /// </summary>
     /// <param name="point">The point.</param>
     /// <returns>The <see cref="BlockIoPlaceholder" /> or null.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public BlockIoPlaceholder GetDiagramOutputPlaceholder(Point point)
     {
       foreach (var outputPlaceholder in GetBlockOutputs().Select(output => output.DiagramOutputPlaceholder).ToList())
@@ -363,7 +341,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
     ///   Gets the block output placeholders.
     /// </summary>
     /// <returns>The <see cref="IEnumerable{BlockIoPlaceholder}" />.</returns>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerable<BlockIoPlaceholder> GetBlockOutputPlaceholders()
     {
       return GetBlockElements().Select(blockElement => blockElement.OutputPlaceholder);

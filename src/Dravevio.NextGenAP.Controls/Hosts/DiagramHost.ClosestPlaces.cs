@@ -6,7 +6,6 @@ using Dravevio.NextGenAP.Core.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -17,7 +16,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
 		#region IDiagramHost Implementation
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public BlockIoPlaceholder FindClosestAvailableInputPlaceholder(Point mousePosition, BaseBlockIoElement ioElement, BlockIoPlaceholder currentPlaceholder) {
 			List<BlockIoPlaceholder> validPlaceholders = GetAvailableInputPlaceholders().Where(p => CompatiblePlaceholders(ioElement, p)).ToList();
 			if (currentPlaceholder != null && currentPlaceholder.ParentBlock != null && currentPlaceholder.Type != BlockIoPlaceholderType.Output) {
@@ -39,7 +37,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 			return GetInputPlaceholder(nearstPlaceholder);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public Point FindClosestAvailablePlaceForStandAloneInput(Point mousePosition, BaseBlockIoElement element, Point currentPosition) {
 			List<Point> validPoints = GetAvailableStandAloneInputPoints(element).ToList();
 
@@ -59,7 +56,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 			return new Point(nextPoint.X - element.ActualWidth / 2, nextPoint.Y - element.ActualHeight / 2);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public BlockIoPlaceholder FindClosestAvailableDiagramOutputPlaceholder(Point mousePosition, BaseDiagramOutputElement ioElement,
 			BlockIoPlaceholder currentPlaceholder) {
 			List<BlockIoPlaceholder> validPlaceholders = GetBlockOutputs()
@@ -102,7 +98,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
 
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override Size MeasureOverride(Size constraint) {
 			if (IsPrintMode) {
 				return PrintModeDesired();
@@ -110,7 +105,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 			return ViewModeDesired();
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private Size ViewModeDesired() {
 			int ddExtraPadding = 30;
 			ScrollViewer scrollViewer = this.GetParent<ScrollViewer>();
@@ -153,7 +147,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 			return new Size(x + 10, y + 10);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void HandleAutoScroll(AutoScrollMessage msg) {
 			var scrollViewer = this.GetParent<ScrollViewer>();
 			if (scrollViewer == null) {

@@ -10,13 +10,11 @@ using Dravevio.Tools.Common.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 
 namespace Dravevio.NextGenAP.Controls.Hosts
 {
     public partial class DiagramHost : BaseConnectionHost
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CloseAllLabels()
         {
             foreach (var blockElement in GetBlockElements())
@@ -46,13 +44,11 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CloseAllValueInverterLists()
         {
             this.GetAllValueInverters().ToList().ForEach(i => i.IsListOpen = false);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UnselectAll()
         {
             this.UnselectAllBlockElements();
@@ -62,7 +58,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             ActiveComponent = null;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void UnselectAllBlockElements()
         {
             this.SelectedElement = null;
@@ -73,7 +68,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void UnselectAllConnectionElements()
         {
             this.SelectedElement = null;
@@ -84,13 +78,11 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void SelectDragItem(ISelectable dragItem)
         {
             dragItem.IsSelected = true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void SelectConnectionDragItem(ISelectable dragItem)
         {
             var connection = dragItem as BaseConnectionElement;
@@ -111,7 +103,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 targetPlaceholder.IoElement.IsSelected = true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void SelectIoElementDragItem(ISelectable dragItem)
         {
             if (!(dragItem is BaseBlockIoElement bIioElement))
@@ -136,7 +127,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UnselectAllIoElements()
         {
             foreach (var blockElement in GetBlockElements())
@@ -177,7 +167,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void UnselectAllLabels()
         {
             foreach (var blockElement in GetBlockElements())
@@ -211,7 +200,6 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         /// <remarks>
         /// Non-protected block elements are ordered first; protected block elements are placed above them.
         /// </remarks>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal void SetBlockZOrder()
         {
             var blockElements = GetBlockElements();

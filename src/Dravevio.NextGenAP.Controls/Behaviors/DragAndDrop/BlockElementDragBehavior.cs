@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Input;
@@ -21,7 +20,6 @@ public class BlockElementDragBehavior : BaseDragBehavior<BlockElement>
 {
     #region Overriden Methods
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected override void PreviewAssociatedObjectOnDrag(MouseEventArgs mouseEventArgs)
     {
         var blockElement = AssociatedObject as BlockElement;
@@ -50,7 +48,6 @@ public class BlockElementDragBehavior : BaseDragBehavior<BlockElement>
         }
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected override void AssociatedObjectOnDragEnd(MouseEventArgs mouseEventArgs)
     {
         var diagramHost = DiagramHostHelper.Resolve().GetHost();
@@ -68,7 +65,6 @@ public class BlockElementDragBehavior : BaseDragBehavior<BlockElement>
         base.AssociatedObjectOnDragEnd(mouseEventArgs);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected override void SendRequestToGetDataObject(MouseEventArgs mouseEventArgs, Point draggingStartingPoint)
     {
         var blockElement = AssociatedObject as BlockElement;
@@ -86,7 +82,6 @@ public class BlockElementDragBehavior : BaseDragBehavior<BlockElement>
     /// <summary>
     /// Removes the Block Position Adorner
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected override void OnDroppedElement()
     {
         BlockPositionsAdorner.ClearAdorner(DiagramHostHelper.Resolve().GetHost());

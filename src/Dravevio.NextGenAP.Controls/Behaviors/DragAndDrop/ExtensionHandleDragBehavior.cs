@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -27,7 +26,6 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
         /// <summary>
         /// On behavior attached
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void OnAttached()
         {
             base.OnAttached();
@@ -41,7 +39,6 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
         /// </summary>
         /// <param name="mouseEventArgs">Mouse event args</param>
         /// <param name="draggingStartingPoint">Dragging starting point</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void SendRequestToGetDataObject(MouseEventArgs mouseEventArgs, Point draggingStartingPoint)
         {
             var extensionHandle = AssociatedObject as ExtensionHandle;
@@ -61,7 +58,6 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
         /// <summary>
         /// Method creating new adorner for specific drag behavior
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override AdornerLayer CreateAdorner(BaseElement draggedElement)
         {
             // Get frameworkElement which provide as the drag source
@@ -101,7 +97,6 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
         /// Override to add additional logic to remove target adorner
         /// </summary>
         /// <param name="layer"></param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void RemoveAdorner(AdornerLayer layer)
         {
             layer.Remove(ExtensionHandleAdorner);
@@ -118,7 +113,6 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
         /// Drag event is capture trough preview - the event is raised before the drag event
         /// </summary>
         /// <param name="mouseEventArgs">Dragging mouse event</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void PreviewAssociatedObjectOnDrag(MouseEventArgs mouseEventArgs)
         {
             var extensionHandle = AssociatedObject as ExtensionHandle;

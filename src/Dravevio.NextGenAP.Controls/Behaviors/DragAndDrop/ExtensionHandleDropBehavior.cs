@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using Dravevio.NextGenAP.Controls.Abstract.Primitives;
 using Dravevio.NextGenAP.Controls.BlockElements;
@@ -26,7 +25,6 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
         /// <summary>
         /// Method returning the drop info of the dropped extension handle
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override BaseElementDropInfo PreviewAssociatedObjectOnDrop(DragEventArgs dragEventArgs) =>
             dragEventArgs.Data.GetData(typeof(BaseElementDropInfo)) as ExtensionHandleDropInfo;
 
@@ -34,7 +32,6 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
         /// <summary>
         /// Method defines logic to create new element
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override BaseElement CreateNewElement(BaseElementDropInfo elementDropInfo) =>
             (BaseElement)elementDropInfo.Element;
 
@@ -43,7 +40,6 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
         /// Method defining what must be performed when it's on drag over
         /// </summary>
         /// <param name="dragEventArgs">Drag event args</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void AssociatedObjectOnDragOver(DragEventArgs dragEventArgs)
         {
             // Update only if the extensionHandleBehavior is used
@@ -66,7 +62,6 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
         /// <param name="element">Element that is resulting from drop operation</param>
         /// <param name="originalElement">Element that has initiated the drag</param>
         /// <param name="mousePosition">Mouse position</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void AssociatedObjectOnNewElementDropEnd(BaseElement element, BaseElement originalElement, Point mousePosition)
         {
             if (ExtensionHandleDragBehavior.ExtensionHandleAdorner == null)

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
 using Dravevio.NextGenAP.Controls.Hosts;
@@ -17,7 +16,6 @@ public class SequenceStateElementDragBehavior: BaseDragBehavior<SequenceStateEle
 {
     #region Public Methods
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected override void SendRequestToGetDataObject(MouseEventArgs mouseEventArgs, Point draggingStartingPoint)
     {
         var sequenceStateElement = AssociatedObject as SequenceStateElement;
@@ -40,7 +38,6 @@ public class SequenceStateElementDragBehavior: BaseDragBehavior<SequenceStateEle
     /// <summary>
     /// Removes the SequenceState Position Adorner
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected override void OnDroppedElement()
     {
         SequenceStatePositionsAdorner.ClearAdorner(SequenceHostHelper.Resolve().GetHost());

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Windows;
 using Dravevio.NextGenAP.Controls.BlockElements;
 using Dravevio.NextGenAP.Controls.Messages.ElementDroppedMessages;
@@ -15,7 +14,6 @@ public class SequenceStateElementDropBehavior: BaseDropBehavior<BlockElement>
 {
     #region Public Methods
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected override BaseElementDropInfo PreviewAssociatedObjectOnDrop(DragEventArgs dragEventArgs)
     {
         return dragEventArgs.Data.GetData(typeof(BaseElementDropInfo)) as SequenceStateElementDropInfo ;
@@ -26,25 +24,21 @@ public class SequenceStateElementDropBehavior: BaseDropBehavior<BlockElement>
     /// </summary>
     /// <param name="element"></param>
     /// <param name="dropTargetElement"></param>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected override void AssociatedObjectOnRemovingExistingElementDrop(BaseElement element, FrameworkElement dropTargetElement)
     {
         Messager.Instance.Publish(new ExistingSequenceStateDroppedToShelfMessage(element));
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected override void AssociatedObjectOnExistingElementDrop(BaseElement element, Point mousePosition)
     {
 
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected override void UpdateAssociatedObjectItemsControl(BaseElement element)
     {
         AssociatedObjectItemsControl.Items.Add(element);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected override BaseElement CreateNewElement(BaseElementDropInfo elementDropInfo)
     {
         var elementType = elementDropInfo as SequenceStateElementDropInfo;
@@ -66,7 +60,6 @@ public class SequenceStateElementDropBehavior: BaseDropBehavior<BlockElement>
     /// <param name="element"></param>
     /// <param name="originalElement"></param>
     /// <param name="mousePosition"></param>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected override void AssociatedObjectOnNewElementDropEnd(BaseElement element, BaseElement originalElement, Point mousePosition)
     {
         Messager.Instance.Publish(new NewSequenceStateDroppedMessage(element, mousePosition));

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using Dravevio.NextGenAP.Controls.Abstract;
 using Dravevio.NextGenAP.Core.BaseClasses;
@@ -12,17 +11,10 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 	{
 		internal BaseConnectionHost Host;
 
-		public List<Point> CrossingPoints { [MethodImpl(MethodImplOptions.NoInlining)]
-		get; [MethodImpl(MethodImplOptions.NoInlining)]
-		private set; }
-		public List<Point> ArrowPositions { [MethodImpl(MethodImplOptions.NoInlining)]
-		get; [MethodImpl(MethodImplOptions.NoInlining)]
-		private set; }
-		public List<BaseConnectionElement> FailedConnections { [MethodImpl(MethodImplOptions.NoInlining)]
-		get; [MethodImpl(MethodImplOptions.NoInlining)]
-		private set; }
+		public List<Point> CrossingPoints { get; private set; }
+		public List<Point> ArrowPositions { get; private set; }
+		public List<BaseConnectionElement> FailedConnections { get; private set; }
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected BaseConnectionFactory(BaseConnectionHost host)
 		{
 			CrossingPoints = new List<Point>();
@@ -31,7 +23,6 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 			Host = host;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void MergeLine(BaseConnectionElement connection, List<BaseConnectionElement> siblingConnections)
 		{
 			if (connection.Path == null)
@@ -39,7 +30,6 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 
 			MergeConnection(connection, siblingConnections);
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public virtual void CollectCrossingPointsAndArrowPositions()
 		{
 			CrossingPoints.Clear();
@@ -56,7 +46,6 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected void CopyCrossingPointsToSiblings(IGrouping<BaseElement, BaseConnectionElement> siblings)
 		{
 
@@ -86,7 +75,6 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void MergeConnection(BaseConnectionElement connection, List<BaseConnectionElement> siblingConnections)
 		{
 			if (connection.Path == null) {
@@ -127,7 +115,6 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 			connection.Path.MergedPoints = siblingWithMostMergedPoints.Value;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool TryGetMergedPointsOfSiblings(List<BaseConnectionElement> siblingConnections, List<Point> distinctedPath, Dictionary<BaseConnectionElement, List<Point>> siblingWithCommonPoints, Dictionary<BaseConnectionElement, List<Point>> siblingPathPoints, Dictionary<BaseConnectionElement, List<Point>> siblingMergedPoints, bool considerY = true, bool reverse = false)
 		{
 			var orderedPath = distinctedPath;
@@ -225,7 +212,6 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 
 
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void MergeStateConnection(BaseConnectionElement connection, List<BaseConnectionElement> siblingConnections, List<BaseConnectionElement> endSiblingConnections)
 		{
 			if (connection.Path == null) {
@@ -329,7 +315,6 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 			connection.Path.MergedPoints.AddRange(allMergedPointsOfEnd);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected void CollectCrossingPoints(BaseConnectionElement connection)
 		{
 			if (connection.Path == null)
@@ -364,7 +349,6 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void CrossingCheck(BaseConnectionElement connection, Point start, Point end, Point otherStart, Point otherEnd)
 		{
 			if (start.Y == end.Y) // horizontal line
@@ -393,7 +377,6 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 		}
 
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void AddCrossingPoint(BaseConnectionElement connection, Point crossingPoint, BaseConnectionElement.CrossingStatus status)
 		{
 			if (CrossingPoints.Contains(crossingPoint))
@@ -402,7 +385,6 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 			connection.CrossingInfos.Add(crossingPoint, status);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void CollectArrowPositions(BaseConnectionElement connection)
 		{
 			if (connection.Path == null)
@@ -422,7 +404,6 @@ namespace Dravevio.NextGenAP.Controls.Models.ConnectionFactory
 
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public virtual bool IsValidForArrow(Point point, Point prevPoint, Point nextPoint, Point firstPoint, Point lastPoint, ref Point prevCornerPoint, ref bool prevCornerPointUpdated, Point prevArrowPoint)
 		{
 			return false;

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -35,7 +34,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// <summary>
         /// Serialize the source value and store it within value backup
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void DoValueBackup()
         {
             this.valueBackup = this.Value;
@@ -44,7 +42,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// <summary>
         /// Restore the serialized value within value backup to the orginal element value
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void RestoreValueFromBackup()
         {
             if (valueBackup != null)
@@ -60,7 +57,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// Method BEFORE the <see cref="E:System.Windows.FrameworkElement.Loaded"/> event is raised 
         /// when this object is added to an element tree. Overrides <see cref="M:System.Windows.FrameworkElement.OnLoaded(System.Windows.RoutedEventArgs)"/>.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void OnLoaded()
         {
             this.BooleanValueEditor.AddHandler(CheckBox.CheckedEvent, new RoutedEventHandler(this.OnCheckChanged));
@@ -72,7 +68,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// Method BEFORE the <see cref="E:System.Windows.FrameworkElement.Unloaded"/> event is raised 
         /// when this object is removed from an element tree. Overrides <see cref="M:System.Windows.FrameworkElement.OnUnloaded(System.Windows.RoutedEventArgs)"/>.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void OnUnloaded()
         {
             this.BooleanValueEditor.RemoveHandler(CheckBox.CheckedEvent, new RoutedEventHandler(this.OnCheckChanged));
@@ -84,7 +79,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// Returns the control which renders the value.
         /// </summary>
         /// <returns>The value editor.</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "Reviewed.")]
         protected override UIElement GetValueEditor()
         {
@@ -96,7 +90,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "Reviewed.")]
         private void OnCheckChanged(object sender, RoutedEventArgs e)
         {
@@ -125,7 +118,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// </summary>
         /// <param name="element">The element.</param>
         /// <param name="arrangeBounds">The arrange bounds.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void ArrangeEditor(UIElement element, Size arrangeBounds)
         {
             if (element == null)

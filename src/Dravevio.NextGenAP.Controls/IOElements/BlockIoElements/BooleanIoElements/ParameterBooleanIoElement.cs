@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -32,7 +31,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// Method BEFORE the <see cref="E:System.Windows.FrameworkElement.Loaded"/> event is raised 
         /// when this object is added to an element tree. Overrides <see cref="M:System.Windows.FrameworkElement.OnLoaded(System.Windows.RoutedEventArgs)"/>.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void OnLoaded()
         {
             base.OnLoaded();
@@ -45,7 +43,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// Method BEFORE the <see cref="E:System.Windows.FrameworkElement.Unloaded"/> event is raised 
         /// when this object is removed from an element tree. Overrides <see cref="M:System.Windows.FrameworkElement.OnUnloaded(System.Windows.RoutedEventArgs)"/>.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void OnUnloaded()
         {
             base.OnUnloaded();
@@ -58,7 +55,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// Method to get <see cref="P:Dravevio.NextGenAP.Core.BaseClasses.BaseBlockParameterElement.DefaultDisplayName"/>.
         /// </summary>
         /// <returns>Returns the view type name.</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override string GetDefaultDisplayName()
         {
             return Labels.BooleanIoElement;
@@ -68,7 +64,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// Method to get <see cref="P:Dravevio.NextGenAP.Core.BaseClasses.BaseBlockParameterElement.DefaultShortName"/>.
         /// </summary>
         /// <returns>Returns the view type short name.</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override string GetDefaultShortName()
         {
             return Labels.BooleanIoElement_ShortName;
@@ -78,7 +73,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// Gets the visibility of the bit list in the popup.
         /// </summary>
         /// <returns>Visibility value.</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override Visibility GetBitListVisibility()
         {
             return Visibility.Visible;
@@ -89,7 +83,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// </summary>
         internal override UIElement ValueViewer
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return this.GetValueViewer(); }
         }
 
@@ -97,7 +90,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// Returns the control which renders the value.
         /// </summary>
         /// <returns>The value render control.</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "Reviewed.")]
         protected override UIElement GetValueViewer()
         {
@@ -122,7 +114,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// </summary>
         /// <param name="element">The element.</param>
         /// <param name="arrangeBounds">The arrange bounds.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void ArrangeViewer(UIElement element, Size arrangeBounds)
         {
             if (element == null)
@@ -144,7 +135,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// Updates the parameter address from formatted address
         /// </summary>
         /// <param name="isUnitTest">If set to true then the call is from NUnit , default false</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         [SuppressMessage("Microsoft.Usage", "CA2201:DoNotRaiseReservedExceptionTypes", Justification = "Resource communicated to user via interface.")]
         public override void UpdateParameterAddress(bool isUnitTest = false)
         {
@@ -193,7 +183,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// <returns>
         /// Size that represents the string control or as close as possible given the constraints.
         /// </returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override Size MeasureOverride(Size constraint)
         {
             var value = base.MeasureOverride(constraint);

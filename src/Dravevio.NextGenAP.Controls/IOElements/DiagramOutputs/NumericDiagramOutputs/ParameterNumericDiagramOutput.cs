@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -20,7 +19,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.NumericDiagramOu
 			InitializeNumericValueViewer();
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void OnLoaded()
 		{
 			base.OnLoaded();
@@ -28,7 +26,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.NumericDiagramOu
 			AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnMouseLeftButtonDown));
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void OnUnloaded()
 		{
 			base.OnUnloaded();
@@ -36,13 +33,11 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.NumericDiagramOu
 			RemoveHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnMouseLeftButtonDown));
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override string GetDefaultDisplayName()
 		{
 			return ClientLocalization.Get("IO_ParameterNumericDiagramOutput_Std")!;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override string GetDefaultShortName()
 		{
 			return ClientLocalization.Get("IO_ParameterNumericDiagramOutput_Short")!;
@@ -50,11 +45,9 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.NumericDiagramOu
 
 		internal override UIElement ValueViewer
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get => GetValueViewer();
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override UIElement GetValueViewer()
 		{
 			var valueViewer = DisplayMode == IoDisplayMode.Value ? ValueViewBox : AddressViewBox;
@@ -71,7 +64,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.NumericDiagramOu
 			return valueViewer;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void ArrangeViewer(UIElement element, Size arrangeBounds)
 		{
 			if (element is null)
@@ -84,7 +76,6 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.NumericDiagramOu
 			element.Arrange(new Rect((DesiredSize.Width / 3) + 1, (DesiredSize.Height / 2) - (element.DesiredSize.Height / 2), element.DesiredSize.Width, element.DesiredSize.Height));
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override Size MeasureOverride(Size constraint)
 		{
 			var result = base.MeasureOverride(constraint);
