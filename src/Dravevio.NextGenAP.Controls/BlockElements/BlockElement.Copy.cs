@@ -34,7 +34,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
             for (var i = VisibleInputPlaceholders.Count - 1; i >= 0; i--)
             {
-                currentInputStartYPosition = FwrdEtkLHf + 2 + 45 * i;
+                currentInputStartYPosition = _headerHeight + 2 + 45 * i;
 
                 deltaOffset = currentInputStartYPosition % 15;
 

@@ -82,7 +82,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             // Set the header text
             SetHeaderText();
             // Depending on extended or not
-            var defaultSize = 45 * VisibleInputPlaceholders.Count + FwrdEtkLHf + 2;
+            var defaultSize = 45 * VisibleInputPlaceholders.Count + _headerHeight + 2;
             if (IsExtendable)
             {
                 defaultSize += 12;
@@ -144,8 +144,8 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         /// </summary>
         public BlockElement()
         {
-            MRtdSwFAuE = true;
-            FwrdEtkLHf = 22;
+            _isTrackingConnectionsChanged = true;
+            _headerHeight = 22;
             InitializeDefaults();
             Focusable = true;
             InputPlaceholders = new ObservableCollection<BlockIoPlaceholder>();
@@ -153,16 +153,16 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             previousIoElementsPlaceholder = new Dictionary<BlockIoPlaceholder, BaseIoElement>();
             lastIOUnderPointer = new List<BaseIoElement>();
             ExtensionHandle = new ExtensionHandle();
-            AxndCa5Q3m = new SelectionHandle();
-            AxndCa5Q3m.SetBinding(SelectionHandle.SelectHandleProperty, new Binding("IsSelected") { Source = this });
-            AxndCa5Q3m.SetBinding(IsSelectedProperty, new Binding("IsSelected") { Source = this });
+            _selectionHandle = new SelectionHandle();
+            _selectionHandle.SetBinding(SelectionHandle.SelectHandleProperty, new Binding("IsSelected") { Source = this });
+            _selectionHandle.SetBinding(IsSelectedProperty, new Binding("IsSelected") { Source = this });
             Tag = "BlockElement";
             _valueChanged = OutputPlaceholder_ValueChanged;
             _notUsed = OutputPlaceholder_NotUsed;
-            _isAnyOutputElementPlugged = OnConnectionsChanged;
+            _connectionsChangedHandler = OnConnectionsChanged;
             AddHandler(BlockIoPlaceholder.DiagramOutputSetEvent, _valueChanged);
             AddHandler(BlockIoPlaceholder.DiagramOutputClearedEvent, _notUsed);
-            AddHandler(ConnectionsChangedEvent, _isAnyOutputElementPlugged);
+            AddHandler(ConnectionsChangedEvent, _connectionsChangedHandler);
         }
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         {
             RemoveHandler(BlockIoPlaceholder.DiagramOutputSetEvent, _valueChanged);
             RemoveHandler(BlockIoPlaceholder.DiagramOutputClearedEvent, _notUsed);
-            RemoveHandler(ConnectionsChangedEvent, _isAnyOutputElementPlugged);
+            RemoveHandler(ConnectionsChangedEvent, _connectionsChangedHandler);
             UnloadSignals();
         }
 

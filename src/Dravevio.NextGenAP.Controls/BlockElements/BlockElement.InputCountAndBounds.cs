@@ -142,7 +142,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                     outputPlaceholder.IsPrintMode = printModeValue;
                 }
 
-                AxndCa5Q3m.IsPrintMode = printModeValue;
+                _selectionHandle.IsPrintMode = printModeValue;
 
                 base.SetPrintMode(printModeValue);
             }
@@ -166,9 +166,9 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             double cx = DesiredSize.Width;
                 double cy = DesiredSize.Height;
 
-                return new Rect(X - maximumLeftAdditionalWidth, Y - AxndCa5Q3m.ActualHeight,
+                return new Rect(X - maximumLeftAdditionalWidth, Y - _selectionHandle.ActualHeight,
                                                      cx + maximumLeftAdditionalWidth + rightAdditionalWidth,
-                                                     cy + AxndCa5Q3m.ActualHeight);
+                                                     cy + _selectionHandle.ActualHeight);
             }
 
             public Rect GetTotalBoundsWithoutAdditionalOutputsAndOrderLabel()

@@ -23,17 +23,17 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         /// <summary>
         /// The handle shown above the block while it is selected and inputs can be added.
         /// </summary>
-        private SelectionHandle AxndCa5Q3m;
+        private SelectionHandle _selectionHandle;
 
         /// <summary>
         /// The height of the header that shows <see cref="Text"/>.
         /// </summary>
-        private double FwrdEtkLHf;
+        private double _headerHeight;
 
         /// <summary>
         /// Whether the block follows the changes of its connections.
         /// </summary>
-        private bool MRtdSwFAuE;
+        private bool _isTrackingConnectionsChanged;
 
         /// <summary>
         /// Gets or sets the caption of the block, shown in its header.
@@ -265,7 +265,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         /// </summary>
         private void OnConnectionsChanged(object sender, RoutedEventArgs e)
         {
-            if (!MRtdSwFAuE)
+            if (!_isTrackingConnectionsChanged)
             {
                 return;
             }

@@ -112,7 +112,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
                 double horizontalFixEndPosition =
                     -2d * this.VisibleInputPlaceholders[blockInputPlaceholderIndex].DesiredSize.Width / 3d;
-                double verticalFixEndPosition    = this.FwrdEtkLHf + 2d + 45d * blockInputPlaceholderIndex;
+                double verticalFixEndPosition    = this._headerHeight + 2d + 45d * blockInputPlaceholderIndex;
                 double verticalOffset = verticalFixEndPosition % 15d;
 
                 verticalFixEndPosition += verticalOffset + 2d;
@@ -271,13 +271,13 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         /// Stops tracking connection changes (e.g. position change)
         /// </summary>
         public void StopTrackConnectionsChanged()
-            => this.MRtdSwFAuE = false;
+            => this._isTrackingConnectionsChanged = false;
 
         /// <summary>
         /// Starts tracking connection changes (e.g. position change)
         /// </summary>
         public void StartTrackConnectionsChanged()
-            => this.MRtdSwFAuE = true;
+            => this._isTrackingConnectionsChanged = true;
 
         /// <summary>
         /// Enables/disables the extension handle

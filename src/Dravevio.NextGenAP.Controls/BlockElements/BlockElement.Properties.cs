@@ -51,7 +51,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
         private EventHandler<ValueChangedEventArgs<BaseDiagramOutputElement>> _valueChanged;
         private EventHandler<ValueChangedEventArgs<BaseDiagramOutputElement>> _notUsed;
-        private RoutedEventHandler _isAnyOutputElementPlugged;
+        private RoutedEventHandler _connectionsChangedHandler;
 
         private bool _additionalOutputPlaceholderRemoved = false;
 

@@ -51,8 +51,8 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
             if (AddableInputs > 0)
             {
-                InternalChildren.Add(AxndCa5Q3m);
-                AxndCa5Q3m.Measure(constraint);
+                InternalChildren.Add(_selectionHandle);
+                _selectionHandle.Measure(constraint);
             }
 
             foreach (var placeholder in _outputPlaceholders)
@@ -97,7 +97,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
             if (AddableInputs > 0)
             {
-                AxndCa5Q3m.Arrange(new Rect(DefaultSize.Width - AxndCa5Q3m.DesiredSize.Width, -AxndCa5Q3m.DesiredSize.Height, AxndCa5Q3m.DesiredSize.Width, AxndCa5Q3m.DesiredSize.Height));
+                _selectionHandle.Arrange(new Rect(DefaultSize.Width - _selectionHandle.DesiredSize.Width, -_selectionHandle.DesiredSize.Height, _selectionHandle.DesiredSize.Width, _selectionHandle.DesiredSize.Height));
             }
 
             RepositionBlockInputPlaceholders();
@@ -196,8 +196,8 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             if (string.IsNullOrEmpty(Text))
                 return;
 
-            var titleOffset = new Point(1, Math.Max(FwrdEtkLHf / 2 - cornerText.Height / 2, 1));
-            drawingContext.DrawRectangle(headerBackground, null, new Rect(1, 1, DefaultSize.Width - 2, (FwrdEtkLHf + 1)));
+            var titleOffset = new Point(1, Math.Max(_headerHeight / 2 - cornerText.Height / 2, 1));
+            drawingContext.DrawRectangle(headerBackground, null, new Rect(1, 1, DefaultSize.Width - 2, (_headerHeight + 1)));
             drawingContext.DrawText(cornerText, titleOffset);
         }
 

@@ -20,12 +20,12 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         /// <summary>
         /// The sequence state the diagram belongs to.
         /// </summary>
-        private SequenceStateElement YGI2o6GNLt;
+        private SequenceStateElement _parentSequenceState;
 
         /// <summary>
         /// The zoom factor of the diagram.
         /// </summary>
-        private double FMs2fXlJgg = 1.0;
+        private double _diagramScale = 1.0;
 
         /// <summary>
         /// Whether a rubber band has just selected: the host's handler of the same mouse-up keeps that selection.

@@ -87,14 +87,14 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
         public SequenceStateElement ParentSequenceState
         {
-            get { return YGI2o6GNLt; }
-            internal set { YGI2o6GNLt = value; }
+            get { return _parentSequenceState; }
+            internal set { _parentSequenceState = value; }
         }
 
         public double DiagramScale
         {
-            get { return FMs2fXlJgg; }
-            set { FMs2fXlJgg = value; }
+            get { return _diagramScale; }
+            set { _diagramScale = value; }
         }
 
         public override int Channel => ParentSequenceState != null && ParentSequenceState.Parent != null

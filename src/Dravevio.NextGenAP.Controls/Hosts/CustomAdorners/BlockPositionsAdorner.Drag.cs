@@ -7,7 +7,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         /// <summary>
         /// The diagram host the adorner lies on.
         /// </summary>
-        private readonly FrameworkElement KixBpeNiBg;
+        private readonly FrameworkElement _host;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="BlockPositionsAdorner"/> class on the current diagram host, which
@@ -16,7 +16,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         public BlockPositionsAdorner()
             : base(DiagramHostHelper.Resolve().GetHost())
         {
-            KixBpeNiBg = (FrameworkElement)AdornedElement;
+            _host = (FrameworkElement)AdornedElement;
             AdornedElement.AddHandler(DropEvent, (DragEventHandler)AdornedElement_Drop, true);
             AdornedElement.AddHandler(DragOverEvent, (DragEventHandler)AdornedElement_DragOver, true);
             Unloaded += OnUnloaded;

@@ -87,11 +87,11 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
             var allBlockAreas = list.Select<Rect, Rect>((Func<Rect, Rect>)(x => new Rect(new Point(x.X - 0.0, x.Y - 60.0), new Size(x.Width + 0.0, x.Height + 120.0)))).ToList<Rect>();
             bool isOnDiagram = this.DraggedBlockElement.GetParent<DiagramHost>() != null;
 
-            for (double nextBlockX = LeftBlockSpaceGap; nextBlockX < KixBpeNiBg.ActualWidth; nextBlockX += 270.0)
+            for (double nextBlockX = LeftBlockSpaceGap; nextBlockX < _host.ActualWidth; nextBlockX += 270.0)
             {
                 bool isLookingForPosition = true;
                 double lastBlockY = 60.0;
-                for (double nextBlockY = TopBlockSpaceGap; nextBlockY < KixBpeNiBg.ActualHeight + 600.0; nextBlockY += 60.0)
+                for (double nextBlockY = TopBlockSpaceGap; nextBlockY < _host.ActualHeight + 600.0; nextBlockY += 60.0)
                 {
                     if (isLookingForPosition)
                     {
