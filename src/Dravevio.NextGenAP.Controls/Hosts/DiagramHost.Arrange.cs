@@ -62,24 +62,24 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             foreach (BaseBlockIoElement standAloneIoElement in GetStandAloneIoElements())
             {
                 standAloneIoElement.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-                double num = standAloneIoElement.X + standAloneIoElement.DesiredSize.Width;
-                if (num > maxX)
+                double right = standAloneIoElement.X + standAloneIoElement.DesiredSize.Width;
+                if (right > maxX)
                 {
-                    maxX = num;
+                    maxX = right;
                 }
-                double num2 = standAloneIoElement.Y + standAloneIoElement.DesiredSize.Height;
-                if (num2 > maxY)
+                double bottom = standAloneIoElement.Y + standAloneIoElement.DesiredSize.Height;
+                if (bottom > maxY)
                 {
-                    maxY = num2;
+                    maxY = bottom;
                 }
                 if (!standAloneIoElement.IsEditMode)
                 {
                     continue;
                 }
-                num2 = standAloneIoElement.Y - standAloneIoElement.GetDisplayLabelSize().Height + standAloneIoElement.GetLabelSize().Height;
-                if (num2 > maxY)
+                bottom = standAloneIoElement.Y - standAloneIoElement.GetDisplayLabelSize().Height + standAloneIoElement.GetLabelSize().Height;
+                if (bottom > maxY)
                 {
-                    maxY = num2;
+                    maxY = bottom;
                 }
             }
         }
@@ -90,53 +90,53 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             maxY = 0.0;
             foreach (BlockIoPlaceholder outputPlaceholder in outputPlaceholders)
             {
-                double num = outputPlaceholder.X + outputPlaceholder.ParentBlock.X;
-                double num2 = outputPlaceholder.Y + outputPlaceholder.ParentBlock.Y;
+                double right = outputPlaceholder.X + outputPlaceholder.ParentBlock.X;
+                double bottom = outputPlaceholder.Y + outputPlaceholder.ParentBlock.Y;
                 if (outputPlaceholder.IoElement == null)
                 {
                     continue;
                 }
                 if (outputPlaceholder.IoElement is BaseBlockIoElement baseBlockIoElement && baseBlockIoElement.DiagramOutputPlaceholder != null && baseBlockIoElement.DiagramOutputPlaceholder.IoElement != null)
                 {
-                    num += baseBlockIoElement.DesiredSize.Width * 2.0 / 3.0;
+                    right += baseBlockIoElement.DesiredSize.Width * 2.0 / 3.0;
                     if (baseBlockIoElement.DiagramOutputPlaceholder.IoElement.IsEditMode)
                     {
-                        num += baseBlockIoElement.DiagramOutputPlaceholder.IoElement.DesiredSize.Width + baseBlockIoElement.DiagramOutputPlaceholder.IoElement.GetLabelSize().Width;
+                        right += baseBlockIoElement.DiagramOutputPlaceholder.IoElement.DesiredSize.Width + baseBlockIoElement.DiagramOutputPlaceholder.IoElement.GetLabelSize().Width;
                         if (outputPlaceholder.Equals(outputPlaceholders.LastOrDefault()))
                         {
-                            num2 += baseBlockIoElement.DesiredSize.Height / 2.0 - baseBlockIoElement.DiagramOutputPlaceholder.IoElement.DesiredSize.Height / 2.0 - baseBlockIoElement.DiagramOutputPlaceholder.IoElement.GetDisplayLabelSize().Height + baseBlockIoElement.DiagramOutputPlaceholder.IoElement.GetLabelSize().Height;
+                            bottom += baseBlockIoElement.DesiredSize.Height / 2.0 - baseBlockIoElement.DiagramOutputPlaceholder.IoElement.DesiredSize.Height / 2.0 - baseBlockIoElement.DiagramOutputPlaceholder.IoElement.GetDisplayLabelSize().Height + baseBlockIoElement.DiagramOutputPlaceholder.IoElement.GetLabelSize().Height;
                         }
                     }
                     else
                     {
-                        num += Math.Max(baseBlockIoElement.DiagramOutputPlaceholder.IoElement.DesiredSize.Width, baseBlockIoElement.DiagramOutputPlaceholder.IoElement.GetLabelSize().Width);
-                        num2 += baseBlockIoElement.DesiredSize.Height / 2.0 + baseBlockIoElement.DiagramOutputPlaceholder.IoElement.DesiredSize.Height / 2.0;
+                        right += Math.Max(baseBlockIoElement.DiagramOutputPlaceholder.IoElement.DesiredSize.Width, baseBlockIoElement.DiagramOutputPlaceholder.IoElement.GetLabelSize().Width);
+                        bottom += baseBlockIoElement.DesiredSize.Height / 2.0 + baseBlockIoElement.DiagramOutputPlaceholder.IoElement.DesiredSize.Height / 2.0;
                     }
                 }
-                if (num > maxX)
+                if (right > maxX)
                 {
-                    maxX = num;
+                    maxX = right;
                 }
-                if (num2 > maxY)
+                if (bottom > maxY)
                 {
-                    maxY = num2;
+                    maxY = bottom;
                 }
             }
         }
 
         private Size GetMaxSize()
         {
-            double num = base.Connections.OfType<BaseElement>().Select((BaseElement elem) => elem.Position.X).DefaultIfEmpty().Max();
-            double val = base.Connections.OfType<BaseElement>().Select((BaseElement elem) => elem.Position.Y).DefaultIfEmpty().Max();
-            List<BlockElement> list = GetBlockElements().ToList();
-            if (list.Any((BlockElement elem) => elem.ConnectionModeType == ConnectionModeType.PopOut))
+            double maxX = Connections.OfType<BaseElement>().Select(elem => elem.Position.X).DefaultIfEmpty().Max();
+            double maxY = Connections.OfType<BaseElement>().Select(elem => elem.Position.Y).DefaultIfEmpty().Max();
+            List<BlockElement> blocks = GetBlockElements().ToList();
+            if (blocks.Any(elem => elem.ConnectionModeType == ConnectionModeType.PopOut))
             {
-                double num2 = list.SelectMany((BlockElement elem) => elem.InputPlaceholders).Select((BlockIoPlaceholder line) => line.X + line.ParentBlock.X + line.ParentBlock.DesiredSize.Width).DefaultIfEmpty().Max();
-                double num3 = list.SelectMany((BlockElement elem) => elem.InputPlaceholders).Select((BlockIoPlaceholder line) => line.Y + line.ParentBlock.Y + line.ParentBlock.DesiredSize.Height).DefaultIfEmpty().Max();
-                num = Math.Max(num, num2);
-                val = Math.Max(val, num3);
+                double inputsMaxX = blocks.SelectMany(elem => elem.InputPlaceholders).Select(line => line.X + line.ParentBlock.X + line.ParentBlock.DesiredSize.Width).DefaultIfEmpty().Max();
+                double inputsMaxY = blocks.SelectMany(elem => elem.InputPlaceholders).Select(line => line.Y + line.ParentBlock.Y + line.ParentBlock.DesiredSize.Height).DefaultIfEmpty().Max();
+                maxX = Math.Max(maxX, inputsMaxX);
+                maxY = Math.Max(maxY, inputsMaxY);
             }
-            return new Size(num + 120.0, val + 120.0);
+            return new Size(maxX + 120.0, maxY + 120.0);
         }
 
         protected override Size ArrangeOverride(Size arrangeBounds)
@@ -164,7 +164,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
         public void UpdateElementInspector()
         {
-            DetermineSelectionInspectorVisibility(GetBlockElements().FirstOrDefault((BlockElement p) => p.IsSelected));
+            DetermineSelectionInspectorVisibility(GetBlockElements().FirstOrDefault(p => p.IsSelected));
         }
 
         public void OnMouseUp(object sender, MouseButtonEventArgs e)
@@ -175,8 +175,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             }
             CloseAllValueInverterLists();
             // After a rubber band, no click selection of the element under the mouse.
-            BaseConnectionHost.OnSelectExecute onSelectExecute = _isRubberBandSelection ? null : GetSelectionDelegate(e.OriginalSource.GetType());
-            BaseConnectionHost.OnNonSelectExecute onNonSelectExecute = GetNonSelectionDelegate(e.OriginalSource.GetType());
+            OnSelectExecute onSelectExecute = _isRubberBandSelection ? null : GetSelectionDelegate(e.OriginalSource.GetType());
+            OnNonSelectExecute onNonSelectExecute = GetNonSelectionDelegate(e.OriginalSource.GetType());
             _isRubberBandSelection = false;
             if (onSelectExecute != null)
             {

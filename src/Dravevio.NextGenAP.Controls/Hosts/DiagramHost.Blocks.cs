@@ -148,8 +148,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         return new Rect(blockArea.X, blockArea.Y, area.X - blockArea.X + area.Width, height);
       }
 
-      var blockArea2 = block.Bounds;
-      return new Rect(blockArea2.X, blockArea2.Y, blockArea2.Width + 120, blockArea2.Height);
+      var bounds = block.Bounds;
+      return new Rect(bounds.X, bounds.Y, bounds.Width + 120, bounds.Height);
     }
 
     /// <summary>

@@ -32,9 +32,9 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 			}
 
 			var smallestDistance = placeholderPoints.Select(point => GetSquareDistance(point, mousePosition)).Min();
-			var nearstPlaceholder = placeholderPoints.FirstOrDefault(e => GetSquareDistance(e, mousePosition) == smallestDistance);
+			var nearestPoint = placeholderPoints.FirstOrDefault(e => GetSquareDistance(e, mousePosition) == smallestDistance);
 
-			return GetInputPlaceholder(nearstPlaceholder);
+			return GetInputPlaceholder(nearestPoint);
 		}
 
 		public Point FindClosestAvailablePlaceForStandAloneInput(Point mousePosition, BaseBlockIoElement element, Point currentPosition) {
@@ -89,9 +89,9 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 			}
 
 			var smallestDistance = placeholderPoints.Select(point => GetSquareDistance(point, mousePosition)).Min();
-			var nearstPlaceholder = placeholderPoints.FirstOrDefault(e => GetSquareDistance(e, mousePosition) == smallestDistance);
+			var nearestPoint = placeholderPoints.FirstOrDefault(e => GetSquareDistance(e, mousePosition) == smallestDistance);
 
-			return GetDiagramOutputPlaceholder(nearstPlaceholder);
+			return GetDiagramOutputPlaceholder(nearestPoint);
 		}
 
 		#endregion

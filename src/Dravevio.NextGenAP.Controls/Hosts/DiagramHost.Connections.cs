@@ -312,7 +312,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             }
 
             // when parent is closed nothing is done
-            if (((SequenceHost)ParentSequenceState.SequenceHost).IsClosed)
+            if (ParentSequenceState.SequenceHost.IsClosed)
             {
                 return;
             }
@@ -322,18 +322,18 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 return;
             }
 
-            ((SequenceHost)this.ParentSequenceState.SequenceHost).IsChangingMaximizedState = true;
+            this.ParentSequenceState.SequenceHost.IsChangingMaximizedState = true;
 
             // If another step is already maximized, update its diagram.
-            if (((SequenceHost)ParentSequenceState.SequenceHost).MaximizedSequenceState?.DiagramHost != null
-                && !ParentSequenceState.Equals(((SequenceHost)ParentSequenceState.SequenceHost).MaximizedSequenceState))
+            if (ParentSequenceState.SequenceHost.MaximizedSequenceState?.DiagramHost != null
+                && !ParentSequenceState.Equals(ParentSequenceState.SequenceHost.MaximizedSequenceState))
             {
-                ((SequenceHost)this.ParentSequenceState.SequenceHost).MaximizedSequenceState.DiagramHost.SetVisibilityOnSequenceMode(host.IsMaximized);
-                ((SequenceHost)this.ParentSequenceState.SequenceHost).MaximizedSequenceState.DiagramHost.UpdateLayout();
+                this.ParentSequenceState.SequenceHost.MaximizedSequenceState.DiagramHost.SetVisibilityOnSequenceMode(host.IsMaximized);
+                this.ParentSequenceState.SequenceHost.MaximizedSequenceState.DiagramHost.UpdateLayout();
             }
 
             // Go through all diagram hosts of the root host and set the Visibility
-            foreach (var state in ((SequenceHost)this.ParentSequenceState.SequenceHost).GetSequenceStates())
+            foreach (var state in this.ParentSequenceState.SequenceHost.GetSequenceStates())
             {
                 // If it is the same, no further action
                 if (ParentSequenceState.Equals(state))
@@ -349,7 +349,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             // Publish to event bus to enable the other channels to also have this color of the tab header
             Messager.Instance.Publish(new IsMaximizedChangedMessage(this.ParentSequenceState.SequenceHost.UId, this.ParentSequenceState.SequenceHost.IsMaximized, host.IsMaximized));
 
-            ((SequenceHost)this.ParentSequenceState.SequenceHost).IsChangingMaximizedState = false;
+            this.ParentSequenceState.SequenceHost.IsChangingMaximizedState = false;
         }
 
         #endregion

@@ -165,7 +165,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 Messager.Instance.Publish(new DeleteSequenceStateRequestMessage(
                     ParentSequenceState.SequenceHost.Channel,
                     ParentSequenceState.SequenceHost.DriveNode,
-                    (SequenceStateElement)ParentSequenceState.SequenceHost
+                    ParentSequenceState.SequenceHost
                         .SelectedSequenceState));
                 return;
             }
@@ -214,8 +214,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 }
             }
 
-            var newSelectedElement = toBeSelected.OfType<BlockElement>().FirstOrDefault();
-            SelectedElement = newSelectedElement;
+            SelectedElement = toBeSelected.OfType<BlockElement>().FirstOrDefault();
             RefreshConnectionsWithoutRecalculation(Connections);
             _isRubberBandSelection = true;
         }

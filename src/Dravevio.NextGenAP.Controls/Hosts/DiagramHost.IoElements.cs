@@ -73,7 +73,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             }
 
             // No input under the mouse, check the output placeholder
-            var output = (BlockIoPlaceholder) block.OutputPlaceholder;
+            var output = block.OutputPlaceholder;
             // Coordinates to screen coordinates:
             var p = ConvertBlockPointToHostPoint(block, new Point(output.X, output.Y));
             var placeholderBounds = new Rect(p, new Size(output.Bounds.Width, output.Bounds.Height));
@@ -112,7 +112,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
                 if (element.OutputPlaceholder.Id.Equals(placeholderId))
                 {
-                    return (BlockIoPlaceholder) element.OutputPlaceholder;
+                    return element.OutputPlaceholder;
                 }
 
                 foundPlaceholder = element.GetAdditionalOutputs().FirstOrDefault(p => p.Id == placeholderId);

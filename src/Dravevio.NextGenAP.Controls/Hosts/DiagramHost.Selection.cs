@@ -105,15 +105,15 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
         private void SelectIoElementDragItem(ISelectable dragItem)
         {
-            if (!(dragItem is BaseBlockIoElement bIioElement))
+            if (!(dragItem is BaseBlockIoElement ioElement))
             {
                 MessageHelper.Instance.PublishError(nameof(CommandTexts.NoConnectionFoundForConnectionRemovalMessage));
                 return;
             }
 
-            bIioElement.IsSelected = true;
+            ioElement.IsSelected = true;
 
-            var connections = GetConnections(bIioElement.Placeholder).ToList();
+            var connections = GetConnections(ioElement.Placeholder).ToList();
             if (!connections.Any())
             {
                 return;
@@ -145,7 +145,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 }
 
                 var ioElementsOfBlockComponent = blockElement.GetAdditionalOutputs().ToList();
-                ioElementsOfBlockComponent.Add((BlockIoPlaceholder)blockElement.OutputPlaceholder);
+                ioElementsOfBlockComponent.Add(blockElement.OutputPlaceholder);
 
                 foreach (var ioElement in ioElementsOfBlockComponent)
                 {
@@ -172,7 +172,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             foreach (var blockElement in GetBlockElements())
             {
                 var ioElementsOfBlockComponent = blockElement.GetAdditionalOutputs().ToList();
-                ioElementsOfBlockComponent.Add((BlockIoPlaceholder)blockElement.OutputPlaceholder);
+                ioElementsOfBlockComponent.Add(blockElement.OutputPlaceholder);
 
                 foreach (var ioElement in ioElementsOfBlockComponent.Where(x => x?.IoElement != null).Select(x => x.IoElement))
                 {

@@ -51,13 +51,13 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         
         private void Synchronize()
         {
-            uint startRow = 1;
+            uint nextExecutionId = 1;
             List<uint> existingIds = new List<uint>();
-            var body = ParentSequenceState;
+            var sequenceState = ParentSequenceState;
             List<BlockElement> bodyElements;
-            if (body != null)
+            if (sequenceState != null)
             {
-                var blocksFromAllStates = body.SequenceHost?.GetBlocksFromAllStates() ?? GetBlockElements().ToList();
+                var blocksFromAllStates = sequenceState.SequenceHost?.GetBlocksFromAllStates() ?? GetBlockElements().ToList();
                 List<BlockElement> localElements = GetBlockElements().ToList();
                 existingIds.AddRange(blocksFromAllStates.Where(x => !localElements.Contains(x)).Select(x => x.ExecutionId).ToList());
                 bodyElements = blocksFromAllStates.Where(x => localElements.Contains(x)).ToList();
@@ -69,16 +69,16 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             
             foreach (var item in bodyElements)
             {
-                while (startRow < 65535u)
+                while (nextExecutionId < 65535u)
                 {
-                    if (!existingIds.Contains(startRow))
+                    if (!existingIds.Contains(nextExecutionId))
                     {
-                        item.ExecutionId = startRow;
-                        startRow++;
+                        item.ExecutionId = nextExecutionId;
+                        nextExecutionId++;
                         break;
                     }
 
-                    startRow++;
+                    nextExecutionId++;
                 }
             }
         }
@@ -96,7 +96,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             }
         }
         
-        private void ElementParentChangedEventHandler(BlockSizeChangedMessage message)
+        private void OnBlockSizeChanged(BlockSizeChangedMessage message)
         {
             BaseElement element = message.Element as BaseElement;
             if (element == null)

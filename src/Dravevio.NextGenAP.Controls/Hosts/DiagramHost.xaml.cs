@@ -61,8 +61,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
         {
             var connections = Connections.Where(c => (c.InputElement.Equals(element1) && c.OutputElement.Equals(element2)) ||
                                                      c.InputElement.Equals(element2) && c.OutputElement.Equals(element1)).ToList();
-            int connectionCount = connections.Count;
-            if (connectionCount > 1)
+            if (connections.Count > 1)
             {
                 Logger.Instance.Error("Errors Found");
                 return default;
@@ -231,7 +230,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 SelectionRectangleAdorner.Attach(this);
             }
 
-            Messager.Instance.Subscribe<BlockSizeChangedMessage>(ElementParentChangedEventHandler);
+            Messager.Instance.Subscribe<BlockSizeChangedMessage>(OnBlockSizeChanged);
             Messager.Instance.Subscribe<AutoScrollMessage>(HandleAutoScroll);
 
             AdaptHostPositionsToScrollPosition();
@@ -273,7 +272,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
 
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            Messager.Instance.Unsubscribe<BlockSizeChangedMessage>(ElementParentChangedEventHandler);
+            Messager.Instance.Unsubscribe<BlockSizeChangedMessage>(OnBlockSizeChanged);
             Messager.Instance.Unsubscribe<AutoScrollMessage>(HandleAutoScroll);
             OnHostMinimized();
             RemoveHandler(BaseHost.IsMaximizedChangedEvent, new EventHandler(IsMaximized_Changed));

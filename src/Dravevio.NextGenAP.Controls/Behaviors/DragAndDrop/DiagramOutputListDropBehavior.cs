@@ -26,7 +26,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
         /// <inheritdoc />
         protected override BaseElement CreateNewElement(BaseElementDropInfo elementDropInfo)
         {
-            return (BaseElement)elementDropInfo.Element;
+            return elementDropInfo.Element;
         }
 
         /// <inheritdoc />
@@ -44,7 +44,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
                 return;
             }
 
-            var sequenceHost = (SequenceHost)SequenceHostHelper.Resolve().GetHost();
+            var sequenceHost = SequenceHostHelper.Resolve().GetHost();
             if (sequenceHost == null)
             {
                 return;

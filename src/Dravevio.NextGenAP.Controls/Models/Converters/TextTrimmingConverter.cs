@@ -36,7 +36,7 @@ namespace Dravevio.NextGenAP.Controls.Models.Converters
             var text = value.ToString();
             var measuredText = CreateFormattedText(text);
             var measuredEllipsis = CreateFormattedText(GetText(1610));
-            var remaining = new string(text.ToArray());
+            var remaining = text;
 
             while (measuredText.Width > maxWidth - measuredEllipsis.Width)
             {
