@@ -60,7 +60,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
             Point position = e.GetPosition((UIElement)sender);
             var leftTopCorner = new Point(position.X - this.DraggedBlockElement.ActualWidth / 2.0, position.Y - this.DraggedBlockElement.ActualHeight / 2.0);
             List<Point> lastAvailableBlockPositions = DiagramHostHelper.Resolve().LastAvailableBlockPositions;
-            this.closestBlockPosition = lastAvailableBlockPositions.OrderBy((Func<Point, double>)(r => PointExtensions.DistanceTo(r, leftTopCorner))).FirstOrDefault();
+            this.closestBlockPosition = lastAvailableBlockPositions.OrderBy(r => r.DistanceTo(leftTopCorner)).FirstOrDefault();
             this.drawAdornerAreas = true;
             this.InvalidateVisual();
         }
@@ -84,13 +84,13 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
             var list = new List<Rect>();
             list.AddRange(diagramHost.GetBlockAreasWithDiagramOutputs());
             list.AddRange(diagramHost.GetStandAloneIoElementTotalAreas());
-            var allBlockAreas = list.Select<Rect, Rect>((Func<Rect, Rect>)(x => new Rect(new Point(x.X - 0.0, x.Y - 60.0), new Size(x.Width + 0.0, x.Height + 120.0)))).ToList<Rect>();
+            var allBlockAreas = list.Select(x => new Rect(new Point(x.X, x.Y - 60.0), new Size(x.Width, x.Height + 120.0))).ToList();
             bool isOnDiagram = this.DraggedBlockElement.GetParent<DiagramHost>() != null;
 
             for (double nextBlockX = LeftBlockSpaceGap; nextBlockX < _host.ActualWidth; nextBlockX += 270.0)
             {
                 bool isLookingForPosition = true;
-                double lastBlockY = 60.0;
+                double lastBlockY = TopBlockSpaceGap;
                 for (double nextBlockY = TopBlockSpaceGap; nextBlockY < _host.ActualHeight + 600.0; nextBlockY += 60.0)
                 {
                     if (isLookingForPosition)
@@ -99,7 +99,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
                         Point point = new Point(nextBlockX, nextBlockY);
                         var blockArea = diagramHost.GetBlockAreaWithDiagramOutputs(this.DraggedBlockElement);
                         var newBlockArea = new Rect(point, new Size(blockArea.Width, blockArea.Height));
-                        if (!allBlockAreas.Any<Rect>((Func<Rect, bool>)(area => area.IntersectsWith(newBlockArea))))
+                        if (!allBlockAreas.Any(area => area.IntersectsWith(newBlockArea)))
                         {
                             DiagramHostHelper.Resolve().LastAvailableBlockPositions.Add(point);
                             isLookingForPosition = false;
@@ -129,19 +129,18 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         {
             if (!this.drawAdornerAreas)
                 return;
-            Brush brush1 = this.FindResource(ColorStyles.PlaceholderDropLocationIndicatorBrushKey) as Brush;
+            Brush closestPositionBrush = this.FindResource(ColorStyles.PlaceholderDropLocationIndicatorBrushKey) as Brush;
             var pen = new Pen(this.FindResource(ColorStyles.PlaceholderSecondaryDropLocationIndicatorBrushKey) as Brush, 0.6);
             if (this.draggedBlockCopy == null)
             {
                 this.draggedBlockCopy = (BlockElement)this.DraggedBlockElement.ShallowCopy();
-                List<PlaceholderDrawingData> drawingDataList;
-                this.placeholderFigure = this.draggedBlockCopy.CreateParentRect(out drawingDataList);
+                this.placeholderFigure = this.draggedBlockCopy.CreateParentRect(out _);
             }
             foreach (Point lastAvailableBlockPosition in DiagramHostHelper.Resolve().LastAvailableBlockPositions)
             {
-                Brush fillBrush = this.closestBlockPosition != lastAvailableBlockPosition ? (Brush)null : brush1;
-                drawingContext.PushTransform((Transform)new TranslateTransform(lastAvailableBlockPosition.X, lastAvailableBlockPosition.Y));
-                drawingContext.DrawGeometry(fillBrush, pen, (Geometry)new PathGeometry((IEnumerable<PathFigure>)new List<PathFigure>()
+                Brush fillBrush = this.closestBlockPosition != lastAvailableBlockPosition ? null : closestPositionBrush;
+                drawingContext.PushTransform(new TranslateTransform(lastAvailableBlockPosition.X, lastAvailableBlockPosition.Y));
+                drawingContext.DrawGeometry(fillBrush, pen, new PathGeometry(new List<PathFigure>()
                 {
                     this.placeholderFigure
                 }));
@@ -157,13 +156,13 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         {
             if (associatedObject == null)
                 return;
-            AdornerLayer adornerLayer = AdornerLayer.GetAdornerLayer((Visual)associatedObject);
+            AdornerLayer adornerLayer = AdornerLayer.GetAdornerLayer(associatedObject);
             if (adornerLayer == null)
                 return;
-            var adorners = adornerLayer.GetAdorners((UIElement)associatedObject);
+            var adorners = adornerLayer.GetAdorners(associatedObject);
             if (adorners == null)
                 return;
-            BlockPositionsAdorner blockPositionsAdorner = ((IEnumerable<Adorner>)adorners).OfType<BlockPositionsAdorner>().FirstOrDefault<BlockPositionsAdorner>();
+            BlockPositionsAdorner blockPositionsAdorner = adorners.OfType<BlockPositionsAdorner>().FirstOrDefault();
             if (blockPositionsAdorner == null)
                 return;
             blockPositionsAdorner.ClearAdorner();

@@ -5,7 +5,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
 {
     public partial class DiagramOutputPositionsAdorner
     {
-        private BaseDiagramOutputElement _ioElement;
+        private BaseDiagramOutputElement _draggedDiagramOutput;
 
         /// <summary>
         /// The block output closest to the mouse, where the dragged diagram output would be attached.
@@ -33,17 +33,17 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         /// <summary>
         /// Gets or sets the dragged diagram output; the block outputs it fits are gathered anew for it.
         /// </summary>
-        private BaseDiagramOutputElement ioElement
+        private BaseDiagramOutputElement DraggedDiagramOutput
         {
-            get => _ioElement;
+            get => _draggedDiagramOutput;
             set
             {
-                if (_ioElement == value)
+                if (_draggedDiagramOutput == value)
                 {
                     return;
                 }
 
-                _ioElement = value;
+                _draggedDiagramOutput = value;
                 InvalidateArrange();
             }
         }

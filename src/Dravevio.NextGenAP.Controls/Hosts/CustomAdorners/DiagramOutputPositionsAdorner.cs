@@ -22,7 +22,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
       // Ohne Drop Info wird das gemerkte Element zurückgesetzt.
       if (dropInfo == null)
       {
-        ioElement = null;
+        DraggedDiagramOutput = null;
         return;
       }
 
@@ -34,25 +34,25 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         return;
       }
 
-      ioElement = dropInfo?.Element as BaseDiagramOutputElement;
+      DraggedDiagramOutput = diagramOutputElement;
     }
 
     protected override Size ArrangeOverride(Size finalSize)
     {
-      if (this.ioElement == null)
+      if (this.DraggedDiagramOutput == null)
       {
         return base.ArrangeOverride(finalSize);
       }
 
       IEnumerable<BaseBlockIoElement> blockOutputs = ((DiagramHost)this.AdornedElement).GetBlockOutputs();
 
-      foreach (BaseBlockIoElement inputElement in blockOutputs)
+      foreach (BaseBlockIoElement blockOutput in blockOutputs)
       {
-        inputElement.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
+        blockOutput.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
       }
 
       IEnumerable<BaseBlockIoElement> availableDiagramOutputPositions = blockOutputs
-        .Where(b => this.ioElement.GetType().IsSubclassOf(b.DiagramOutputPlaceholder.IoElementType));
+        .Where(b => this.DraggedDiagramOutput.GetType().IsSubclassOf(b.DiagramOutputPlaceholder.IoElementType));
 
       List<BaseBlockIoElement> lastAvailableDiagramOutputPositions = DiagramHostHelper.Resolve().LastAvailableDiagramOutputPositions;
 
@@ -83,7 +83,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
 
     private void FindClosestAvailablePlace(Point mousePosition, BaseDiagramOutputElement ioElement)
     {
-      BlockIoPlaceholder blockIoPlaceholder = (BlockIoPlaceholder)((DiagramHost)this.AdornedElement).FindClosestAvailableDiagramOutputPlaceholder(mousePosition, ioElement, ioElement.DiagramOutputPlaceholder);
+      BlockIoPlaceholder blockIoPlaceholder = ((DiagramHost)this.AdornedElement).FindClosestAvailableDiagramOutputPlaceholder(mousePosition, ioElement, ioElement.DiagramOutputPlaceholder);
 
       this.closestPlaceholder = blockIoPlaceholder;
 
@@ -121,15 +121,15 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
 
       PathFigure pathFigure = null;
 
-      foreach (BaseBlockIoElement ioElement in DiagramHostHelper.Resolve().LastAvailableDiagramOutputPositions)
+      foreach (BaseBlockIoElement blockOutput in DiagramHostHelper.Resolve().LastAvailableDiagramOutputPositions)
       {
-        BlockIoPlaceholder blockIoPlaceholder = (BlockIoPlaceholder)ioElement.DiagramOutputPlaceholder;
+        BlockIoPlaceholder blockIoPlaceholder = blockOutput.DiagramOutputPlaceholder;
 
         if (pathFigure == null)
         {
-          if (this.ioElement.GetType() == typeof(StateTransitionDiagramOutput))
+          if (this.DraggedDiagramOutput.GetType() == typeof(StateTransitionDiagramOutput))
           {
-            ((StateTransitionDiagramOutput)this.ioElement).DrawDiagramOutputElement(ref pathFigure);
+            ((StateTransitionDiagramOutput)this.DraggedDiagramOutput).DrawDiagramOutputElement(ref pathFigure);
           }
           else
           {
@@ -137,7 +137,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
           }
         }
 
-        if (((BlockIoPlaceholder)ioElement.Placeholder).ParentBlock is BlockElement blockHost)
+        if (blockOutput.Placeholder.ParentBlock is BlockElement blockHost)
         {
           var point = DiagramHostHelper.Resolve().ConvertBlockPointToHostPoint(blockHost, new Point(blockIoPlaceholder.X, blockIoPlaceholder.Y));
 

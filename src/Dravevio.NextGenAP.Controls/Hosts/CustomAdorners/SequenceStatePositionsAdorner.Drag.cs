@@ -16,7 +16,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
   {
     #region FIELDS
 
-    private bool m_given;
+    private bool m_showPositions;
 
     private SequenceStateElement m_sequenceStateElement;
 
@@ -42,18 +42,18 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
     /// <inheritdoc/>
     protected override void OnRender(DrawingContext drawingContext)
     {
-      if (!this.m_given)
+      if (!this.m_showPositions)
         return;
 
-      var brush = this.FindResource(DiagramColorHelper.DiagramAdornerRectFillKey) as Brush;
-      var brushGreen = this.FindResource(DiagramColorHelper.DiagramAdornerRectBorderKey) as Brush;
-      var sequenceHost = (SequenceHostHelper)SequenceHostHelper.Resolve();
+      var fillBrush = this.FindResource(DiagramColorHelper.DiagramAdornerRectFillKey) as Brush;
+      var borderBrush = this.FindResource(DiagramColorHelper.DiagramAdornerRectBorderKey) as Brush;
+      var hostHelper = SequenceHostHelper.Resolve();
 
-      foreach (var item in sequenceHost.LastAvailableSequenceStatePositions)
+      foreach (var item in hostHelper.LastAvailableSequenceStatePositions)
       {
         double delta = this.m_sequenceStateElement.DefaultSize.Height / 2;
         drawingContext.PushTransform(new TranslateTransform(item.X, item.Y));
-        drawingContext.DrawRoundedRectangle(brush, new Pen(brushGreen, 1), new Rect(0, 0, this.m_sequenceStateElement.DefaultSize.Width, this.m_sequenceStateElement.DefaultSize.Height), delta, delta);
+        drawingContext.DrawRoundedRectangle(fillBrush, new Pen(borderBrush, 1), new Rect(0, 0, this.m_sequenceStateElement.DefaultSize.Width, this.m_sequenceStateElement.DefaultSize.Height), delta, delta);
         drawingContext.Pop();
       }
     }
@@ -75,7 +75,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
     /// </summary>
     public void ClearAdorner()
     {
-      m_given = false;
+      m_showPositions = false;
 
       this.InvalidateVisual();
     }
@@ -91,7 +91,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
       if (host == null)
         return new Size();
 
-      var list = ((SequenceHostHelper)SequenceHostHelper.Resolve()).LastAvailableSequenceStatePositions;
+      var list = SequenceHostHelper.Resolve().LastAvailableSequenceStatePositions;
       list.Clear();
 
       var point = host.GetNextAvailablePosition(this.m_sequenceStateElement);
@@ -107,45 +107,45 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
 
     private void SequenceStatePositionsAdorner_DragEnter(object sender, DragEventArgs e)
     {
-      var element = e.Data.GetData(typeof(BaseElementDropInfo)) as SequenceStateElementDropInfo;
+      var dropInfo = e.Data.GetData(typeof(BaseElementDropInfo)) as SequenceStateElementDropInfo;
 
-      if (element == null)
+      if (dropInfo == null)
         return;
 
-      var sequenceStateElementDropInfo = element.Element as SequenceStateElement;
+      var sequenceStateElement = dropInfo.Element as SequenceStateElement;
 
-      if (sequenceStateElementDropInfo == null)
+      if (sequenceStateElement == null)
         return;
 
       // if its an existing element - dont show the positions
-      if (sequenceStateElementDropInfo.GetParent<SequenceHost>() != null)
+      if (sequenceStateElement.GetParent<SequenceHost>() != null)
         return;
 
       // The next arrange, which InvalidateVisual asks for, gathers the positions for this state before it is dropped.
-      this.m_sequenceStateElement = sequenceStateElementDropInfo;
-      m_given = true;
+      this.m_sequenceStateElement = sequenceStateElement;
+      m_showPositions = true;
       this.InvalidateVisual();
     }
 
-    private void SequenceStatePositionsAdorner_DragOver(object sender, DragEventArgs e)
+    private void SequenceStatePositionsAdorner_DragLeave(object sender, DragEventArgs e)
     {
       this.ClearAdorner();
     }
 
     private void SequenceStatePositionsAdorner_Drop(object sender, DragEventArgs e)
     {
-      var element = e.Data.GetData(typeof(BaseElementDropInfo)) as SequenceStateElementDropInfo;
+      var dropInfo = e.Data.GetData(typeof(BaseElementDropInfo)) as SequenceStateElementDropInfo;
 
-      if (element == null)
+      if (dropInfo == null)
       {
         this.m_sequenceStateElement = null;
         return;
       }
 
-      if (!(element.Element is SequenceStateElement))
+      if (!(dropInfo.Element is SequenceStateElement))
         return;
 
-      this.m_sequenceStateElement = element.Element as SequenceStateElement;
+      this.m_sequenceStateElement = dropInfo.Element as SequenceStateElement;
     }
     #endregion EVENT-HANDLING
   }

@@ -14,7 +14,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         {
             host.AddHandler(DragEnterEvent, new DragEventHandler(SequenceStatePositionsAdorner_DragEnter), true);
             // Leaving the host hides the positions.
-            host.AddHandler(DragLeaveEvent, new DragEventHandler(SequenceStatePositionsAdorner_DragOver), true);
+            host.AddHandler(DragLeaveEvent, new DragEventHandler(SequenceStatePositionsAdorner_DragLeave), true);
             host.AddHandler(DropEvent, new DragEventHandler(SequenceStatePositionsAdorner_Drop), true);
         }
     }
