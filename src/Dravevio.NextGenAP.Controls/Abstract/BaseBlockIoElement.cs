@@ -173,7 +173,7 @@ namespace Dravevio.NextGenAP.Controls.Abstract
         {
             if (DiagramOutputPlaceholder != null)
             {
-                var diagramOutput = DiagramOutputPlaceholder.IoElement as BaseIoElement;
+                var diagramOutput = DiagramOutputPlaceholder.IoElement;
 
                 if (diagramOutput != null)
                 {
@@ -363,12 +363,10 @@ namespace Dravevio.NextGenAP.Controls.Abstract
             var outputBounds = DiagramOutputPlaceholder.IoElement.Bounds;
             var top = Math.Min(Y, outputBounds.Y);
 
-            var rect = new Rect(X,
+            return new Rect(X,
                 top,
                 Bounds.Width * 2 / 3 + outputBounds.Width,
                 Math.Max(Bounds.Bottom, outputBounds.Bottom) - top);
-
-            return rect;
         }
     }
 }

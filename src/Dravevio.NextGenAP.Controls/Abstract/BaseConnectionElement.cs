@@ -113,11 +113,11 @@ namespace Dravevio.NextGenAP.Controls.Abstract
             {
                 if (this is DiagramHostConnectionElement)
                 {
-                    host = (BaseConnectionHost)DiagramHostHelper.Resolve().GetHost();
+                    host = DiagramHostHelper.Resolve().GetHost();
                 }
                 else if (this is SequenceHostConnectionElement)
                 {
-                    host = (BaseConnectionHost)SequenceHostHelper.Resolve().GetHost();
+                    host = SequenceHostHelper.Resolve().GetHost();
                 }
             }
 

@@ -185,18 +185,18 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 ActiveSequenceState.DiagramHost.OnMouseUp(sender, e);
             }
 
-            var action = GetSelectionDelegate(e.OriginalSource.GetType());
-            var action2 = GetNonSelectionDelegate(e.OriginalSource.GetType());
+            var selectionDelegate = GetSelectionDelegate(e.OriginalSource.GetType());
+            var nonSelectionDelegate = GetNonSelectionDelegate(e.OriginalSource.GetType());
 
-            if (action != null)
+            if (selectionDelegate != null)
             {
-                action.Invoke((ISelectable)e.OriginalSource);
+                selectionDelegate.Invoke((ISelectable)e.OriginalSource);
                 return;
             }
 
-            if (action2 != null)
+            if (nonSelectionDelegate != null)
             {
-                action2.Invoke((INonSelectable)e.OriginalSource);
+                nonSelectionDelegate.Invoke((INonSelectable)e.OriginalSource);
                 return;
             }
 
@@ -317,11 +317,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                 return null;
             }
 
-            BaseConnectionElement connection;
-
-            connection = (BaseConnectionElement)CreateConnection(firstState, secondState);
-
-            return connection;
+            return CreateConnection(firstState, secondState);
         }
 
         public override bool HasConnection(BaseElement element1, BaseElement element2)
@@ -634,7 +630,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts
                     return new Point();
                 }
 
-                var biggestElementHeight = 56 * lastState.Order * 2 + SequenceStateElement.SelectionRectMargins + 50;
+                var biggestElementHeight = SequenceStateElement.SpaceBetweenStates * lastState.Order * 2 + SequenceStateElement.SelectionRectMargins + 50;
                 return new Point(lastState.X, biggestElementHeight);
             }
 
@@ -696,10 +692,10 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             if (BaseProgramSequenceState is { DiagramHost: not null })
             {
                 // Add the blocks from the base program state's diagram host
-                var dynamicCollection = BaseProgramSequenceState.DiagramHost.GetBlockElements().ToList();
-                if (dynamicCollection.Any())
+                var stateBlocks = BaseProgramSequenceState.DiagramHost.GetBlockElements().ToList();
+                if (stateBlocks.Any())
                 {
-                    blocks.AddRange(dynamicCollection);
+                    blocks.AddRange(stateBlocks);
                 }
             }
 
@@ -708,10 +704,10 @@ namespace Dravevio.NextGenAP.Controls.Hosts
             {
                 if (containedState.DiagramHost != null)
                 {
-                    var dynamicCollection = containedState.DiagramHost.GetBlockElements().ToList();
-                    if (dynamicCollection.Any())
+                    var stateBlocks = containedState.DiagramHost.GetBlockElements().ToList();
+                    if (stateBlocks.Any())
                     {
-                        blocks.AddRange(dynamicCollection);
+                        blocks.AddRange(stateBlocks);
                     }
                 }
             }

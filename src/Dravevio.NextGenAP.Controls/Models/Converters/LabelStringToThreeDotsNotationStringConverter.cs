@@ -24,7 +24,7 @@ internal class LabelStringToThreeDotsNotationStringConverter : IValueConverter
 			return string.Empty;
 		var text = value.ToString();
 		if (text.Length > 15)
-			text = string.Format("{0}...", new string(text.Take(15).ToArray<char>()));
+			text = string.Format("{0}...", new string(text.Take(15).ToArray()));
 		return text;
 
 	}

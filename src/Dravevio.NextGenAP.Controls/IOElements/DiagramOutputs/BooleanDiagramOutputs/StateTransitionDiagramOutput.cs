@@ -243,7 +243,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOu
                 return false;
             }
 
-            bool hasConnections = true;
+            bool isConnectionUnused = true;
             foreach(var diagOut in sequenceStateElement.DiagramHost.GetAllDiagramOutputElements())
             {
                 var stateTransition = diagOut as StateTransitionDiagramOutput;
@@ -254,12 +254,12 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOu
 
                 if(stateTransition.Order == targetElement.Order)
                 {
-                    hasConnections = false;
+                    isConnectionUnused = false;
                     break;
                 }
             }
 
-            if(hasConnections)
+            if(isConnectionUnused)
             {
                 sequenceStateElement.SequenceHost.Items.Remove(connection);
 
@@ -270,7 +270,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOu
                 }
             }
 
-            return hasConnections;
+            return isConnectionUnused;
         }
 
         #endregion
