@@ -3,6 +3,7 @@ using Dravevio.NextGenAP.Controls.Abstract.Primitives;
 using Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders;
 using Dravevio.NextGenAP.Core.BaseClasses;
 using Dravevio.NextGenAP.Core.Models;
+using Dravevio.NextGenAP.Core.Models.Pathfinding;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -36,7 +37,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             {
                 currentInputStartYPosition = _headerHeight + 2 + 45 * i;
 
-                deltaOffset = currentInputStartYPosition % 15;
+                deltaOffset = currentInputStartYPosition % Pathfinder.GridSize;
 
                 currentInputStartYPosition += deltaOffset + 2;
 
@@ -96,7 +97,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 return null;
             }
 
-            myClone.cornerText = cornerText;
+            myClone._headerText = _headerText;
 
             myClone.InputPlaceholders.Clear();
             var inputCopies = InputPlaceholders.Select(p => (BlockIoPlaceholder)p.DeepCopy()).ToList();

@@ -75,7 +75,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             {
                 return;
             }
-            if (lastIOUnderPointer == null)
+            if (_outputIoElements == null)
             {
                 return;
             }
@@ -97,21 +97,19 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         public void SetHeaderText()
         {
             var fontSize = 10d;
-            // Get the text
-            var text = Text;
-            cornerText = new FormattedText(text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
+            _headerText = new FormattedText(Text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
                 new Typeface("Arial Bold"), fontSize, Brushes.Black, VisualTreeHelper.GetDpi(this).PixelsPerDip)
             {
                 TextAlignment = TextAlignment.Center,
                 Trimming = TextTrimming.None,
                 MaxTextWidth = DefaultSize.Width - 2
             };
-            if (cornerText.Width + 4 + 2 > 66)
+            if (_headerText.Width + 4 + 2 > 66)
             {
-                fontSize = fontSize * 60 / cornerText.Width;
-                cornerText.SetFontSize(fontSize);
+                fontSize = fontSize * 60 / _headerText.Width;
+                _headerText.SetFontSize(fontSize);
             }
-            cornerText.SetFontWeight(FontWeights.Bold);
+            _headerText.SetFontWeight(FontWeights.Bold);
         }
 
         /// <summary>
@@ -150,8 +148,8 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             Focusable = true;
             InputPlaceholders = new ObservableCollection<BlockIoPlaceholder>();
             SetOutputPlaceholders(new ObservableCollection<BlockIoPlaceholder>());
-            previousIoElementsPlaceholder = new Dictionary<BlockIoPlaceholder, BaseIoElement>();
-            lastIOUnderPointer = new List<BaseIoElement>();
+            _inputIoElements = new Dictionary<BlockIoPlaceholder, BaseIoElement>();
+            _outputIoElements = new List<BaseIoElement>();
             ExtensionHandle = new ExtensionHandle();
             _selectionHandle = new SelectionHandle();
             _selectionHandle.SetBinding(SelectionHandle.SelectHandleProperty, new Binding("IsSelected") { Source = this });

@@ -44,8 +44,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
                         if (ExtensionHandle.AdditiveInputGroups.Count == 1)
                         {
-                            var inputCount = ExtensionHandle.NextAdditiveInputInOnlyInputGroup - 1;
-                            ExtensionHandle.NextAdditiveInputInOnlyInputGroup = inputCount;
+                            ExtensionHandle.NextAdditiveInputInOnlyInputGroup--;
                         }
                     }
 
@@ -84,8 +83,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
                         AddAdditionalInputsBasesOnType(additiveInputGroup.Inputs[ExtensionHandle.NextAdditiveInputInOnlyInputGroup]);
 
-                        var inputCount = ExtensionHandle.NextAdditiveInputInOnlyInputGroup + 1;
-                        ExtensionHandle.NextAdditiveInputInOnlyInputGroup = inputCount;
+                        ExtensionHandle.NextAdditiveInputInOnlyInputGroup++;
 
                         inputCountOfHandledAdditiveInputs--;
                     }
@@ -157,18 +155,15 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
                 double rightAdditionalWidth = OutputPlaceholder.GetTotalBounds().Width * 1d / 3d;
 
-                var lastOutput = (BlockIoPlaceholder)((BaseBlockIoElement)OutputPlaceholder.IoElement).DiagramOutputPlaceholder;
-                if (lastOutput != null && lastOutput.IoElement != null)
+                var diagramOutputPlaceholder = ((BaseBlockIoElement)OutputPlaceholder.IoElement).DiagramOutputPlaceholder;
+                if (diagramOutputPlaceholder != null && diagramOutputPlaceholder.IoElement != null)
                 {
-                    rightAdditionalWidth = lastOutput.GetTotalBounds().Width;
+                    rightAdditionalWidth = diagramOutputPlaceholder.GetTotalBounds().Width;
                 }
 
-            double cx = DesiredSize.Width;
-                double cy = DesiredSize.Height;
-
                 return new Rect(X - maximumLeftAdditionalWidth, Y - _selectionHandle.ActualHeight,
-                                                     cx + maximumLeftAdditionalWidth + rightAdditionalWidth,
-                                                     cy + _selectionHandle.ActualHeight);
+                                                     DesiredSize.Width + maximumLeftAdditionalWidth + rightAdditionalWidth,
+                                                     DesiredSize.Height + _selectionHandle.ActualHeight);
             }
 
             public Rect GetTotalBoundsWithoutAdditionalOutputsAndOrderLabel()
@@ -181,16 +176,13 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
                 double rightAdditionalWidth = OutputPlaceholder.GetTotalBounds().Width * 1d / 3d;
 
-                var nextOutput = (BlockIoPlaceholder)((BaseBlockIoElement)OutputPlaceholder.IoElement).DiagramOutputPlaceholder;
-                if (nextOutput != null && nextOutput.IoElement != null)
+                var diagramOutputPlaceholder = ((BaseBlockIoElement)OutputPlaceholder.IoElement).DiagramOutputPlaceholder;
+                if (diagramOutputPlaceholder != null && diagramOutputPlaceholder.IoElement != null)
                 {
-                    rightAdditionalWidth = nextOutput.GetTotalBounds().Width;
+                    rightAdditionalWidth = diagramOutputPlaceholder.GetTotalBounds().Width;
                 }
 
-                double cx = DesiredSize.Width;
-                double cy = DesiredSize.Height;
-
-                return new Rect(X - maximumLeftAdditionalWidth, Y, cx + maximumLeftAdditionalWidth + rightAdditionalWidth, cy);
+                return new Rect(X - maximumLeftAdditionalWidth, Y, DesiredSize.Width + maximumLeftAdditionalWidth + rightAdditionalWidth, DesiredSize.Height);
             }
 
             public Rect GetTotalBoundsOfAdditionalOutputList()
@@ -205,29 +197,29 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 var ports = GetAdditionalOutputs().ToList();
 
                 // left most additional output port
-                var port2 = ports[0].IoElement as BaseBlockIoElement;
+                var firstPort = ports[0].IoElement as BaseBlockIoElement;
 
                 // right most additional output port
-                var port1 = ports[ports.Count - 1].IoElement as BaseBlockIoElement;
+                var lastPort = ports[ports.Count - 1].IoElement as BaseBlockIoElement;
 
-                if (port2 == null || port1 == null
-                    || port2.DiagramOutputPlaceholder == null || port1.DiagramOutputPlaceholder == null
-                    || port2.DiagramOutputPlaceholder.IoElement == null
-                    || port1.DiagramOutputPlaceholder.IoElement == null)
+                if (firstPort == null || lastPort == null
+                    || firstPort.DiagramOutputPlaceholder == null || lastPort.DiagramOutputPlaceholder == null
+                    || firstPort.DiagramOutputPlaceholder.IoElement == null
+                    || lastPort.DiagramOutputPlaceholder.IoElement == null)
                 {
                     Trace.TraceWarning("<unreadable>");
                     return new Rect();
                 }
 
                 // total size
-                var x = X + port2.X;
-                var y = Y + port2.DiagramOutputPlaceholder.Y;
+                var x = X + firstPort.X;
+                var y = Y + firstPort.DiagramOutputPlaceholder.Y;
 
-                var leftAdditionalOutputPortXOffset = port2.DesiredSize.Width * 2d / 3d;
+                var leftAdditionalOutputPortXOffset = firstPort.DesiredSize.Width * 2d / 3d;
 
-                var additionaloutportSizeX = port2.DiagramOutputPlaceholder.IoElement.DesiredSize.Width;
+                var additionaloutportSizeX = firstPort.DiagramOutputPlaceholder.IoElement.DesiredSize.Width;
 
-                var height = port1.DiagramOutputPlaceholder.Y + port1.DiagramOutputPlaceholder.IoElement.DesiredSize.Height - port2.DiagramOutputPlaceholder.Y;
+                var height = lastPort.DiagramOutputPlaceholder.Y + lastPort.DiagramOutputPlaceholder.IoElement.DesiredSize.Height - firstPort.DiagramOutputPlaceholder.Y;
 
                 var totalBounds = new Rect(x, y, leftAdditionalOutputPortXOffset + additionaloutportSizeX, height);
 
@@ -246,8 +238,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             public override Rect GetTotalBounds()
             {
                 var totalBounds = GetTotalBoundsWithDiagramOutputList();
-                totalBounds = new Rect(totalBounds.X - 5, totalBounds.Y - 5, totalBounds.Width + 10, totalBounds.Height + 10);
-                return totalBounds;
+                return new Rect(totalBounds.X - 5, totalBounds.Y - 5, totalBounds.Width + 10, totalBounds.Height + 10);
             }
 
             public Rect GetTotalBoundsWithDiagramOutputList()
@@ -259,19 +250,19 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 rect = totalBoundsWithoutAdditionalOutputs;
                 if (HasAdditionalOutputs)
                 {
-                    Rect rect2 = GetTotalBoundsOfAdditionalOutputList();
+                    Rect additionalOutputsBounds = GetTotalBoundsOfAdditionalOutputList();
                     double height;
 
-                    if (totalBoundsWithoutAdditionalOutputs.Height > rect2.Y - Y + rect2.Height)
+                    if (totalBoundsWithoutAdditionalOutputs.Height > additionalOutputsBounds.Y - Y + additionalOutputsBounds.Height)
                     {
                         height = totalBoundsWithoutAdditionalOutputs.Height;
                     }
                     else
                     {
-                        height = rect2.Y - Y + rect2.Height;
+                        height = additionalOutputsBounds.Y - Y + additionalOutputsBounds.Height;
                     }
 
-                    rect = new Rect(totalBoundsWithoutAdditionalOutputs.X, Y, Math.Max(totalBoundsWithoutAdditionalOutputs.Width, rect2.X + rect2.Width - totalBoundsWithoutAdditionalOutputs.X), height);
+                    rect = new Rect(totalBoundsWithoutAdditionalOutputs.X, Y, Math.Max(totalBoundsWithoutAdditionalOutputs.Width, additionalOutputsBounds.X + additionalOutputsBounds.Width - totalBoundsWithoutAdditionalOutputs.X), height);
                 }
 
                 return rect;

@@ -205,9 +205,9 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         /// </summary>
         private void SortHashSet()
         {
-            var sorted = previousIoElementsPlaceholder.OrderBy(entry => InputPlaceholders.IndexOf(entry.Key)).ToList();
-            previousIoElementsPlaceholder.Clear();
-            sorted.ForEach(entry => previousIoElementsPlaceholder.Add(entry.Key, entry.Value));
+            var sorted = _inputIoElements.OrderBy(entry => InputPlaceholders.IndexOf(entry.Key)).ToList();
+            _inputIoElements.Clear();
+            sorted.ForEach(entry => _inputIoElements.Add(entry.Key, entry.Value));
         }
 
         /// <summary>
@@ -280,8 +280,8 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         /// </summary>
         private void UnloadSignals()
         {
-            previousIoElementsPlaceholder.Clear();
-            lastIOUnderPointer.Clear();
+            _inputIoElements.Clear();
+            _outputIoElements.Clear();
         }
     }
 }

@@ -9,6 +9,7 @@ using Dravevio.NextGenAP.Controls.Hosts;
 using Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOutputs;
 using Dravevio.NextGenAP.Core.BaseClasses;
 using Dravevio.NextGenAP.Core.Models;
+using Dravevio.NextGenAP.Core.Models.Pathfinding;
 using Core.Lib.BaseClass;
 
 namespace Dravevio.NextGenAP.Controls.BlockElements
@@ -105,15 +106,15 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
         internal void RepositionBlockInputPlaceholders()
         {
-            for (int blockInputPlaceholderIndex = 0; blockInputPlaceholderIndex < this.previousIoElementsPlaceholder.Count; ++blockInputPlaceholderIndex)
+            for (int blockInputPlaceholderIndex = 0; blockInputPlaceholderIndex < this._inputIoElements.Count; ++blockInputPlaceholderIndex)
             {
                 BaseIoElement linkedIoElement =
-                    this.previousIoElementsPlaceholder[this.VisibleInputPlaceholders[blockInputPlaceholderIndex]];
+                    this._inputIoElements[this.VisibleInputPlaceholders[blockInputPlaceholderIndex]];
 
                 double horizontalFixEndPosition =
                     -2d * this.VisibleInputPlaceholders[blockInputPlaceholderIndex].DesiredSize.Width / 3d;
                 double verticalFixEndPosition    = this._headerHeight + 2d + 45d * blockInputPlaceholderIndex;
-                double verticalOffset = verticalFixEndPosition % 15d;
+                double verticalOffset = verticalFixEndPosition % Pathfinder.GridSize;
 
                 verticalFixEndPosition += verticalOffset + 2d;
 
@@ -131,20 +132,20 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                                              linkedIoElement.DesiredSize.Height));
             }
 
-            for (int linkedScriptBlockInputOrOutputIndex = 0;
-                 linkedScriptBlockInputOrOutputIndex < this.lastIOUnderPointer.Count;
-                 linkedScriptBlockInputOrOutputIndex++)
+            for (int outputIndex = 0;
+                 outputIndex < this._outputIoElements.Count;
+                 outputIndex++)
             {
-                BaseBlockIoElement scriptBlockInput =
-                    (BaseBlockIoElement) this.lastIOUnderPointer[linkedScriptBlockInputOrOutputIndex];
+                BaseBlockIoElement outputIoElement =
+                    (BaseBlockIoElement) this._outputIoElements[outputIndex];
 
-                if (linkedScriptBlockInputOrOutputIndex == 0)
+                if (outputIndex == 0)
                 {
-                    this.ArrangeBlockIoElementLeft(scriptBlockInput);
+                    this.ArrangeBlockIoElementLeft(outputIoElement);
                 }
                 else
                 {
-                    this.ArrangeBlockIoElementRight(scriptBlockInput, linkedScriptBlockInputOrOutputIndex);
+                    this.ArrangeBlockIoElementRight(outputIoElement, outputIndex);
                 }
             }
         }

@@ -195,7 +195,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         #endregion
 
         protected Size DefaultSize = new Size(60, 60);
-        private FormattedText cornerText = new FormattedText(
+        private FormattedText _headerText = new FormattedText(
             string.Empty,
             System.Globalization.CultureInfo.CurrentCulture,
             FlowDirection.LeftToRight,
@@ -245,9 +245,9 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
         public ExtensionHandle ExtensionHandle { get => _extensionHandle; private set => _extensionHandle = value; }
 
-        private Dictionary<BlockIoPlaceholder, BaseIoElement> previousIoElementsPlaceholder = new Dictionary<BlockIoPlaceholder, BaseIoElement>();
+        private Dictionary<BlockIoPlaceholder, BaseIoElement> _inputIoElements = new Dictionary<BlockIoPlaceholder, BaseIoElement>();
 
-        private List<BaseIoElement> lastIOUnderPointer = new List<BaseIoElement>();
+        private List<BaseIoElement> _outputIoElements = new List<BaseIoElement>();
 
         #region Events
         private static void OnIsExtendableChanged(object d, DependencyPropertyChangedEventArgs e)
@@ -394,7 +394,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             }
 
             List<BaseConnectionElement> connections = host.GetConnections(this.OutputPlaceholder);
-            var outputIoElement = (BaseIoElement)((BaseBlockIoElement)this.OutputPlaceholder.IoElement).Placeholder.IoElement;
+            var outputIoElement = ((BaseBlockIoElement)this.OutputPlaceholder.IoElement).Placeholder.IoElement;
 
             if (!connections.Any() || outputIoElement == null)
             {

@@ -4,6 +4,7 @@ using Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOutput
 using Dravevio.NextGenAP.Controls.SequenceElements;
 using Dravevio.NextGenAP.Core.BaseClasses;
 using Dravevio.NextGenAP.Core.Models;
+using Dravevio.NextGenAP.Core.Models.Pathfinding;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,15 +19,15 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         private bool RemoveCurrentBlockRuleConnections(SequenceStateElement state)
         {
             var hasBlockRule = false;
-            foreach (var connection in lastIOUnderPointer)
+            foreach (var ioElement in _outputIoElements)
             {
-                if (!(connection is BaseBlockIoElement outputPlaceholder))
+                if (!(ioElement is BaseBlockIoElement blockIoElement))
                     continue;
 
-                if (outputPlaceholder.Placeholder == null)
+                if (blockIoElement.Placeholder == null)
                     continue;
 
-                if (!(outputPlaceholder.Placeholder.IoElement is StateTransitionDiagramOutput output))
+                if (!(blockIoElement.Placeholder.IoElement is StateTransitionDiagramOutput output))
                     continue;
 
                 if (output.RemoveStateTransitionConnection(state, false))
@@ -39,8 +40,8 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
         protected override Size MeasureOverride(Size constraint)
         {
-            previousIoElementsPlaceholder.Clear();
-            lastIOUnderPointer.Clear();
+            _inputIoElements.Clear();
+            _outputIoElements.Clear();
             InternalChildren.Clear();
 
             if (IsExtendable)
@@ -60,27 +61,27 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 if (placeholder.IoElement == null)
                     placeholder.SetIoElement(OutputPlaceholder.IoElement.DeepCopy() as BaseIoElement);
 
-                var i = (BaseBlockIoElement)placeholder.IoElement;
-                lastIOUnderPointer.Add(i);
-                InternalChildren.Add(i);
+                var outputIoElement = (BaseBlockIoElement)placeholder.IoElement;
+                _outputIoElements.Add(outputIoElement);
+                InternalChildren.Add(outputIoElement);
                 InternalChildren.Add(placeholder);
-                i.Measure(constraint);
+                outputIoElement.Measure(constraint);
                 placeholder.Measure(constraint);
             }
 
             foreach (var placeholder in VisibleInputPlaceholders)
             {
-                previousIoElementsPlaceholder.Add(placeholder, null);
+                _inputIoElements.Add(placeholder, null);
                 InternalChildren.Add(placeholder);
                 placeholder.Measure(constraint);
 
                 if (placeholder.IoElement == null)
                     continue;
 
-                var b = (BaseBlockIoElement)placeholder.IoElement;
-                previousIoElementsPlaceholder[placeholder] = b;
-                InternalChildren.Add(b);
-                b.Measure(constraint);
+                var inputIoElement = (BaseBlockIoElement)placeholder.IoElement;
+                _inputIoElements[placeholder] = inputIoElement;
+                InternalChildren.Add(inputIoElement);
+                inputIoElement.Measure(constraint);
             }
 
             SortHashSet();
@@ -108,9 +109,9 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         private void ArrangeBlockIoElementRight(BaseBlockIoElement ioElement, int index)
         {
             var offsetX = ioElement.DesiredSize.Width + DefaultSize.Width;
-            var offsetY = OutputPlaceholder.Y + (index - 1) * 15d * 4d;
-            offsetY += offsetY % 15d - ioElement.DesiredSize.Height / 2 + 5d;
-            offsetX += offsetX % 15d;
+            var offsetY = OutputPlaceholder.Y + (index - 1) * Pathfinder.GridSize * 4d;
+            offsetY += offsetY % Pathfinder.GridSize - ioElement.DesiredSize.Height / 2 + 5d;
+            offsetX += offsetX % Pathfinder.GridSize;
 
             _outputPlaceholders[index].X = offsetX;
             _outputPlaceholders[index].Y = offsetY;
@@ -122,7 +123,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
         private void ArrangeBlockIoElementLeft(BaseBlockIoElement bioElement)
         {
             var offsetX = DefaultSize.Width - 2 * bioElement.DesiredSize.Width / 3;
-            var offsetY = (DefaultSize.Height / lastIOUnderPointer.Count - bioElement.DesiredSize.Height) / 2;
+            var offsetY = (DefaultSize.Height / _outputIoElements.Count - bioElement.DesiredSize.Height) / 2;
             if (VisibleInputPlaceholders.Count == 1)
             {
                 offsetY = VisibleInputPlaceholders[0].Y;
@@ -132,7 +133,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
                 offsetY = (VisibleInputPlaceholders[1].Y - VisibleInputPlaceholders[0].Y) / 2 + VisibleInputPlaceholders[0].Y;
             }
 
-            offsetY += (offsetY % 15d) - bioElement.DesiredSize.Height / 2 + 5d;
+            offsetY += (offsetY % Pathfinder.GridSize) - bioElement.DesiredSize.Height / 2 + 5d;
 
             _outputPlaceholders[0].X = offsetX;
             _outputPlaceholders[0].Y = offsetY;
@@ -165,7 +166,7 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
 
             foreach (var placeholder in VisibleInputPlaceholders)
             {
-                var ioGroup = (BaseIoGroup)placeholder.IoGroup;
+                var ioGroup = placeholder.IoGroup;
                 if (ioGroup == null)
                     continue;
 
@@ -184,21 +185,21 @@ namespace Dravevio.NextGenAP.Controls.BlockElements
             {
                 foreach (var item in drawingData)
                 {
-                    var lipstickFigure = new PathFigure();
-                    lipstickFigure.StartPoint = item.StartingPoint;
-                    item.PathSegments.ToList().ForEach(segment => lipstickFigure.Segments.Add(segment));
-                    lipstickFigure.IsClosed = false;
+                    var placeholderFigure = new PathFigure();
+                    placeholderFigure.StartPoint = item.StartingPoint;
+                    item.PathSegments.ToList().ForEach(segment => placeholderFigure.Segments.Add(segment));
+                    placeholderFigure.IsClosed = false;
                     drawingContext.DrawGeometry(null, new Pen(item.BorderBrush, 1),
-                                                new PathGeometry(new List<PathFigure>() { lipstickFigure }));
+                                                new PathGeometry(new List<PathFigure>() { placeholderFigure }));
                 }
             }
 
             if (string.IsNullOrEmpty(Text))
                 return;
 
-            var titleOffset = new Point(1, Math.Max(_headerHeight / 2 - cornerText.Height / 2, 1));
+            var titleOffset = new Point(1, Math.Max(_headerHeight / 2 - _headerText.Height / 2, 1));
             drawingContext.DrawRectangle(headerBackground, null, new Rect(1, 1, DefaultSize.Width - 2, (_headerHeight + 1)));
-            drawingContext.DrawText(cornerText, titleOffset);
+            drawingContext.DrawText(_headerText, titleOffset);
         }
 
         internal PathFigure CreateParentRect(out List<PlaceholderDrawingData> drawingData)
