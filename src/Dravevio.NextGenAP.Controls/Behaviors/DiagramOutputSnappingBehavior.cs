@@ -42,7 +42,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
                 return;
 
             // re-connect
-            ConnectIoElementAndDiagramOutput(receivedElement, (BaseIoElement) message.OriginalElement);
+            ConnectIoElementAndDiagramOutput(receivedElement, message.OriginalElement);
         }
 
         public void ExistingIoElementDroppedToShelf(ExistingIoElementDroppedToShelfMessage message)
@@ -55,7 +55,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
             if (!Equals(receivedElement, sourceDiagramOutput))
                 return;
 
-            UIElement oldIoElement = (UIElement) receivedElement.DiagramOutputPlaceholder.ParentIoElement;
+            UIElement oldIoElement = receivedElement.DiagramOutputPlaceholder.ParentIoElement;
 
             receivedElement.DeleteElement(true, true);
             oldIoElement.InvalidateMeasure();
@@ -71,7 +71,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
             if (!Equals(receivedElement, sourceDiagramOutput))
                 return;
 
-            ConnectIoElementAndDiagramOutput(receivedElement, (BaseIoElement) message.OriginalElement);
+            ConnectIoElementAndDiagramOutput(receivedElement, message.OriginalElement);
         }
 
         private void ConnectIoElementAndDiagramOutput(BaseIoElement sourceIo, BaseIoElement originalElement)
@@ -85,7 +85,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
             if (newDiagramOutput == null || originalDiagramOutput == null)
                 return;
 
-            var diagramHost = (DiagramHost) DiagramHostHelper.Resolve().GetHost();
+            var diagramHost = DiagramHostHelper.Resolve().GetHost();
             BlockIoPlaceholder lastClosestLocation = DiagramHostHelper.Resolve().LastClosestAvailableDiagramOutputPosition;
 
             if (lastClosestLocation == null)
@@ -103,18 +103,18 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
             {
                 if (targetBlockIoElement.Placeholder.ParentBlock != null)
                 {
-                    List<BlockIoPlaceholder> possibleIoLocations = new List<BlockIoPlaceholder> { ((BaseBlockIoElement)((BlockElement)targetBlockIoElement.Placeholder.ParentBlock).OutputPlaceholder.IoElement).DiagramOutputPlaceholder };
-                    possibleIoLocations.AddRange(((BlockElement)targetBlockIoElement.Placeholder.ParentBlock).GetAdditionalOutputs()
-                                                                                                             .Select(x => (BlockIoPlaceholder)((BaseBlockIoElement)x.IoElement).DiagramOutputPlaceholder));
+                    List<BlockIoPlaceholder> possibleIoLocations = new List<BlockIoPlaceholder> { ((BaseBlockIoElement)targetBlockIoElement.Placeholder.ParentBlock.OutputPlaceholder.IoElement).DiagramOutputPlaceholder };
+                    possibleIoLocations.AddRange(targetBlockIoElement.Placeholder.ParentBlock.GetAdditionalOutputs()
+                                                                                                             .Select(x => ((BaseBlockIoElement)x.IoElement).DiagramOutputPlaceholder));
                     if (possibleIoLocations.Any(x => x.IoElement == originalElement))
                         return;
 
-                    (UndoRedo.Instance as IUndoRedoManager).SaveStateToUndoStack("DiagramOutputSnappingBehavior.OnAttached", -1, -1);
+                    UndoRedo.Instance.SaveStateToUndoStack("DiagramOutputSnappingBehavior.OnAttached", -1, -1);
 
                     if (stateTransitionDiagramOutput != null)
-                        updatedConnections.AddRange(((BlockElement) targetBlockIoElement.Placeholder.ParentBlock).AddStateTransitionOutput(stateTransitionDiagramOutput));
+                        updatedConnections.AddRange(targetBlockIoElement.Placeholder.ParentBlock.AddStateTransitionOutput(stateTransitionDiagramOutput));
                     else
-                        updatedConnections.AddRange(((BlockElement) targetBlockIoElement.Placeholder.ParentBlock).AddDiagramOutput(newDiagramOutput));
+                        updatedConnections.AddRange(targetBlockIoElement.Placeholder.ParentBlock.AddDiagramOutput(newDiagramOutput));
                 }
             }
             catch (System.ArgumentException)
@@ -176,7 +176,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
 
             diagramOutput.DiagramOutputPlaceholder.SetIoElement(null);
 
-            UIElement parentIoElement = (UIElement) diagramOutput.DiagramOutputPlaceholder.ParentIoElement;
+            UIElement parentIoElement = diagramOutput.DiagramOutputPlaceholder.ParentIoElement;
             parentIoElement.InvalidateMeasure();
             parentIoElement.InvalidateVisual();
         }

@@ -56,12 +56,11 @@ namespace Dravevio.NextGenAP.Controls.Models
             {
                 parts = element.GetType().Namespace.Split('.');
 
-                fullPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, parts[Enumerable.Count(parts) - 2]);
-                fullPath = Path.Combine(fullPath, parts[Enumerable.Count(parts) - 1]);
+                fullPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, parts[parts.Length - 2]);
+                fullPath = Path.Combine(fullPath, parts[parts.Length - 1]);
                 fullPath = Path.Combine(fullPath, "Documentation");
                 fullPath = Path.Combine(fullPath, element.GetType().Name + ".rtf");
-                bool isExist = File.Exists(fullPath);
-                if (isExist)
+                if (File.Exists(fullPath))
                 {
                     try
                     {

@@ -52,7 +52,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
             UndoRedo.Instance.SaveStateToUndoStack(RobotApplicationResources.UndoredoCommandName_AddHostBlock, -1, -1);
 
             // Return a copy of the block element or null
-            return ((BaseElement)info.Element).DeepCopy() as BlockElement;
+            return info.Element.DeepCopy() as BlockElement;
         }
 
         /// <inheritdoc />

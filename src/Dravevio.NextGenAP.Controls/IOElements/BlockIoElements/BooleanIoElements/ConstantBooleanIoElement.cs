@@ -20,7 +20,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         /// <summary>
         /// Handle checked and unchecked events of the check box.
         /// </summary>
-        private bool isChecked;
+        private bool isHandlingCheckChange;
 
         /// <summary>
         /// Backup object to store backup value.
@@ -93,12 +93,12 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
         [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "Reviewed.")]
         private void OnCheckChanged(object sender, RoutedEventArgs e)
         {
-            if (this.isChecked)
+            if (this.isHandlingCheckChange)
             {
                 return;
             }
 
-            this.isChecked = true;
+            this.isHandlingCheckChange = true;
 
             // The clicked value comes from the event, whether or not the box's binding has carried it to Value yet.
             var isCheckedNow = e.RoutedEvent == ToggleButton.CheckedEvent;
@@ -110,7 +110,7 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
 
             this.Value = isCheckedNow;
 
-            this.isChecked = false;
+            this.isHandlingCheckChange = false;
         }
 
         /// <summary>
@@ -126,14 +126,14 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElemen
             }
 
             element.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-            double checkBoxWidthSize = 0;
+            double inverterWidth = 0;
 
             if (this.ValueInverter != null)
             {
-                checkBoxWidthSize = this.ValueInverter.DesiredSize.Width + 3.0;
+                inverterWidth = this.ValueInverter.DesiredSize.Width + 3.0;
             }
 
-            element.Arrange(new Rect(((this.DesiredSize.Width - checkBoxWidthSize) / 3.0) - element.DesiredSize.Width / 2.0 + 1, this.DesiredSize.Height / 2 - element.DesiredSize.Height / 2, element.DesiredSize.Width, element.DesiredSize.Height));
+            element.Arrange(new Rect(((this.DesiredSize.Width - inverterWidth) / 3.0) - element.DesiredSize.Width / 2.0 + 1, this.DesiredSize.Height / 2 - element.DesiredSize.Height / 2, element.DesiredSize.Width, element.DesiredSize.Height));
         }
         #endregion
     }
