@@ -173,7 +173,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         {
             if (elementCopy == null) return;
 
-            var a = this.FindResource("Mint-600") as Brush;
+            var fillBrush = this.FindResource("Mint-600") as Brush;
             var pen = new Pen(this.FindResource("Mint-600") as Brush, 0.6);
 
             if (currentDraggingPoint.Y < minHeightElement)
@@ -190,10 +190,10 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
 
             drawingContext.PushTransform(new TranslateTransform(elementForCopy.X, elementForCopy.Y));
 
-            drawingContext.DrawGeometry(a, pen, highlightGeometry);
+            drawingContext.DrawGeometry(fillBrush, pen, highlightGeometry);
 
-            var ab = this.FindResource("Mint-800") as Brush;
-            drawingContext.DrawRoundedRectangle(ab, null, new Rect(elementForCopy.DesiredSize.Width / 2 - outputCircle.Width / 2, currentDraggingPoint.Y - 6, outputCircle.Width, outputCircle.Height), outputCircle.Height / 2, outputCircle.Height / 2);
+            var markBrush = this.FindResource("Mint-800") as Brush;
+            drawingContext.DrawRoundedRectangle(markBrush, null, new Rect(elementForCopy.DesiredSize.Width / 2 - outputCircle.Width / 2, currentDraggingPoint.Y - 6, outputCircle.Width, outputCircle.Height), outputCircle.Height / 2, outputCircle.Height / 2);
 
             drawingContext.Pop();
         }
@@ -207,8 +207,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         {
             this.elementForCopy = blockElement;
 
-            var actualHeight = elementForCopy.DesiredSize;
-            var heightWithoutVisibleInputs = actualHeight.Height - (elementForCopy.VisibleInputPlaceholders.Count * 45);
+            var heightWithoutVisibleInputs = elementForCopy.DesiredSize.Height - (elementForCopy.VisibleInputPlaceholders.Count * 45);
             minHeightElement = heightWithoutVisibleInputs + (elementForCopy.MinVisibleInputCount * 45);
             maxHeightElement = heightWithoutVisibleInputs + (elementForCopy.MaxVisibleInputCount * 45);
 

@@ -32,7 +32,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         {
             get
             {
-                return ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastAvailableIoElementPositions.Count();
+                return DiagramHostHelper.Resolve().LastAvailableIoElementPositions.Count();
             }
         }
 
@@ -50,7 +50,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
             }
             
             var mousePosition = e.GetPosition((UIElement)sender);
-            var host = (DiagramHost)((DiagramHostHelper)DiagramHostHelper.Resolve()).GetHost();
+            var host = DiagramHostHelper.Resolve().GetHost();
 
             this.FindClosestAvailablePlace(mousePosition, host);
         }
@@ -80,23 +80,23 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
                 return;
             }
 
-            BlockIoPlaceholder closestInputPlaceholder = (BlockIoPlaceholder)diagramHost.FindClosestAvailableInputPlaceholder(mousePosition, CurrentDraggedElement, (BlockIoPlaceholder)CurrentDraggedElement.Placeholder);
+            BlockIoPlaceholder closestInputPlaceholder = diagramHost.FindClosestAvailableInputPlaceholder(mousePosition, CurrentDraggedElement, CurrentDraggedElement.Placeholder);
             Point potentialClosestPositionInputBlock = new Point(0, 0);
             Point potentialClosestPositionStandAloneElement = new Point(0, 0);
             try
             {
-                double mouseRelativeX = CurrentDraggedElement.X;
-                double mouseRelativeY = CurrentDraggedElement.Y;
+                double currentX = CurrentDraggedElement.X;
+                double currentY = CurrentDraggedElement.Y;
 
                 if (CurrentDraggedElement.Placeholder != null &&
-                    ((BlockIoPlaceholder)CurrentDraggedElement.Placeholder).ParentBlock != null)
+                    CurrentDraggedElement.Placeholder.ParentBlock != null)
                 {
-                    potentialClosestPositionInputBlock = diagramHost.ConvertBlockPointToHostPoint(((BlockIoPlaceholder)CurrentDraggedElement.Placeholder).ParentBlock, new Point(CurrentDraggedElement.X, CurrentDraggedElement.Y));
-                    mouseRelativeX = potentialClosestPositionInputBlock.X;
-                    mouseRelativeY = potentialClosestPositionInputBlock.Y;
+                    potentialClosestPositionInputBlock = diagramHost.ConvertBlockPointToHostPoint(CurrentDraggedElement.Placeholder.ParentBlock, new Point(CurrentDraggedElement.X, CurrentDraggedElement.Y));
+                    currentX = potentialClosestPositionInputBlock.X;
+                    currentY = potentialClosestPositionInputBlock.Y;
                 }
 
-                potentialClosestPositionStandAloneElement = diagramHost.FindClosestAvailablePlaceForStandAloneInput(mousePosition, CurrentDraggedElement, new Point(mouseRelativeX, mouseRelativeY));
+                potentialClosestPositionStandAloneElement = diagramHost.FindClosestAvailablePlaceForStandAloneInput(mousePosition, CurrentDraggedElement, new Point(currentX, currentY));
             }
             catch (System.Exception)
             {
@@ -156,8 +156,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         {
             LastClosestAvailableStandAlonePosition = default(Rect);
             LastClosestAvailableIoElementPosition = closestInputPlaceholder;
-            ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastClosestAvailableIoElementPosition = LastClosestAvailableIoElementPosition;
-            ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastClosestAvailableStandAlonePosition = new Rect(-1, -1, 0, 0);
+            DiagramHostHelper.Resolve().LastClosestAvailableIoElementPosition = LastClosestAvailableIoElementPosition;
+            DiagramHostHelper.Resolve().LastClosestAvailableStandAlonePosition = new Rect(-1, -1, 0, 0);
         }
 
         /// <summary>
@@ -168,8 +168,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         {
             LastClosestAvailableStandAlonePosition = new Rect(mousePoint.X, mousePoint.Y, CurrentDraggedElement.ActualWidth, CurrentDraggedElement.ActualHeight);
             LastClosestAvailableIoElementPosition = null;
-            ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastClosestAvailableIoElementPosition = null;
-            ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastClosestAvailableStandAlonePosition = LastClosestAvailableStandAlonePosition;
+            DiagramHostHelper.Resolve().LastClosestAvailableIoElementPosition = null;
+            DiagramHostHelper.Resolve().LastClosestAvailableStandAlonePosition = LastClosestAvailableStandAlonePosition;
         }
 
         /// <summary>
@@ -179,8 +179,8 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         {
             LastClosestAvailableStandAlonePosition = default(Rect);
             LastClosestAvailableIoElementPosition = null;
-            ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastClosestAvailableIoElementPosition = null;
-            ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastClosestAvailableStandAlonePosition = new Rect(-1, -1, 0, 0);
+            DiagramHostHelper.Resolve().LastClosestAvailableIoElementPosition = null;
+            DiagramHostHelper.Resolve().LastClosestAvailableStandAlonePosition = new Rect(-1, -1, 0, 0);
         }
 
         /// <summary>
@@ -197,15 +197,15 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
                 return base.ArrangeOverride(finalSize);
             }
 
-            List<BlockIoPlaceholder> availableIoElementPositions = ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastAvailableIoElementPositions;
+            List<BlockIoPlaceholder> availableIoElementPositions = DiagramHostHelper.Resolve().LastAvailableIoElementPositions;
             availableIoElementPositions.Clear();
 
             // An additional output of its own block offers no other positions.
             if (CurrentDraggedElement.Placeholder != null &&
-                ((BlockIoPlaceholder)CurrentDraggedElement.Placeholder).ParentBlock != null &&
-                ((BlockElement)((BlockIoPlaceholder)CurrentDraggedElement.Placeholder).ParentBlock).GetAdditionalOutputs().Select(placeholder => (BaseIoElement)placeholder.IoElement).Any(this.IsAvailableIoElement))
+                CurrentDraggedElement.Placeholder.ParentBlock != null &&
+                CurrentDraggedElement.Placeholder.ParentBlock.GetAdditionalOutputs().Select(placeholder => placeholder.IoElement).Any(this.IsAvailableIoElement))
             {
-                ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastAvailableStandAlonePositions.Clear();
+                DiagramHostHelper.Resolve().LastAvailableStandAlonePositions.Clear();
                 return base.ArrangeOverride(finalSize);
             }
 
@@ -213,15 +213,15 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
             availableIoElementPositions.AddRange(blocks.SelectMany(block => block.VisibleInputPlaceholders).Where(this.CanConnect));
 
             if (CurrentDraggedElement.Placeholder != null &&
-                ((BlockIoPlaceholder)CurrentDraggedElement.Placeholder).ParentBlock != null)
+                CurrentDraggedElement.Placeholder.ParentBlock != null)
             {
-                availableIoElementPositions.Add((BlockIoPlaceholder)CurrentDraggedElement.Placeholder);
+                availableIoElementPositions.Add(CurrentDraggedElement.Placeholder);
             }
 
             if (CurrentDraggedElement.GetType() == typeof(BooleanIoElement) ||
                 CurrentDraggedElement.GetType() == typeof(NumericIoElement))
             {
-                ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastAvailableStandAlonePositions.Clear();
+                DiagramHostHelper.Resolve().LastAvailableStandAlonePositions.Clear();
                 return base.ArrangeOverride(finalSize);
             }
 
@@ -238,7 +238,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
 
             // A standalone element may also stay where it is.
             if (CurrentDraggedElement.Placeholder == null ||
-                ((BlockIoPlaceholder)CurrentDraggedElement.Placeholder).ParentBlock == null)
+                CurrentDraggedElement.Placeholder.ParentBlock == null)
             {
                 availableStandAlonePositions.Add(new Rect(CurrentDraggedElement.X,
                     CurrentDraggedElement.Y,
@@ -246,7 +246,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
                     CurrentDraggedElement.ActualHeight));
             }
 
-            ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastAvailableStandAlonePositions = availableStandAlonePositions;
+            DiagramHostHelper.Resolve().LastAvailableStandAlonePositions = availableStandAlonePositions;
 
             return base.ArrangeOverride(finalSize);
         }
@@ -258,18 +258,18 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         /// <param name="e">The <see cref="DragEventArgs"/> instance containing the event data.</param>
         private void OnIoElementDrag(object sender, DragEventArgs e)
         {
-            IDataObject iObject = e.Data as IDataObject;
-            IoElementDropInfo di = iObject.GetData(typeof(BaseElementDropInfo)) as IoElementDropInfo;
+            IDataObject dataObject = e.Data;
+            IoElementDropInfo dropInfo = dataObject.GetData(typeof(BaseElementDropInfo)) as IoElementDropInfo;
             BaseBlockIoElement element = null;
 
-            if (di == null)
+            if (dropInfo == null)
             {
                 this.CurrentDraggedElement = null;
                 this.ButtonIsDown = false;
                 return;
             }
 
-            element = di.Element as BaseBlockIoElement;
+            element = dropInfo.Element as BaseBlockIoElement;
 
             if (element == null)
             {
@@ -351,7 +351,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
                 return;
             }
 
-            Brush greenImpulsLineColor = this.FindResource(ColorsAndBrushes.PositionsActiveAdornerBrushKey) as Brush;
+            Brush positionsActiveBrush = this.FindResource(ColorsAndBrushes.PositionsActiveAdornerBrushKey) as Brush;
             Brush positionsCorrectible = this.FindResource(ColorsAndBrushes.PositionsCorrectibleAdornerBrushKey) as Brush;
 
             System.Windows.Media.PathFigure pathFigure = null;
@@ -361,23 +361,23 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
                 CurrentDraggedElement.DrawBlockIoElement(ref pathFigure);
             }
 
-            foreach (BlockIoPlaceholder availableIoElementPosition in ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastAvailableIoElementPositions)
+            foreach (BlockIoPlaceholder availableIoElementPosition in DiagramHostHelper.Resolve().LastAvailableIoElementPositions)
             {
-                Point position = ((DiagramHostHelper)DiagramHostHelper.Resolve()).ConvertBlockPointToHostPoint(availableIoElementPosition.ParentBlock, new Point(
+                Point position = DiagramHostHelper.Resolve().ConvertBlockPointToHostPoint(availableIoElementPosition.ParentBlock, new Point(
                                                                                             availableIoElementPosition.X,
                                                                                             availableIoElementPosition.Y));
                 drawingContext.PushTransform(new TranslateTransform(position.X, position.Y));
-                var brushToDraw = LastClosestAvailableIoElementPosition == availableIoElementPosition ? greenImpulsLineColor : null;
+                var brushToDraw = LastClosestAvailableIoElementPosition == availableIoElementPosition ? positionsActiveBrush : null;
                 drawingContext.DrawGeometry(brushToDraw, new Pen(positionsCorrectible, .6), new PathGeometry(new List<PathFigure> { pathFigure }));
                 drawingContext.Pop();
             }
 
             // Also paint the available (stand alone) Io-Elements.
-            foreach (Rect availableStandAlonePosition in ((DiagramHostHelper)DiagramHostHelper.Resolve()).LastAvailableStandAlonePositions)
+            foreach (Rect availableStandAlonePosition in DiagramHostHelper.Resolve().LastAvailableStandAlonePositions)
             {
                 drawingContext.PushTransform(new TranslateTransform(availableStandAlonePosition.X
                     , availableStandAlonePosition.Y));
-                Brush brushToDraw = LastClosestAvailableStandAlonePosition == availableStandAlonePosition ? greenImpulsLineColor : null;
+                Brush brushToDraw = LastClosestAvailableStandAlonePosition == availableStandAlonePosition ? positionsActiveBrush : null;
                 drawingContext.DrawGeometry(brushToDraw, new Pen(positionsCorrectible, .6), new PathGeometry(new List<PathFigure> { pathFigure }));
                 drawingContext.Pop();
             }
@@ -403,7 +403,7 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
                 return;
             }
 
-            IoElementPositionsAdorner adorner = Enumerable.FirstOrDefault<IoElementPositionsAdorner>(Enumerable.OfType<IoElementPositionsAdorner>(adorners));
+            IoElementPositionsAdorner adorner = adorners.OfType<IoElementPositionsAdorner>().FirstOrDefault();
             if (adorner == null)
             {
                 return;
@@ -449,14 +449,14 @@ namespace Dravevio.NextGenAP.Controls.Hosts.CustomAdorners
         /// <summary>
         /// Determines whether the I/O element of the specified input placeholder could be connected to the currently connecting I/O element.
         /// </summary>
-        /// <param name="b">The track point.</param>
+        /// <param name="inputPlaceholder">The track point.</param>
         /// <returns>
         ///   <c>true</c> if the specified track point could be connected; otherwise, <c>false</c>.
         /// </returns>
-        private bool CanConnect(BlockIoPlaceholder b)
+        private bool CanConnect(BlockIoPlaceholder inputPlaceholder)
         {
-            return b.IoElementType == this.CurrentDraggedElement.GetType() ||
-                   this.CurrentDraggedElement.GetType().IsSubclassOf(b.IoElementType);
+            return inputPlaceholder.IoElementType == this.CurrentDraggedElement.GetType() ||
+                   this.CurrentDraggedElement.GetType().IsSubclassOf(inputPlaceholder.IoElementType);
         }
 
     }
