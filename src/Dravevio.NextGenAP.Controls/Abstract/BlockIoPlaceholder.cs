@@ -175,10 +175,10 @@ public abstract class BlockIoPlaceholder: BaseElement
 
         this.IoElement = null;
 
-        ValueChangedEventArgs<BaseDiagramOutputElement> ohneParentIoEvent = new(null, DiagramOutputClearedEvent);
-        ohneParentIoEvent.Source = this.ParentIoElement;
+        ValueChangedEventArgs<BaseDiagramOutputElement> clearedEventArgs = new(null, DiagramOutputClearedEvent);
+        clearedEventArgs.Source = this.ParentIoElement;
 
-        this.RaiseEvent(ohneParentIoEvent);
+        this.RaiseEvent(clearedEventArgs);
 
         if(this.ParentIoElement != null)
         {
@@ -217,10 +217,10 @@ public abstract class BlockIoPlaceholder: BaseElement
 
         this.IoElement = diagramOutput;
 
-        ValueChangedEventArgs<BaseDiagramOutputElement> mitParentIoEvent = new(diagramOutput, DiagramOutputSetEvent);
-        mitParentIoEvent.Source = this.ParentIoElement;
+        ValueChangedEventArgs<BaseDiagramOutputElement> setEventArgs = new(diagramOutput, DiagramOutputSetEvent);
+        setEventArgs.Source = this.ParentIoElement;
 
-        this.RaiseEvent(mitParentIoEvent);
+        this.RaiseEvent(setEventArgs);
 
         if(this.ParentIoElement != null)
         {

@@ -162,7 +162,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors
                 BaseBlockIoElement outputElement;
 
                 var inputIoElements = blockElement.InputPlaceholders.Where(x => x.IoElement != null)
-                    .Select(x => (BaseIoElement)x.IoElement);
+                    .Select(x => x.IoElement);
 
                 foreach (var inputIoElement in inputIoElements)
                 {

@@ -30,7 +30,7 @@ namespace Dravevio.NextGenAP.Controls.Elements
         public OrderMarkerElement()
         {
             base.RenderTransformOrigin = new Point(1.0, 1.0);
-            SolidColorBrush solidColorBrush = (SolidColorBrush)(base.FindResource("DefaultMarkedBrush") as SolidColorBrush).Clone();
+            SolidColorBrush solidColorBrush = (base.FindResource("DefaultMarkedBrush") as SolidColorBrush).Clone();
             SolidColorBrush markedBrush = base.FindResource("DefaultMarkedBrush") as SolidColorBrush;
             Background = solidColorBrush;
             Foreground = new SolidColorBrush(Colors.Black);
@@ -72,19 +72,19 @@ namespace Dravevio.NextGenAP.Controls.Elements
             }
         }
 
-        private static void OnIsPrintModeChanged(object b, DependencyPropertyChangedEventArgs c)
+        private static void OnIsPrintModeChanged(object d, DependencyPropertyChangedEventArgs e)
         {
-            OrderMarkerElement element = (OrderMarkerElement)b;
+            OrderMarkerElement element = (OrderMarkerElement)d;
             Brush brush = (element.FindResource("DefaultMarkedBrush") as Brush).Clone();
             element.Background = brush;
         }
 
-        private static void OnOrderChanged(object b, DependencyPropertyChangedEventArgs c)
+        private static void OnOrderChanged(object d, DependencyPropertyChangedEventArgs e)
         {
-            OrderMarkerElement element = (OrderMarkerElement)b;
-            if ((int)c.OldValue > 0)
+            OrderMarkerElement element = (OrderMarkerElement)d;
+            if ((int)e.OldValue > 0)
             {
-                if (c.NewValue != c.OldValue)
+                if (e.NewValue != e.OldValue)
                 {
                     element.RaiseEvent(new RoutedEventArgs(OrderMarkerElement.OrderChangedEvent));
                 }
@@ -92,35 +92,35 @@ namespace Dravevio.NextGenAP.Controls.Elements
             element.InvalidateMeasure();
         }
 
-        protected override Size MeasureOverride(Size b)
+        protected override Size MeasureOverride(Size constraint)
         {
             this.formattedText = new FormattedText(this.Order.ToString(CultureInfo.CurrentCulture), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, ResourceConstants.DefaultTypeface, 10.0, this.Foreground, this.GetPixelsPerDip());
-            return new Size(this.formattedText.Width + (double)(2 * this.horizontalPadding), (double)this.markerHeight);
+            return new Size(this.formattedText.Width + 2 * this.horizontalPadding, this.markerHeight);
         }
 
-        protected override Size ArrangeOverride(Size b)
+        protected override Size ArrangeOverride(Size finalSize)
         {
             return base.DesiredSize;
         }
 
-        protected override void OnRender(DrawingContext b)
+        protected override void OnRender(DrawingContext drawingContext)
         {
             Brush penBrush = this.IsSelected ? (base.FindResource("DefaultMarkedBrush") as Brush) : (base.FindResource("MarkerDefaultBrush") as Brush);
             Brush fillBrush = base.Background;
             List<Point> points = new List<Point>
             {
-                new Point(this.formattedText.Width + (double)(2 * this.horizontalPadding), 0.0),
-                new Point(this.formattedText.Width + (double)(2 * this.horizontalPadding), 11.0),
-                new Point(-9.0, 11.0)
+                new Point(this.formattedText.Width + 2 * this.horizontalPadding, 0.0),
+                new Point(this.formattedText.Width + 2 * this.horizontalPadding, this.markerHeight),
+                new Point(-9.0, this.markerHeight)
             };
-            PathFigure PathFigure = new PathFigure();
-            PolyLineSegment PolyLineSegment = new PolyLineSegment(points, true);
-            PathFigure.Segments.Add(PolyLineSegment);
-            PathFigure.IsClosed = true;
-            List<PathFigure> pathFigures = new List<PathFigure> { PathFigure };
-            PathGeometry g = new PathGeometry(pathFigures);
-            b.DrawGeometry(fillBrush, new Pen(penBrush, 1.0), g);
-            b.DrawText(this.formattedText, new Point(0.0, 0.0));
+            PathFigure pathFigure = new PathFigure();
+            PolyLineSegment polyLineSegment = new PolyLineSegment(points, true);
+            pathFigure.Segments.Add(polyLineSegment);
+            pathFigure.IsClosed = true;
+            List<PathFigure> pathFigures = new List<PathFigure> { pathFigure };
+            PathGeometry geometry = new PathGeometry(pathFigures);
+            drawingContext.DrawGeometry(fillBrush, new Pen(penBrush, 1.0), geometry);
+            drawingContext.DrawText(this.formattedText, new Point(0.0, 0.0));
         }
     }
 }

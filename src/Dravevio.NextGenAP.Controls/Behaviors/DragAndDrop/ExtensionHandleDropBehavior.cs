@@ -33,7 +33,7 @@ namespace Dravevio.NextGenAP.Controls.Behaviors.DragAndDrop
         /// Method defines logic to create new element
         /// </summary>
         protected override BaseElement CreateNewElement(BaseElementDropInfo elementDropInfo) =>
-            (BaseElement)elementDropInfo.Element;
+            elementDropInfo.Element;
 
         /// <inheritdoc />
         /// <summary>

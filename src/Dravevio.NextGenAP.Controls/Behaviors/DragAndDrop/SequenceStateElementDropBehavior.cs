@@ -41,17 +41,15 @@ public class SequenceStateElementDropBehavior: BaseDropBehavior<BlockElement>
 
     protected override BaseElement CreateNewElement(BaseElementDropInfo elementDropInfo)
     {
-        var elementType = elementDropInfo as SequenceStateElementDropInfo;
+        var dropInfo = elementDropInfo as SequenceStateElementDropInfo;
 
-        if (elementType == null)
+        if (dropInfo == null)
         {
             return null;
         }
 
         UndoRedo.Instance.SaveStateToUndoStack(UiTexts.UndoMoving, -1, -1);
-        var relai = elementType.Element.DeepCopy() as SequenceStateElement;
-
-        return relai;
+        return dropInfo.Element.DeepCopy() as SequenceStateElement;
     }
 
     /// <summary>

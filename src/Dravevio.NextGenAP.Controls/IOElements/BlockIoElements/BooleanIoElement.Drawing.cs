@@ -194,8 +194,8 @@ namespace Dravevio.NextGenAP.Controls.IOElements.BlockIoElements
 
             drawingContext.PushTransform(new TranslateTransform(x, y));
 
-            var halfWidth = IsSelected ? 3 : 2;
-            drawingContext.DrawGeometry(FillBrush, new Pen(BorderBrush, halfWidth), new PathGeometry(new List<PathFigure>() { figure }));
+            var borderThickness = IsSelected ? 3 : 2;
+            drawingContext.DrawGeometry(FillBrush, new Pen(BorderBrush, borderThickness), new PathGeometry(new List<PathFigure>() { figure }));
 
             var useShortName = !string.IsNullOrWhiteSpace(ShortName);
             if (useShortName && DisplayMode == default)
